@@ -1,0 +1,37 @@
+using System.Net.NetworkInformation;
+using System.Net.Sockets;
+
+namespace ExInspectionSurveyApp.Classes
+{
+    internal static class InternetChecker
+    {
+        /// <summary>
+        /// Sends a single ping with the default timeout. Any non-Success status or exception
+        /// returns false, so false can also mean the host or network does not answer pings.
+        /// </summary>
+        public static bool CheckForInternetConnection()
+        {
+
+            try
+            {
+                Ping myPing;
+                PingReply Reply;
+                myPing = new Ping();
+                Reply = myPing.Send("www.google.com.pk");
+                if (Reply.Status.ToString() == "Success")
+                {
+                    return true;
+                }
+                else
+                {
+                    return false;
+                }
+            }
+            catch
+            {
+                return false;
+            }
+
+        }
+    }
+}

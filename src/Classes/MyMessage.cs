@@ -1,0 +1,24 @@
+using ExInspectionSurveyApp.Forms;
+using System;
+
+namespace ExInspectionSurveyApp.Classes
+{
+    internal static class MyMessage
+    {
+        /// <summary>
+        /// Image names a PNG under Images in the ExInspectionSurvey assembly, e.g. "Error" loads
+        /// Images/Error.png. ShowDialog blocks until the box is closed.
+        /// </summary>
+        public static void Show(string Title, string Body, string Image)
+        {
+            MyMessageBox m = new MyMessageBox();
+            m.Title.Text = Title;
+            m.Message.Text = Body;
+
+            System.Windows.Media.Imaging.BitmapImage img = new System.Windows.Media.Imaging.BitmapImage(new Uri(@"/ExInspectionSurvey;component/Images/" + Image + ".png", UriKind.Relative));
+
+            m.MyImage.Source = img;
+            m.ShowDialog();
+        }
+    }
+}

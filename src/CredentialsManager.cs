@@ -1,0 +1,138 @@
+using ExInspectionSurveyApp.Forms;
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Windows;
+
+
+namespace ExInspectionSurveyApp
+{
+   public class CredentialsManager
+    {
+        private string settingsFolderPath;
+        private string settingsFilePath;
+        Login login = new Login();
+
+        private CredentialsManager()
+        {
+            settingsFolderPath = settingsFilePath = Path.Combine(settingsFolderPath, "Settings.config");
+        }
+
+
+        public void LoadCredentials()
+        {
+            if (System.IO.File.Exists(settingsFilePath))
+            {
+                string fileContent = System.IO.File.ReadAllText(settingsFilePath);
+
+                // Extract username and password values from the file contents
+
+                login.txtUser.Text = ExtractValue(fileContent, "Username");
+                login.txtPass.Password = ExtractValue(fileContent, "Password");
+            }
+            else
+            {
+                login.txtUser.Text = "";
+                login.txtPass.Password = "";
+            }
+        }
+
+        public string ExtractValue(string content, string key)
+        {
+            int keyIndex = content.IndexOf($"<add key=\"{key}\"");
+            if (keyIndex == -1)
+            {
+                return "";
+            }
+
+            int valueIndex = content.IndexOf("value=\"", keyIndex) + "value=\"".Length;
+            if (valueIndex == -1)
+            {
+                return "";
+            }
+
+            int endIndex = content.IndexOf("\"", valueIndex);
+            if (endIndex == -1)
+            {
+                return "";
+            }
+
+            string value = content.Substring(valueIndex, endIndex - valueIndex);
+            return value;
+        }
+
+
+        public void SaveCredentials(string username, string password)
+        {
+            try
+            {
+                // Read the existing settings file
+                string fileContent = File.Exists(settingsFilePath)
+                    ? System.IO.File.ReadAllText(settingsFilePath)
+                    : "";
+
+                // Check if the file contains the new credentials
+                if (!ContainsCredentials(fileContent, username, password))
+                {
+                    // Append the new credentials to the existing file contents
+                    int appSettingsStartIndex = fileContent.IndexOf("<appSettings>") + "<appSettings>".Length;
+                    int appSettingsEndIndex = fileContent.IndexOf("</appSettings>");
+                    string appSettingsContent = fileContent.Substring(appSettingsStartIndex, appSettingsEndIndex - appSettingsStartIndex);
+
+                    string newCredentials = $"<add key=\"Username\" value=\"{username}\"/>\n<add key=\"Password\" value=\"{password}\"/>";
+                    appSettingsContent += newCredentials;
+
+                    fileContent = fileContent.Remove(appSettingsStartIndex, appSettingsEndIndex - appSettingsStartIndex);
+                    fileContent = fileContent.Insert(appSettingsStartIndex, appSettingsContent);
+
+                    // Save the updated settings file
+                    System.IO.File.WriteAllText(settingsFilePath, fileContent);
+                }
+            }
+            catch (Exception ex)
+            {
+                MessageBox.Show("Error saving credentials: " + ex.Message, "Error", MessageBoxButton.OK, MessageBoxImage.Error);
+            }
+        }
+
+        public bool ContainsCredentials(string content, string username, string password)
+        {
+            return content.Contains($"<add key=\"Username\" value=\"{username}\"") &&
+                   content.Contains($"<add key=\"Password\" value=\"{password}\"");
+        }
+
+        public void RemoveCredentials(string username, string password)
+        {
+            try
+            {
+                if (File.Exists(settingsFilePath))
+                {
+                    string fileContent = File.ReadAllText(settingsFilePath);
+
+                    // Find and remove the credentials from the file contents
+                    fileContent = RemoveCredentialsFromContent(fileContent, username, password);
+
+                    // Save the updated settings file
+                    File.WriteAllText(settingsFilePath, fileContent);
+                }
+            }
+            catch (Exception ex)
+            {
+                MessageBox.Show("Error removing credentials: " + ex.Message, "Error", MessageBoxButton.OK, MessageBoxImage.Error);
+            }
+        }
+
+        private string RemoveCredentialsFromContent(string content, string username, string password)
+        {
+            // Find the start and end index of the credentials in the file content
+            string startStr = "<add key=\"Username\" value=\"" + username + "\"/>";
+            string endstr = "<add key=\"Password\" value=\"" + password + "\"/>";
+
+            // Remove the credentials from the file content
+            content = content.Replace(startStr, "");
+            content = content.Replace(endstr, "");
+            return content;
+        }    
+    }
+}

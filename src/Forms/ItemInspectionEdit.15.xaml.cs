@@ -1,0 +1,8 @@
+using System.Windows;
+
+namespace ExInspectionSurveyApp.Forms
+{
+    public partial class ItemInspectionEdit : Window
+    {
+    }
+}
