@@ -1,4 +1,3 @@
-using ExInspectionSurveyApp.Commons;
 using System.Collections.Generic;
 
 namespace ExInspectionSurveyApp.APIResponses

@@ -1,5 +1,4 @@
 using ExInspectionSurveyApp.Classes;
-using ExInspectionSurveyApp.ExDataObjects;
 using ExInspectionSurveyApp.HelperMethods;
 using Newtonsoft.Json;
 using System;

@@ -1,4 +1,3 @@
-using ExInspectionSurveyApp.Commons;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

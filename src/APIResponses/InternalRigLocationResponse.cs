@@ -1,5 +1,3 @@
-using ExInspectionSurveyApp.APIResponses.ExInspectionSurveyApp;
-using ExInspectionSurveyApp.Commons;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

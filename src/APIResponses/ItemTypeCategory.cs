@@ -1,4 +1,3 @@
-using ExInspectionSurveyApp.APIResponses.ExInspectionSurveyApp;
 using ExInspectionSurveyApp.APIResponses;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

@@ -1,6 +1,4 @@
-using ExInspectionSurveyApp.APIResponses.ExInspectionSurveyApp;
 using ExInspectionSurveyApp.APIResponses;
-using ExInspectionSurveyApp.Commons;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

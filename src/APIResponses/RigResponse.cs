@@ -1,5 +1,3 @@
-using ExInspectionSurveyApp.Commons;
-using ExInspectionSurveyApp.Repositories;
 using System.Collections.Generic;
 
 namespace ExInspectionSurveyApp.APIResponses

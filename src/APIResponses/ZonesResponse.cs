@@ -1,4 +1,3 @@
-using ExInspectionSurveyApp.Commons;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;

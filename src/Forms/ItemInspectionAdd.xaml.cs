@@ -15,8 +15,6 @@ using ExInspectionSurveyApp.APIResponses;
 using System.Collections.ObjectModel;
 using System.Windows.Controls.Primitives;
 using System.Data.SQLite;
-using ExInspectionSurveyApp.Migrations;
-using ExInspectionSurveyApp.APIResponses.IDTokenResponse;
 using System.Windows.Threading;
 
 

@@ -1,10 +1,6 @@
 using ClosedXML.Excel;
-using ExInspectionSurveyApp.API;
 using ExInspectionSurveyApp.APIResponses;
 using ExInspectionSurveyApp.Classes;
-using ExInspectionSurveyApp.Reports;
-using ExInspectionSurveyApp.UI;
-using ExInspectionSurveyApp.XmlModels;
 using Microsoft.Win32;
 using System;
 using System.Collections.Generic;

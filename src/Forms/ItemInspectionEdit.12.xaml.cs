@@ -12,19 +12,16 @@ using ExInspectionSurveyApp.HelperMethods;
 using ExInspectionSurveyApp.UserControls;
 using Newtonsoft.Json;
 using ExInspectionSurveyApp.APIResponses;
-using ExInspectionSurveyApp.APIResponses.ItemTypeResponse;
+using static ExInspectionSurveyApp.APIResponses.ItemTypeResponse;
 using ClosedXML.Excel;
 using System.Net.Http;
 using System.Security.Policy;
 using Newtonsoft.Json.Linq;
 using System.Windows.Controls;
-using ExInspectionSurveyApp.APIResponses.CorrectiveActionResponse;
-using ExInspectionSurveyApp.APIResponses.CorrectiveActionResponseALL;
+using static ExInspectionSurveyApp.APIResponses.CorrectiveActionResponse;
 using System.Windows.Controls.Primitives;
-using ExInspectionSurveyApp.APIResponses.ExItemInspectionsResponse;
-using ExInspectionSurveyApp.APIResponses.StatusListResponse;
-using ExInspectionSurveyApp.APIResponses.CriticalityListResponse;
-using ExInspectionSurveyApp.APIResponses.CorrectiveActionsPicturesResponse;
+using static ExInspectionSurveyApp.APIResponses.ExItemInspectionsResponse;
+using static ExInspectionSurveyApp.APIResponses.CorrectiveActionsPicturesResponse;
 
 
 namespace ExInspectionSurveyApp.Forms

@@ -1,14 +1,8 @@
 using ClosedXML.Excel;
 using ExInspectionSurveyApp.APIResponses;
-using ExInspectionSurveyApp.APIResponses.CorrectiveActionsPicturesResponse;
+using static ExInspectionSurveyApp.APIResponses.CorrectiveActionsPicturesResponse;
 using ExInspectionSurveyApp.Classes;
-using ExInspectionSurveyApp.Classes.Models;
-using ExInspectionSurveyApp.Controls;
-using ExInspectionSurveyApp.Databases.Tables;
-using ExInspectionSurveyApp.Excel_Import_Export;
 using ExInspectionSurveyApp.HelperMethods;
-using ExInspectionSurveyApp.Service;
-using ExInspectionSurveyApp.Settings;
 using Microsoft.Win32;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
@@ -33,7 +27,6 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using System.Xaml;
-using WebResponse;
 using Path = System.IO.Path;
 
 

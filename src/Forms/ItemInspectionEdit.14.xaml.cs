@@ -1,9 +1,8 @@
 using ClosedXML.Excel;
 using ExcelDataReader;
 using ExInspectionSurveyApp.APIResponses;
-using ExInspectionSurveyApp.APIResponses.InternalRigLocationResponse;
-using ExInspectionSurveyApp.APIResponses.ItemTypeResponse;
-using ExInspectionSurveyApp.APIResponses.ItemTypesManufacturesResponse;
+using static ExInspectionSurveyApp.APIResponses.InternalRigLocationResponse;
+using static ExInspectionSurveyApp.APIResponses.ItemTypeResponse;
 using ExInspectionSurveyApp.Classes;
 using ExInspectionSurveyApp.HelperMethods;
 using ExInspectionSurveyApp.UserControls;

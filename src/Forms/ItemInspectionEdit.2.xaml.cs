@@ -1,7 +1,5 @@
 using ExInspectionSurveyApp.APIResponses;
 using ExInspectionSurveyApp.Classes;
-using ExInspectionSurveyApp.Classes.Entities;
-using ExInspectionSurveyApp.Forms.Examples;
 using ExInspectionSurveyApp.HelperMethods;
 using ExInspectionSurveyApp.Properties;
 using Newtonsoft.Json;

@@ -1,8 +1,6 @@
 using ClosedXML.Excel;
 using ExInspectionSurveyApp.APIResponses;
 using ExInspectionSurveyApp.Classes;
-using ExInspectionSurveyApp.Models;
-using ExInspectionSurveyApp.Popups;
 using ExInspectionSurveyApp.UserControls;
 using Newtonsoft.Json;
 using System;

@@ -1,18 +1,12 @@
-using ExInspectionSurveyApp.Services;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
-using ExInspectionSurveyApp.Models;
 using ExInspectionSurveyApp.APIResponses;
-using ExInspectionSurveyApp.Models.Load;
 using System.Net.Http;
 using System.Net.NetworkInformation;
-using ExInspectionSurveyApp.Models.Select;
-using ExInspectionSurveyApp.Services.Load;
-using ExInspectionSurveyApp.APIResponses.CorrectiveActionResponse;
-using ExInspectionSurveyApp.ViewModels;
+using static ExInspectionSurveyApp.APIResponses.CorrectiveActionResponse;
 
 namespace ExInspectionSurveyApp.Forms
 {

@@ -1,11 +1,7 @@
 using ClosedXML.Excel;
 using ExInspectionSurveyApp.APIResponses;
 using ExInspectionSurveyApp.Classes;
-using ExInspectionSurveyApp.OracleIntegration.Entities;
-using ExInspectionSurveyApp.OracleIntegration.Services;
-using ExInspectionSurveyApp.OracleIntegration.Services.Interfaces;
 using ExInspectionSurveyApp.UserControls;
-using ExInspectionSurveyApp.Utilities;
 using Microsoft.Win32;
 using Newtonsoft.Json;
 using System;

@@ -11,7 +11,6 @@ using System.Text;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media.Effects;
-using ExInspectionSurveyApp.Helper;
 
 namespace ExInspectionSurveyApp.Forms
 {

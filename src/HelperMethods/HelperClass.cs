@@ -1,23 +1,21 @@
 using ExInspectionSurveyApp.APIResponses;
-using ExInspectionSurveyApp.APIResponses.ExCatNumberResponse;
-using ExInspectionSurveyApp.APIResponses.ExCertifyingAuthorityResponse;
-using ExInspectionSurveyApp.APIResponses.ExGasClassResponse;
-using ExInspectionSurveyApp.APIResponses.ExGroupClassResponse;
-using ExInspectionSurveyApp.APIResponses.ExInspectTypeResponse;
-using ExInspectionSurveyApp.APIResponses.ExIPNameResponse;
-using ExInspectionSurveyApp.APIResponses.ExPassFailResponse;
-using ExInspectionSurveyApp.APIResponses.ExTRatingResponse;
-using ExInspectionSurveyApp.APIResponses.ExTypeResponse;
-using ExInspectionSurveyApp.APIResponses.ExZones2Response;
-using ExInspectionSurveyApp.APIResponses.ItemTypeResponse;
-using ExInspectionSurveyApp.APIResponses.ZonesResponse;
+using static ExInspectionSurveyApp.APIResponses.ExCatNumberResponse;
+using static ExInspectionSurveyApp.APIResponses.ExCertifyingAuthorityResponse;
+using static ExInspectionSurveyApp.APIResponses.ExGasClassResponse;
+using static ExInspectionSurveyApp.APIResponses.ExGroupClassResponse;
+using static ExInspectionSurveyApp.APIResponses.ExInspectTypeResponse;
+using static ExInspectionSurveyApp.APIResponses.ExIPNameResponse;
+using static ExInspectionSurveyApp.APIResponses.ExPassFailResponse;
+using static ExInspectionSurveyApp.APIResponses.ExTRatingResponse;
+using static ExInspectionSurveyApp.APIResponses.ExTypeResponse;
+using static ExInspectionSurveyApp.APIResponses.ExZones2Response;
+using static ExInspectionSurveyApp.APIResponses.ItemTypeResponse;
+using static ExInspectionSurveyApp.APIResponses.ZonesResponse;
 using System;
 using System.Collections.Generic;
 using System.Windows;
-using ConnectionCode;
 using System.Data.SQLite;
 using System.Threading.Tasks;
-using ExInspectionSurveyApp.APIResponses.ExRigLocationResponse;
 
 namespace ExInspectionSurveyApp.HelperMethods
 {

@@ -1,8 +1,8 @@
 using ClosedXML.Excel;
 using ExInspectionSurveyApp.APIResponses;
-using ExInspectionSurveyApp.APIResponses.CorrectiveActionResponse;
-using ExInspectionSurveyApp.APIResponses.CorrectiveActionsPicturesResponse;
-using ExInspectionSurveyApp.APIResponses.ExItemInspectionsResponse;
+using static ExInspectionSurveyApp.APIResponses.CorrectiveActionResponse;
+using static ExInspectionSurveyApp.APIResponses.CorrectiveActionsPicturesResponse;
+using static ExInspectionSurveyApp.APIResponses.ExItemInspectionsResponse;
 using ExInspectionSurveyApp.Classes;
 using ExInspectionSurveyApp.Forms;
 using Microsoft.Win32;

@@ -5,8 +5,6 @@ using ExInspectionSurveyApp.Classes;
 using ExInspectionSurveyApp.Forms;
 using ExInspectionSurveyApp.HelperMethods;
 using ExInspectionSurveyApp.Properties;
-using ExInspectionSurveyApp.WrapperClass;
-using ExInspectionSurveyApp.WrapperClasses;
 using Microsoft.Win32;
 using Newtonsoft.Json;
 using System;

@@ -1,9 +1,6 @@
 using ClosedXML.Excel;
 using ExInspectionSurveyApp.APIResponses;
-using ExInspectionSurveyApp.Helper;
 using ExInspectionSurveyApp.HelperMethods;
-using ExInspectionSurveyApp.Windows;
-using ExInspectionSurveyApp.Windows.ItemInspectionImportExcel;
 using Microsoft.Win32;
 using System;
 using System.Collections;

@@ -1,0 +1,24 @@
+using System;
+using System.IO;
+using System.Text;
+using System.Windows;
+
+namespace ExInspectionSurveyApp
+{
+    /// <summary>
+    /// Interaction logic for App.xaml
+    /// </summary>
+    public partial class App : Application
+    {
+        /// <summary>
+        /// Creates the data folder (Documents\ExSurveyInspection) that the settings file and the
+        /// local database live in, and registers the code pages that the .xls import needs.
+        /// </summary>
+        protected override void OnStartup(StartupEventArgs e)
+        {
+            Directory.CreateDirectory(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), "ExSurveyInspection"));
+            Encoding.RegisterProvider(CodePagesEncodingProvider.Instance);
+            base.OnStartup(e);
+        }
+    }
+}

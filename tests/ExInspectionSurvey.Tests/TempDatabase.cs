@@ -1,0 +1,34 @@
+using System;
+using System.Data.SQLite;
+using System.IO;
+using ExInspectionSurveyApp;
+using Xunit;
+
+namespace ExInspectionSurvey.Tests
+{
+    /// <summary>
+    /// Points the program's static DataAccess connection at a SQLite file in a temp folder.
+    /// Tests that use it share one collection, so they never run side by side.
+    /// </summary>
+    public sealed class TempDatabase : IDisposable
+    {
+        public string Folder { get; } = Path.Combine(Path.GetTempPath(), "exsurvey-" + Guid.NewGuid().ToString("N"));
+
+        public TempDatabase()
+        {
+            Directory.CreateDirectory(Folder);
+            DataAccess.Connection = new SQLiteConnection("Data Source=" + Path.Combine(Folder, "ExSurveyInspection.db") + ";Version=3;");
+        }
+
+        public void Dispose()
+        {
+            DataAccess.Connection.Dispose();
+            DataAccess.Connection = null;
+            SQLiteConnection.ClearAllPools();
+            try { Directory.Delete(Folder, true); } catch (IOException) { }
+        }
+    }
+
+    [CollectionDefinition("Database")]
+    public class DatabaseCollection { }
+}
