@@ -44,6 +44,10 @@ namespace ExInspectionSurveyApp.Forms
             DataContext = correctiveAction;
             // Can be null if the status table is empty or the query fails.
             CorrectiveActionStatus = RetrieveValuesForCombo("Select * from CorrectiveActionStatus");
+            cmboCorrectiveStatus.ItemsSource = CorrectiveActionStatus?.DefaultView;
+            cmboCorrectiveStatus.DisplayMemberPath = "Name";
+            // SelectedValue is then the row's Id, which Save casts to int.
+            cmboCorrectiveStatus.SelectedValuePath = "Id";
             // This must follow InitializeComponent, because it adds borders to stackPanelBorders.
             LoadCriticalityData();
         }
@@ -574,21 +578,25 @@ namespace ExInspectionSurveyApp.Forms
                         // shows an error.
                         if (responseObject.Count > 0)
                         {
+                            SyncResponse res = responseObject[0]; // Get the first response object
+
+                            // The server id becomes the local CarID and the CarID of every picture
+                            // uploaded afterwards, so it must be set before the local write and
+                            // before UploadImagesAsyncForCorrective.
+                            CorrectiveAction.CarID = res.EntityId;
 
                             using (SQLiteConnection connection = new SQLiteConnection(DataAccess.Connection.ConnectionString))
                             {
                                 connection.Open();
                                 using (SQLiteCommand command = new SQLiteCommand(connection))
                                 {
-                                    // First, check if the record exists using ExItemInspectionId
+                                    // First, check if the record exists using its Id
                                     command.CommandText = @"
                                 SELECT Id 
                                 FROM Corrective_Actions 
-                                WHERE ExItemInspectionId = @ExItemInspectionId";
+                                WHERE Id = @Id";
 
-                                    // The online branch finds the local row by ExItemInspectionId,
-                                    // while the offline branch uses ExItemInspectionSyncId.
-                                    command.Parameters.AddWithValue("@ExItemInspectionId", CorrectiveAction.ExItemInspectionId);
+                                    command.Parameters.AddWithValue("@Id", CorrectiveAction.Id);
 
                                     object result = command.ExecuteScalar();
                                     int? existingCarId = result != null ? Convert.ToInt32(result) : (int?)null;
@@ -597,7 +605,7 @@ namespace ExInspectionSurveyApp.Forms
                                     // inserted when it is missing, but images are still uploaded.
                                     if (existingCarId != null)
                                     {
-                                        // Update the record using ExItemInspectionId
+                                        // Update the record using its Id
                                         command.CommandText = @"
                                     UPDATE Corrective_Actions SET
                                         CarID = @CarID,
@@ -618,7 +626,7 @@ namespace ExInspectionSurveyApp.Forms
                                         SyncStatus = @SyncStatus,
                                         ExItemInspectionSyncId = @ExItemInspectionSyncId
                                          
-                                    WHERE ExItemInspectionId = @ExItemInspectionId";
+                                    WHERE Id = @Id";
 
                                         command.Parameters.AddWithValue("@CarID", CorrectiveAction.CarID);
                                         // This branch writes the SyncId held by the window's
@@ -677,20 +685,20 @@ namespace ExInspectionSurveyApp.Forms
                         connection.Open();
                         using (SQLiteCommand command = new SQLiteCommand(connection))
                         {
-                            // First, check if the record exists using ExItemInspectionSyncId
+                            // First, check if the record exists using its Id
                             command.CommandText = @"
                         SELECT Id 
                         FROM Corrective_Actions 
-                        WHERE ExItemInspectionSyncId = @ExItemInspectionSyncId";
+                        WHERE Id = @Id";
 
-                            command.Parameters.AddWithValue("@ExItemInspectionSyncId", exItemInspectionSyncId);
+                            command.Parameters.AddWithValue("@Id", CorrectiveAction.Id);
 
                             object result = command.ExecuteScalar();
                             int? existingCarId = result != null ? Convert.ToInt32(result) : (int?)null;
 
                             if (existingCarId != null)
                             {
-                                // Update the record using ExItemInspectionSyncId
+                                // Update the record using its Id
                                 command.CommandText = @"
                             UPDATE Corrective_Actions SET
                                 CarID = @CarID,
@@ -710,7 +718,7 @@ namespace ExInspectionSurveyApp.Forms
                                 ModifiedById = @ModifiedById,
                                 ModifiedByName = @ModifiedByName,
                                 SyncStatus = @SyncStatus
-                            WHERE ExItemInspectionSyncId = @ExItemInspectionSyncId";
+                            WHERE Id = @Id";
 
                                 command.Parameters.AddWithValue("@CarID", CorrectiveAction.CarID);
                                 command.Parameters.AddWithValue("@SyncId", syncId); // Use existing SyncId
@@ -740,6 +748,7 @@ namespace ExInspectionSurveyApp.Forms
                         // Save images
                         await UploadImagesAsyncForCorrective(CorrectiveAction.CarID);
                         AnimatedMessageBox.ShowAnimatedMessageBox("Data Updated Successfully in Local Database");
+                        this.Close();
                     }
                 }
             }

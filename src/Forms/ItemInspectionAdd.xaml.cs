@@ -312,12 +312,10 @@ SET
     ExPassFailSyncId = @ExPassFailSyncId,
     SyncStatus = @SyncStatus
 WHERE 
-    ExItemInspectionId = @ExItemInspectionId";
+    ExItemInspectionId = @ExItemInspectionId AND (@ExItemInspectionId <> 0 OR SyncId = @SyncId)";
 
-                                // The WHERE key is always selectedRow.ExItemInspectionId, even
-                                // when the payload fell back to ItemIdforImage because that id was
-                                // 0. In that case no local row matches, and nothing is updated or
-                                // marked synced.
+                                // A row whose ExItemInspectionId is still 0 is found by its SyncId,
+                                // as SaveLocally does, so other unsynced rows are left alone.
                                 using (SQLiteCommand command = new SQLiteCommand(updateQuery, connection))
                                 {
                                     // Add parameters to the query

@@ -327,7 +327,7 @@ namespace ExInspectionSurveyApp.Forms
                         {
                             Number++;
 
-                            string insertQuery = "INSERT INTO ItemTypeManufacturer (ItemTypeManufactureId, ManufactureId, ManufactureName, ItemTypeId, ItemTypeName) VALUES (@ItemTypeManufactureId, @ManufactureId, @ManufactureName, @ItemTypeId, @ItemTypeName)";
+                            string insertQuery = "INSERT INTO ItemTypeManufacturer (ItemTypeManufactureId, ManufactureId, ManufactureName, ItemTypeId, ItemTypeName, SyncId) VALUES (@ItemTypeManufactureId, @ManufactureId, @ManufactureName, @ItemTypeId, @ItemTypeName, @SyncId)";
 
                             List<SQLiteParameter> paramList = new List<SQLiteParameter>();
 

@@ -13,7 +13,6 @@ using Newtonsoft.Json;
 using System.Net.Http.Headers;
 using static ExInspectionSurveyApp.APIResponses.CorrectiveActionResponse;
 using System.Windows.Interop;
-using DataAccess = ExInspectionSurveyApp.Classes.DataAccess;
 
 namespace ExInspectionSurveyApp.Forms
 {
@@ -22,7 +21,6 @@ namespace ExInspectionSurveyApp.Forms
     /// </summary>
     public partial class ItemInspectionEdit : Window
     {
-        public int JobNo;
         /// <summary>
         /// Loads the corrective actions for one inspection from the local database. A NULL column
         /// becomes 0, an empty string, DateTime.MinValue or false instead of failing. No matching

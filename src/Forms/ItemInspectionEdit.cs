@@ -263,15 +263,16 @@ SET
     RemedialInspectionDate = @RemedialInspectionDate,
     InspectorId = @InspectorId,
     ExPassFailId = @ExPassFailId,
-    ExPassFailSyncId = @ExPassFailSyncId
+    ExPassFailSyncId = @ExPassFailSyncId,
+    SyncStatus = @SyncStatus
 WHERE 
-    ExItemInspectionId = @ExItemInspectionId";
+    ExItemInspectionId = @ExItemInspectionId AND (@ExItemInspectionId <> 0 OR SyncId = @SyncId)";
 
                                     SQLiteCommand command = new SQLiteCommand(updateQuery, connection);
                                     // A row whose ExItemInspectionId is still 0 is matched by
                                     // ItemIdforImage instead, which the add path sets from the
-                                    // server's EntityId. This lets a record added in this window
-                                    // and then edited here find its local row.
+                                    // server's EntityId. When that is 0 too, the row is found by its
+                                    // SyncId, as SaveLocally does, so other unsynced rows are left alone.
                                     command.Parameters.AddWithValue("@ExItemInspectionId", selectedRow.ExItemInspectionId == 0 ? ItemIdforImage : selectedRow.ExItemInspectionId);
                                     command.Parameters.AddWithValue("@ExTagNumber", !string.IsNullOrEmpty(exTagNumber) ? exTagNumber : selectedRow.ExTagNumber);
                                     command.Parameters.AddWithValue("@EquipmentID", !string.IsNullOrEmpty(equipmentID) ? equipmentID : selectedRow.EquipmentID);
@@ -323,8 +324,8 @@ WHERE
                                     command.Parameters.AddWithValue("@ExPassFailSyncId", exPassFailSyncId ?? (object)DBNull.Value);
                                     command.Parameters.AddWithValue("@SyncStatus", "SYNCED");
 
-                                    // If no row has this ExItemInspectionId, the statement changes
-                                    // nothing and raises no error.
+                                    // If no row matches, the statement changes nothing and raises
+                                    // no error.
                                     await command.ExecuteNonQueryAsync();
 
 
@@ -423,8 +424,7 @@ WHERE
                                 // ids agree.
                                 var res = responseObject[0];
                                 // ItemIdforImage is set before the local insert and outlives this
-                                // call. The edit path's WHERE fallback and the FetchDataForUpdate
-                                // call below both read it.
+                                // call. The edit path's WHERE fallback reads it.
                                 ItemIdforImage = res.EntityId;
                                 using (SQLiteConnection connection = new SQLiteConnection(DataAccess.Connection.ConnectionString))
                                 {
@@ -515,6 +515,9 @@ WHERE
                                 // Runs after the using block has closed the insert connection,
                                 // with the server's SyncId and the id just stored.
                                 UpdateExItemIdInDatabase(res.SyncId, ItemIdforImage);
+                                // The window now holds the record just added, so the reload below
+                                // and a later save use its values and JobNo.
+                                selectedRow = ExItemInspectionsResponse.MapDataTableToRoot(await ExecuteSQLQueryAsync2("SELECT * FROM ExItemInspections WHERE SyncId = @SyncId", new SQLiteParameter("@SyncId", newSyncId.ToString()))).InspectionItems[0];
                             }
                             else
                             {
@@ -531,7 +534,8 @@ WHERE
                 // The details tab is enabled first and then selected at index 1.
                 Inspectiondetailtab.IsEnabled = true;
                 inspectionTabControl.SelectedIndex = 1;
-                // On the add path this loads the record by the id the server just returned.
+                // On the add path selectedRow is now the record just added, so the form is
+                // refilled from it.
                 FetchDataForUpdate(ItemIdforImage);
             }
             catch (Exception ex)

@@ -48,8 +48,6 @@ namespace ExInspectionSurveyApp.Forms
         private int Number = 0;
 
         public int Checker = 0;
-        private bool isItemType = false;
-        private bool isZone = false;
 
         private FetchData fetchData = new FetchData();
         public int ItemIdforImage = 0;
@@ -88,16 +86,12 @@ namespace ExInspectionSurveyApp.Forms
         public ExItemInspectionsResponse.ExItemInspectionsList selectedRow { get; set; }
         public CorrectiveActionResponse.CorrectiveActionList selectedCorrectiveRow { get; set; }
         public ObservableCollection<ItemTypeList> ItemTypes { get; set; }
-        public ObservableCollection<ItemTypeManufacturer> Manufactures { get; set; }
-        public DataTable ExPassFail { get; set; }
         public DataTable ExLocations { get; set; }
         public ObservableCollection<ExGasGroupList> ExGasGroups { get; set; }
         public ObservableCollection<ExInspectionZoneList> Zones { get; set; }
         public ObservableCollection<GroupClassList> GroupClasses { get; set; }
-        public ObservableCollection<Zones2List> Zones2List { get; set; }
         public ObservableCollection<ExtypeList> ExTypes { get; set; }
         public ObservableCollection<ExCatNumberList> ExCatNumbers { get; set; }
-        public ObservableCollection<ExTRatingList> ExTRatingList { get; set; }
         public ObservableCollection<ExCertifificationAuthorityList> ExCertAuthority { get; set; }
         public ObservableCollection<ExInspectTypeList> ExInspectType { get; set; }
         public ObservableCollection<IPNameList> ExIPName { get; set; }
@@ -116,7 +110,6 @@ namespace ExInspectionSurveyApp.Forms
         /// Empty from the start for the same reason as SelectedImages.
         /// </summary>
         public ObservableCollection<CorrectiveActionPictures> SelectedCorrectiveImages { get; set; } = new ObservableCollection<CorrectiveActionPictures>();
-        public HelperClass helperClass = new HelperClass();
         public ObservableCollection<InspectionResultPrompt> InspectionPromptResultOptForMobileList { get; set; } = new ObservableCollection<InspectionResultPrompt>();
 
         #endregion

@@ -29,6 +29,11 @@ namespace ExInspectionSurveyApp.Forms
         public string Checker = null;
         public int JobNo;
         private int Number = 0;
+        /// <summary>
+        /// Set by sign out, so that closing this window brings the login back instead of ending
+        /// the program.
+        /// </summary>
+        private bool isSigningOut = false;
         #endregion
 
         #region Buttons
@@ -222,6 +227,7 @@ namespace ExInspectionSurveyApp.Forms
             {
                 Login loginWindow = new Login();
                 ClearDataBase.DeleteAllNew();
+                isSigningOut = true;
                 Close();
                 if (Properties.Settings.Default.RemembermeChk == false)
                 {
@@ -236,6 +242,7 @@ namespace ExInspectionSurveyApp.Forms
         }
         private void Window_Closing(object sender, System.ComponentModel.CancelEventArgs e)
         {
+            if (!isSigningOut) Application.Current.Shutdown();
         }
         #endregion
 

@@ -58,8 +58,8 @@ namespace ExInspectionSurveyApp.HelperMethods
             ExGasGroups = ConvertDataTableToExGasGroupList(ExGasGroupDt);
 
             ItemTypes = GetItemTypes();
-            // Starts empty. Nothing in this class fills manufacturers from the database.
-            Manufactures = new ObservableCollection<ItemTypeManufacturer>();
+            DataTable ItemTypeManufacturerDt = RetrieveValuesForCombo("Select * from ItemTypeManufacturer");
+            Manufactures = ConvertDataTableToItemTypeManufacturer(ItemTypeManufacturerDt);
 
             Inspectors = RetrieveValuesForCombo("Select * from Inspector");
             DataTable ExGroupClassDt = RetrieveValuesForCombo("Select * from ExGroupClass");
@@ -163,6 +163,33 @@ namespace ExInspectionSurveyApp.HelperMethods
                 ExGasGroupList.Add(group);
             }
             return ExGasGroupList;
+        }
+        /// <summary>
+        /// One entry per item type and manufacturer link. A NULL ItemTypeId stays null, as in the
+        /// gas group list; NULL link and manufacturer ids become 0.
+        /// </summary>
+        private ObservableCollection<ItemTypeManufacturer> ConvertDataTableToItemTypeManufacturer(DataTable table)
+        {
+            ObservableCollection<ItemTypeManufacturer> ManufacturerList = new ObservableCollection<ItemTypeManufacturer>();
+            if (table == null)
+            {
+                return ManufacturerList;
+            }
+            foreach (DataRow row in table.Rows)
+            {
+                ItemTypeManufacturer addManufacturer = new ItemTypeManufacturer
+                {
+                    ItemTypeManufactureId = row["ItemTypeManufactureId"] != DBNull.Value ? Convert.ToInt32(row["ItemTypeManufactureId"]) : 0,
+                    ManufactureId = row["ManufactureId"] != DBNull.Value ? Convert.ToInt32(row["ManufactureId"]) : 0,
+                    ManufactureName = row["ManufactureName"] != DBNull.Value ? row["ManufactureName"].ToString() : string.Empty,
+                    ItemTypeId = row["ItemTypeId"] == DBNull.Value ? null : (int?)Convert.ToInt32(row["ItemTypeId"]),
+                    ItemTypeName = row["ItemTypeName"] != DBNull.Value ? row["ItemTypeName"].ToString() : string.Empty,
+                    SyncId = row["SyncId"] != DBNull.Value ? row["SyncId"].ToString() : string.Empty,
+                };
+
+                ManufacturerList.Add(addManufacturer);
+            }
+            return ManufacturerList;
         }
         /// <summary>
         /// Reads the Id, Name and SyncId columns. A NULL Id stays null, as in the gas group and

@@ -425,7 +425,7 @@ namespace ExInspectionSurveyApp.UserControls
                         TextMessege.Text = "Deleting Record! Please Wait.......";
                         foreach (var inspectionItem in selectedCorrectiveActions)
                         {
-                            var images = RetrievePicturesForCorrectives(Convert.ToInt32(inspectionItem.SyncId));
+                            var images = CorrectiveCationDetails.RetrievePicturesForCorrective(Convert.ToInt32(inspectionItem.SyncId), true);
                             foreach (var image in images)
                             {
                                 await DeleteCorrectiveImageAsync(new List<CorrectiveActionPictures> { image });
@@ -868,9 +868,9 @@ namespace ExInspectionSurveyApp.UserControls
                 itemInspectionEdit.BindCriticalityToUI(criticalityId);
                 itemInspectionEdit.selectedCriticalityId = criticalityId;
 
-                // Online, pictures are loaded by the server CarID. Offline, they are loaded by the
-                // action's SyncId, with the flag set to true.
-                if (InternetChecker.CheckForInternetConnection())
+                // Actions with a server CarID load their pictures by CarID. Actions with CarID 0
+                // load them by the action's SyncId, with the flag set to true.
+                if (selectedRow.CarID != 0)
                 {
                     itemInspectionEdit.LoadImagesForCorrective(selectedRow.CarID, false);
                 }

@@ -251,8 +251,8 @@ namespace ExInspectionSurveyApp.UserControls
                             new SQLiteParameter("@JobNo", Inspection.JobNo),
                             new SQLiteParameter("@InspectorId", Inspection.InspectorId ?? (object)DBNull.Value),
                             new SQLiteParameter("@StandardId", Inspection.StandardId ?? (object)DBNull.Value),
-                            new SQLiteParameter("@PipeDetailId", Inspection.PipeDetailId ?? (object)DBNull.Value),
-                            new SQLiteParameter("@SubcategoryId", Inspection.SubcategoryId ?? (object)DBNull.Value),
+                            new SQLiteParameter("@PipeDetailId", Inspection.PipeDetailId),
+                            new SQLiteParameter("@SubcategoryId", Inspection.SubcategoryId),
                             new SQLiteParameter("@Comments", Inspection.Comments ?? (object)DBNull.Value),
                             new SQLiteParameter("@JobNumber", Inspection.JobNumber ?? (object)DBNull.Value),
                             new SQLiteParameter("@RigName", Inspection.RigName ?? (object)DBNull.Value),
@@ -322,8 +322,8 @@ namespace ExInspectionSurveyApp.UserControls
                                       new SQLiteParameter("@PictureName", picture.PictureName),
                                       new SQLiteParameter("@ExItemInspectionId", Inspection.ExItemInspectionId),
                                       new SQLiteParameter("@ImageBase64", picture.ImageBase64 ?? (object)DBNull.Value),
-                                      new SQLiteParameter("@CreatedOn", picture.CreatedOn ?? (object)DBNull.Value),
-                                      new SQLiteParameter("@ModifiedOn", picture.ModifiedOn ?? (object)DBNull.Value),
+                                      new SQLiteParameter("@CreatedOn", picture.CreatedOn),
+                                      new SQLiteParameter("@ModifiedOn", picture.ModifiedOn),
                                       new SQLiteParameter("@ThumbnailPath", picture.ThumbnailPath ?? (object)DBNull.Value),
                                       new SQLiteParameter("@CreatedById", picture.CreatedById ?? (object)DBNull.Value),
                                       new SQLiteParameter("@ModifiedById", picture.ModifiedById ?? (object)DBNull.Value),
@@ -358,7 +358,7 @@ namespace ExInspectionSurveyApp.UserControls
                                 new SQLiteParameter("@CarID", correctiveAction.CarID),
                                 new SQLiteParameter("@LocalItemId", correctiveAction.LocalItemId),
                                 new SQLiteParameter("@ItemID", correctiveAction.ItemId ?? (object)DBNull.Value),
-                                new SQLiteParameter("@ExItemInspectionId", correctiveAction.ExItemInspectionId ?? (object)DBNull.Value),
+                                new SQLiteParameter("@ExItemInspectionId", correctiveAction.ExItemInspectionId),
                                 new SQLiteParameter("@Observation", correctiveAction.Observation ?? (object)DBNull.Value),
                                 new SQLiteParameter("@RecomendedActions", correctiveAction.RecomendedActions ?? (object)DBNull.Value),
                                 new SQLiteParameter("@Status", correctiveAction.Status),
@@ -430,7 +430,7 @@ namespace ExInspectionSurveyApp.UserControls
                              new SQLiteParameter("@ExCorrectiveSyncId",correctiveAction.SyncId ?? (object)DBNull.Value),
                              new SQLiteParameter("@IsDeleted", correctiveActionPicture.IsDeleted ?? (object)DBNull.Value),
                              new SQLiteParameter("@ThumbnailPath", correctiveActionPicture.ThumbnailPath ?? (object)DBNull.Value),
-                             new SQLiteParameter("@IsUpdated", correctiveActionPicture.IsUpdated ?? (object)DBNull.Value),
+                             new SQLiteParameter("@IsUpdated", correctiveActionPicture.IsUpdated),
                              new SQLiteParameter("@CarImageBinary", correctiveActionPicture.CarImageBinary ?? (object)DBNull.Value),
                              new SQLiteParameter("@ImageBase64", correctiveActionPicture.ImageBase64 ?? (object)DBNull.Value),
                              new SQLiteParameter("@SyncStatus", "SYNCED"),
@@ -1900,7 +1900,7 @@ namespace ExInspectionSurveyApp.UserControls
             }
         }
         /// <summary>
-        /// Saves the current client, rig and job, asks for confirmation, then reloads every
+        /// Asks for confirmation, then saves the current client, rig and job, reloads every
         /// reference table and the job's inspections from the server and opens the item inventory.
         /// The requests run one at a time, each awaited before the next starts.
         /// </summary>
@@ -1911,9 +1911,18 @@ namespace ExInspectionSurveyApp.UserControls
                 Validations.ComboJobID = Convert.ToInt32(CmboJob.SelectedValue);
                 Validations.ComboRigID = Convert.ToInt32(CmboRig.SelectedValue);
                 Validations.ClientID = Convert.ToInt32(CmboClient.SelectedValue);
-                // These two deletes and the FetchDataParam insert run before the confirmation
-                // prompt below. The saved selection is therefore replaced and ExItemInspections
-                // emptied even when the user does not confirm.
+
+                // Checker is raised before Show, and the answer is read from
+                // MyMessageBox.Confirmation after Show returns. Both flags are reset to 0 whatever
+                // the answer. On any other answer nothing below runs.
+                MyMessageBox.Checker = 1;
+                MyMessage.Show("Confirmation", "Are you sure you want to Fetch data again - It will wash the previous data", "Done");
+                MyMessageBox.Checker = 0;
+                if (MyMessageBox.Confirmation == 1)
+                {
+                    MyMessageBox.Confirmation = 0;
+                // The saved selection is replaced and ExItemInspections emptied only once the
+                // user has confirmed.
                 ClearDataBase.DeleteTable("FetchDataParam");
                 ClearDataBase.DeleteTable("ExItemInspections");
                 // All three values pass through Convert.ToInt32, so only integers reach the SQL
@@ -1921,16 +1930,6 @@ namespace ExInspectionSurveyApp.UserControls
                 // first, so LoadCombos always reads back this single row.
                 string query = "INSERT INTO FetchDataParam (rigId, jobNo, clientId) VALUES (" + Convert.ToInt32(CmboRig.SelectedValue) + ", " + Convert.ToInt32(CmboJob.SelectedValue) +", "+ Convert.ToInt32(CmboClient.SelectedValue)+")";
                 DataAccess.ExecuteSQL(query);
-
-                // Checker is raised before Show, and the answer is read from
-                // MyMessageBox.Confirmation after Show returns. Both flags are reset to 0 only on
-                // the yes path. On any other answer nothing below runs.
-                MyMessageBox.Checker = 1;
-                MyMessage.Show("Confirmation", "Are you sure you want to Fetch data again - It will wash the previous data", "Done");
-                if (MyMessageBox.Confirmation == 1)
-                {
-                    MyMessageBox.Confirmation = 0;
-                    MyMessageBox.Checker = 0;
                 // Without a connection nothing is downloaded, but execution still falls through to
                 // the ItemInventory navigation below.
                 if (InternetChecker.CheckForInternetConnection())
@@ -1959,6 +1958,9 @@ namespace ExInspectionSurveyApp.UserControls
                         await ExManufactureAPI();
                         await ExItemTypeManufacturerAPI();
                         await ExZonesAPI();
+                        await ExGetSectionsAPI();
+                        ClearDataBase.DeleteTable("InspectionPromptOption");
+                        await ExCorrectiveActionsAPI();
                         // Runs last, after every reference table above has been reloaded. Besides
                         // ExItemInspections it also empties and refills ExItemPictures,
                         // Corrective_Actions and Corrective_Actions_Pictures.
@@ -2055,17 +2057,17 @@ namespace ExInspectionSurveyApp.UserControls
         /// </summary>
         private async  void BtnReFetch_Click(object sender, RoutedEventArgs e)
         {
-            MainMenu mainMenu = new MainMenu();
+            MainMenu mainMenu = Window.GetWindow(this) as MainMenu;
             mainMenu.SidebarMenu.Visibility = Visibility.Hidden;
             mainMenu.MenuToggleButton.Visibility = Visibility.Visible;
             try
             {
                 MyMessageBox.Checker = 1;
                 MyMessage.Show("Confirmation", "Are you sure to refresh the menu?", "Done");
+                MyMessageBox.Checker = 0;
                 if (MyMessageBox.Confirmation == 1)
                 {
                     MyMessageBox.Confirmation = 0;
-                    MyMessageBox.Checker = 0;
                     loadingGrid2.Visibility = Visibility.Visible;
                     TxtMessege.Text = "Fetching Data, please wait...";
 
@@ -2080,6 +2082,7 @@ namespace ExInspectionSurveyApp.UserControls
                     await ClientsApi();
                     await RigsApi();
                     await JobsApi();
+                    ComboFiller("Select * from Clients", CmboClient, "ClientName", "ClientID");
                     LoadCombos();
 
                     loadingGrid2.Visibility = Visibility.Hidden;

@@ -22,7 +22,6 @@ using ExInspectionSurveyApp.Classes;
 using System.Data.SQLite.Generic;
 using System.IO.IsolatedStorage;
 using System.Threading.Tasks;
-using ItemComponent = ExInspectionSurveyApp.APIResponses.ExItemInspectionsResponse.ItemComponent;
 using System.Windows.Resources;
 using System.Windows.Controls.Primitives;
 
@@ -66,9 +65,7 @@ namespace ExInspectionSurveyApp.UserControls
                             TxtMessege.Text = "Deleting Record! Please Wait.....";
                             foreach (var inspectionItem in selectedPipeInspectionItems)
                             {
-                                // Online, corrective actions are matched by the server inspection
-                                // id.
-                                var correctiveActions = RetrieveCorrective(inspectionItem.ExItemInspectionId);
+                                var correctiveActions = RetrieveCorrective(inspectionItem.ExItemInspectionId, inspectionItem.SyncId);
                                 if (correctiveActions.Any())
                                 {
                                     MessageBox.Show($"Cannot delete item inspection with ID {inspectionItem.ExItemInspectionId} because there are associated corrective actions.", "Warning", MessageBoxButton.OK, MessageBoxImage.Warning);
@@ -100,11 +97,7 @@ namespace ExInspectionSurveyApp.UserControls
                             TxtMessege.Text = "Deleting Record! Please Wait.....";
                             foreach (var inspectionItem in selectedPipeInspectionItems)
                             {
-                                // Offline, the corrective-action lookup takes the inspection's
-                                // SyncId converted to an int. A SyncId that is not a whole number
-                                // makes Convert.ToInt32 throw FormatException, which the catch
-                                // below reports.
-                                var correctiveActions = RetrieveCorrective(Convert.ToInt32(inspectionItem.SyncId));
+                                var correctiveActions = RetrieveCorrective(inspectionItem.ExItemInspectionId, inspectionItem.SyncId);
                                 if (correctiveActions.Any())
                                 {
                                     MessageBox.Show($"Cannot delete item inspection with ID {inspectionItem.ExItemInspectionId} because there are associated corrective actions.", "Warning", MessageBoxButton.OK, MessageBoxImage.Warning);
@@ -162,12 +155,13 @@ namespace ExInspectionSurveyApp.UserControls
         }
 
         /// <summary>
-        /// Returns every Corrective_Actions row linked to the given inspection id. Rows flagged
+        /// Returns every Corrective_Actions row linked to the given inspection: by its server id, or
+        /// by its SyncId when the server id is 0 (not yet synced). Rows flagged
         /// IsDeleted are included, since the query does not filter on that column. Null columns
         /// become 0, an empty string, DateTime.MinValue or null, depending on the field. An empty
         /// collection means no linked actions.
         /// </summary>
-        public static ObservableCollection<CorrectiveActionList> RetrieveCorrective(int exItemInspectionId)
+        public static ObservableCollection<CorrectiveActionList> RetrieveCorrective(int exItemInspectionId, string syncId)
         {
             var actions = new ObservableCollection<CorrectiveActionList>();
 
@@ -175,10 +169,10 @@ namespace ExInspectionSurveyApp.UserControls
             {
                 connection.Open();
 
-                var query = "SELECT Id, CarID, LocalItemId, ItemId, ExItemInspectionId, Observation, RecomendedActions, Status, Comments, CreatedOn, ModifiedOn, CreatedById, ModifiedById, CreatedByName, ModifiedByName, JobNo, ImageBase64, CriticalityId, LocalInspectionPromptResultId, InspectionPromptResultId, SyncId, IsDeleted, IsUpdated, ActiveSince, ActionNumber FROM Corrective_Actions WHERE ExItemInspectionId = @ExItemInspectionId";
+                var query = "SELECT Id, CarID, LocalItemId, ItemId, ExItemInspectionId, Observation, RecomendedActions, Status, Comments, CreatedOn, ModifiedOn, CreatedById, ModifiedById, CreatedByName, ModifiedByName, JobNo, ImageBase64, CriticalityId, LocalInspectionPromptResultId, InspectionPromptResultId, SyncId, IsDeleted, IsUpdated, ActiveSince, ActionNumber FROM Corrective_Actions WHERE " + (exItemInspectionId != 0 ? "ExItemInspectionId" : "ExItemInspectionSyncId") + " = @ExItemInspectionId";
 
                 var command = new SQLiteCommand(query, connection);
-                command.Parameters.AddWithValue("@ExItemInspectionId", exItemInspectionId);
+                command.Parameters.AddWithValue("@ExItemInspectionId", exItemInspectionId != 0 ? exItemInspectionId.ToString() : syncId);
 
                 var reader = command.ExecuteReader();
                 while (reader.Read())
@@ -266,9 +260,9 @@ namespace ExInspectionSurveyApp.UserControls
                         {
                             connection.Open();
                             string deleteQuery;
-                            // A picture whose inspection has no server id is keyed by SyncId.
-                            // Otherwise it is keyed by its server ExPictureId.
-                            if (picture.ExItemInspectionId == 0)
+                            // A picture with no server id is keyed by SyncId. Otherwise it is
+                            // keyed by its server ExPictureId.
+                            if (picture.ExPictureId == 0)
                             {
                                 deleteQuery = "DELETE FROM ExItemPictures WHERE SyncId = @SyncId";
                             }
@@ -278,7 +272,7 @@ namespace ExInspectionSurveyApp.UserControls
                             }
                             using (var command = new SQLiteCommand(deleteQuery, connection))
                             {
-                                if(picture.ExItemInspectionId == 0)
+                                if(picture.ExPictureId == 0)
                                 {
                                     command.Parameters.AddWithValue("@SyncId", picture.SyncId);
                                 }
@@ -437,8 +431,8 @@ namespace ExInspectionSurveyApp.UserControls
         }
 
         /// <summary>
-        /// Uses the same keying rule as the pictures: SyncId when ExItemInspectionId is 0, the
-        /// server id otherwise. All items share one connection with no transaction, so a failure
+        /// Keys each row by SyncId when ExItemInspectionId is 0, by the server id otherwise. All
+        /// items share one connection with no transaction, so a failure
         /// part way leaves the rows already deleted removed. The failure is rethrown as a plain
         /// Exception with the message.
         /// </summary>

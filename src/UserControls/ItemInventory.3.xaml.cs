@@ -70,7 +70,6 @@ namespace ExInspectionSurveyApp.UserControls
                     itemInspectionEdit.Checker = 1;
                     // Attach the Closed event handler
                     itemInspectionEdit.Closed += ItemInspectionEdit_Closed;
-                    itemInspectionEdit.DataContext = this.DataContext;
                     // ShowDialog blocks until the edit window closes, and the Closed handler has
                     // already run by then. The label refresh below therefore sees any record saved
                     // from the dialog.
@@ -113,7 +112,6 @@ namespace ExInspectionSurveyApp.UserControls
                     itemInspectionEdit.Checker = 1;
                     // Attach the Closed event handler
                     itemInspectionEdit.Closed += ItemInspectionEdit_Closed;
-                    itemInspectionEdit.DataContext = this.DataContext;
                     itemInspectionEdit.ShowDialog();
                     
                     lblSync.Content = "Synced Items : " + SyncedCount("Select Count(SyncStatus) as COUNT from ExItemInspections Where SyncStatus='SYNCED'").ToString() + " of " + SyncedCount("Select Count(SyncStatus) as COUNT from ExItemInspections").ToString();

@@ -46,7 +46,7 @@ namespace ExInspectionSurveyApp.UserControls
                         foreach (var manufacturer in itemTypeResponse.ItemType_M_List)
                         {
                             Number++;
-                            string insertQuery = @"INSERT INTO ItemTypeManufacturer (ItemTypeManufactureId, ManufactureId, ManufactureName, ItemTypeId, ItemTypeName) VALUES (@ItemTypeManufactureId, @ManufactureId, @ManufactureName, @ItemTypeId, @ItemTypeName)";
+                            string insertQuery = @"INSERT INTO ItemTypeManufacturer (ItemTypeManufactureId, ManufactureId, ManufactureName, ItemTypeId, ItemTypeName, SyncId) VALUES (@ItemTypeManufactureId, @ManufactureId, @ManufactureName, @ItemTypeId, @ItemTypeName, @SyncId)";
                             var paramList = new List<SQLiteParameter>
                 {
                     new SQLiteParameter("@ItemTypeManufactureId", manufacturer.ItemTypeManufactureId),

@@ -42,10 +42,10 @@ namespace ExInspectionSurveyApp.UserControls
         /// <summary>
         /// Builds one inspection record per table row, in row order, and returns an empty
         /// collection for an empty table. Lookup columns are matched against the reference lists
-        /// loaded before the loop. A blank cell or an unmatched name leaves that ID null. Only
-        /// unmatched zones, item types and manufacturers are posted to the server and stored
-        /// locally. Rows are handled one after another, and each new name costs a round trip before
-        /// the next row starts.
+        /// loaded before the loop. A blank cell or an unmatched name leaves that ID null, except
+        /// that unmatched zones, item types and manufacturers are posted to the server, stored
+        /// locally and added to the lists, and the row takes the server's new ID. Rows are handled
+        /// one after another, and each new name costs a round trip before the next row starts.
         /// </summary>
         private async Task<ObservableCollection<ExItemInspectionsList>> MapDataTableToExItemInspections(System.Data.DataTable dataTable)
         {
@@ -95,7 +95,7 @@ namespace ExInspectionSurveyApp.UserControls
                 var location = row["Location"]?.ToString()?.Trim();
                 var passFail = row["Pass / Fail"]?.ToString()?.Trim();
                 // Every ID starts as null and stays null when its cell is blank or no reference
-                // name matches.
+                // name matches (and, for a zone, item type or manufacturer, none is created).
                 int? zoneId = null;
                 int? itemTypeId = null;
                 int? manufacturerId = null;
@@ -220,6 +220,8 @@ namespace ExInspectionSurveyApp.UserControls
                                             // disposed, so the insert is already complete when the
                                             // row is looked up by SyncId.
                                             helperClass.UpdateZoneIdInDatabase(result.SyncId, entityId);
+                                            zoneId = entityId;
+                                            exItemInspectionForm.ExInspectionZoneList.Add(new ExInspectionZoneList { ZoneID = entityId, ZoneName = zone });
 
                                         }
 
@@ -340,6 +342,8 @@ namespace ExInspectionSurveyApp.UserControls
                                             // sent. Its EntityId replaces the local ID for the row
                                             // with this SyncId.
                                             helperMethodForInserting.UpdateItemTypeIdInDatabase(result.SyncId, entityId);
+                                            itemTypeId = entityId;
+                                            exItemInspectionForm.ItemTypeList.Add(new ItemTypeList { ItemTypeID = entityId, itemTypeName = Description });
 
                                         }
 
@@ -455,6 +459,8 @@ namespace ExInspectionSurveyApp.UserControls
                                                 // Uses the first entry's SyncId and EntityId to put
                                                 // the server ID onto the local manufacturer row.
                                                 helperClassForImporting1.UpdateManufactureIdInDatabase(result.SyncId, entityId);
+                                                manufacturerId = entityId;
+                                                exItemInspectionForm.ItemTypeManufacturerList.Add(new ItemTypeManufacturer { ManufactureId = entityId, ManufactureName = manufacturer, ItemTypeId = itemTypeId, ItemTypeName = Description });
 
                                             }
                                             // This runs after every successful response, including
@@ -594,7 +600,7 @@ namespace ExInspectionSurveyApp.UserControls
                     ModelPartNumber = row["Model / Part Number"]?.ToString(),
                     SerialNumber = row["Serial Number"]?.ToString(),
                     CertificationNumber = row["Certification Number"]?.ToString(),
-                    InitialInspectionDate = row.Field<DateTime?>("Initial Inspection Date"),
+                    InitialInspectionDate = string.IsNullOrWhiteSpace(row["Initial Inspection Date"].ToString()) ? (DateTime?)null : Convert.ToDateTime(row["Initial Inspection Date"]),
                     ZoneID = zoneId,
                     ManufactureId = manufacturerId,
                     ExGasGroupId = gasGroupId,

@@ -91,8 +91,7 @@ namespace ExInspectionSurveyApp.UserControls
         + " of " + SyncedCount("Select Count(SyncStatus) as COUNT from ExItemPictures").ToString();
             syncLablColorChanged();
             DisplayClients();
-            // Set last so that bindings attach to this control once the list and labels exist. The
-            // editor windows receive this same DataContext.
+            // Set last so that bindings attach to this control once the list and labels exist.
             this.DataContext = this;
 
         }
@@ -177,7 +176,7 @@ namespace ExInspectionSurveyApp.UserControls
             try
             {
                 // Create a connection using the connection string
-                using (SQLiteConnection connection = new SQLiteConnection(Classes.DataAccess.Connection.ConnectionString))
+                using (SQLiteConnection connection = new SQLiteConnection(DataAccess.Connection.ConnectionString))
                 {
                     // Open the connection
                     connection.Open();
@@ -209,7 +208,7 @@ namespace ExInspectionSurveyApp.UserControls
             try
             {
                 // Create a connection using the connection string
-                using (SQLiteConnection connection = new SQLiteConnection(Classes.DataAccess.Connection.ConnectionString))
+                using (SQLiteConnection connection = new SQLiteConnection(DataAccess.Connection.ConnectionString))
                 {
                     // Open the connection
                     connection.Open();
@@ -391,7 +390,6 @@ namespace ExInspectionSurveyApp.UserControls
                 ItemInspectionEdit itemInspectionEdit = new ItemInspectionEdit(new ExItemInspectionsList());
                 itemInspectionEdit.isAdding = true;
                 itemInspectionEdit.isEditing = false;
-                itemInspectionEdit.DataContext = this.DataContext;
                 itemInspectionEdit.Checker = 1;
                 // The handler is attached before ShowDialog. ShowDialog blocks until the window
                 // closes, and Closed fires before it returns, so RefreshInventoryData has already
@@ -516,7 +514,7 @@ namespace ExInspectionSurveyApp.UserControls
         {
             string itemTypeName = null;
 
-            using (SQLiteConnection connection = new SQLiteConnection(Classes.DataAccess.Connection.ConnectionString))
+            using (SQLiteConnection connection = new SQLiteConnection(DataAccess.Connection.ConnectionString))
             {
                 await connection.OpenAsync();
 
@@ -564,7 +562,7 @@ namespace ExInspectionSurveyApp.UserControls
         {
             string locationName = null;
 
-            using (SQLiteConnection connection = new SQLiteConnection(Classes.DataAccess.Connection.ConnectionString))
+            using (SQLiteConnection connection = new SQLiteConnection(DataAccess.Connection.ConnectionString))
             {
                 await connection.OpenAsync();
 
@@ -605,7 +603,7 @@ namespace ExInspectionSurveyApp.UserControls
         {
             string ExPassFailName = null;
 
-            using (SQLiteConnection connection = new SQLiteConnection(Classes.DataAccess.Connection.ConnectionString))
+            using (SQLiteConnection connection = new SQLiteConnection(DataAccess.Connection.ConnectionString))
             {
                 await connection.OpenAsync();
 
@@ -646,7 +644,7 @@ namespace ExInspectionSurveyApp.UserControls
         {
             string ZoneName = null;
 
-            using (SQLiteConnection connection = new SQLiteConnection(Classes.DataAccess.Connection.ConnectionString))
+            using (SQLiteConnection connection = new SQLiteConnection(DataAccess.Connection.ConnectionString))
             {
                 await connection.OpenAsync();
 
@@ -689,7 +687,7 @@ namespace ExInspectionSurveyApp.UserControls
 
             try
             {
-                using (SQLiteConnection connection = new SQLiteConnection(Classes.DataAccess.Connection.ConnectionString))
+                using (SQLiteConnection connection = new SQLiteConnection(DataAccess.Connection.ConnectionString))
                 {
                     await connection.OpenAsync(); // Open the connection asynchronously
 
@@ -728,7 +726,7 @@ namespace ExInspectionSurveyApp.UserControls
 
             try
             {
-                using (SQLiteConnection connection = new SQLiteConnection(Classes.DataAccess.Connection.ConnectionString))
+                using (SQLiteConnection connection = new SQLiteConnection(DataAccess.Connection.ConnectionString))
                 {
                     await connection.OpenAsync(); // Open the connection asynchronously
 
@@ -761,7 +759,7 @@ namespace ExInspectionSurveyApp.UserControls
         {
             string ExTagNumber = string.Empty;
 
-            using (SQLiteConnection connection = new SQLiteConnection(Classes.DataAccess.Connection.ConnectionString))
+            using (SQLiteConnection connection = new SQLiteConnection(DataAccess.Connection.ConnectionString))
             {
                 connection.Open();
 
@@ -794,7 +792,7 @@ namespace ExInspectionSurveyApp.UserControls
         public static int GetCarIdByExInspectionId(int exInspectionId, string syncId)
         {
 
-            using (SQLiteConnection connection = new SQLiteConnection(Classes.DataAccess.Connection.ConnectionString))
+            using (SQLiteConnection connection = new SQLiteConnection(DataAccess.Connection.ConnectionString))
             {
 
                 connection.Open();
@@ -837,9 +835,7 @@ namespace ExInspectionSurveyApp.UserControls
                         var carId = GetCarIdByExInspectionId(selectedRow.ExItemInspectionId, selectedRow.SyncId);
                         itemInspectionEdit.isEditing = true;
                         itemInspectionEdit.isAdding = false;
-                        // Online, images are loaded by the local inspection id alone. The offline
-                        // branch also passes SyncId.
-                        itemInspectionEdit.LoadImages(selectedRow.ExItemInspectionId, null);
+                        itemInspectionEdit.LoadImages(selectedRow.ExItemInspectionId, selectedRow.SyncId);
 
                         // A null ExPassFailId is looked up as 0. The corrective tab appears only
                         // when the looked-up name equals "Fail", ignoring case. An empty result
@@ -864,7 +860,6 @@ namespace ExInspectionSurveyApp.UserControls
                         // Subscribe to the Closed event using ItemInspectionEdit_Closed event handler
 
                         itemInspectionEdit.Closed += ItemInspectionEdit_Closed;
-                        itemInspectionEdit.DataContext = this.DataContext;
 
                         itemInspectionEdit.ShowDialog();
 
@@ -897,7 +892,6 @@ namespace ExInspectionSurveyApp.UserControls
                         // Subscribe to the Closed event using ItemInspectionEdit_Closed event handler
 
                         itemInspectionEdit.Closed += ItemInspectionEdit_Closed;
-                        itemInspectionEdit.DataContext = this.DataContext;
 
                         // This path uses Show rather than ShowDialog, so the method returns at
                         // once and the editor stays non-modal. The list refreshes only through the
