@@ -17,8 +17,19 @@ namespace ExInspectionSurveyApp
         protected override void OnStartup(StartupEventArgs e)
         {
             Directory.CreateDirectory(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), "ExSurveyInspection"));
+            ApplySchema();
             Encoding.RegisterProvider(CodePagesEncodingProvider.Instance);
             base.OnStartup(e);
+        }
+
+        /// <summary>
+        /// Runs the shipped schema (Database\ExSurveyInspection.sql beside the program) on the local
+        /// database. Its CREATE TABLE IF NOT EXISTS statements create the missing tables on the
+        /// first run and leave existing tables and rows as they are.
+        /// </summary>
+        private static void ApplySchema()
+        {
+            DataAccess.ExecuteSQL(File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Database", "ExSurveyInspection.sql")));
         }
     }
 }

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Data.SQLite;
 using ExInspectionSurveyApp;
+using ExInspectionSurveyApp.Classes;
 using Xunit;
 
 namespace ExInspectionSurvey.Tests
@@ -23,6 +24,39 @@ namespace ExInspectionSurvey.Tests
                 Assert.Single(table.Rows);
                 Assert.Equal(7, (int)table.Rows[0]["ClientId"]);
                 Assert.Equal("O'Brien", table.Rows[0]["ClientName"]);
+            }
+        }
+
+        [Fact]
+        public void DeleteTableEmptiesThatTableAndLeavesTheOthers()
+        {
+            using (var db = new TempDatabase())
+            {
+                db.ApplySchema();
+                TempDatabase.Run("INSERT INTO Clients (ClientID, ClientName) VALUES (?, ?)", "12", "Acme");
+                TempDatabase.Run("INSERT INTO Rigs (RigID, ClientID, RigName) VALUES (?, ?, ?)", "4", 12, "Rig 4");
+
+                ClearDataBase.DeleteTable("Clients");
+
+                Assert.Equal(0, DataAccess.DataChecker("SELECT * FROM Clients"));
+                Assert.Equal(1, DataAccess.DataChecker("SELECT * FROM Rigs"));
+            }
+        }
+
+        /// <summary>
+        /// The login row is written and looked up as the login window does it, with quoted text.
+        /// </summary>
+        [Fact]
+        public void DataCheckerSaysOneForRowsAndZeroForNone()
+        {
+            using (var db = new TempDatabase())
+            {
+                db.ApplySchema();
+                DataAccess.ExecuteSQL("INSERT INTO Login (UserName, Password, Id, Email, InspectorId, Role) VALUES ('ann','pw','007','ann@x.org', '7', 'Inspector')");
+
+                Assert.Equal(1, DataAccess.DataChecker("Select * from Login where UserName='ann' and Password = 'pw'"));
+                Assert.Equal(0, DataAccess.DataChecker("Select * from Login where UserName='ann' and Password = 'other'"));
+                Assert.Equal("007", DataAccess.GetDataTable("Select * from Login where UserName='ann'").Rows[0]["Id"].ToString());
             }
         }
     }

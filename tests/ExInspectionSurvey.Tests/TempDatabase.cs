@@ -1,6 +1,7 @@
 using System;
 using System.Data.SQLite;
 using System.IO;
+using System.Linq;
 using ExInspectionSurveyApp;
 using Xunit;
 
@@ -18,6 +19,23 @@ namespace ExInspectionSurvey.Tests
         {
             Directory.CreateDirectory(Folder);
             DataAccess.Connection = new SQLiteConnection("Data Source=" + Path.Combine(Folder, "ExSurveyInspection.db") + ";Version=3;");
+        }
+
+        /// <summary>
+        /// Applies the schema the program ships (the ProjectReference copies Database/ beside the
+        /// tests) through DataAccess, as App.OnStartup does.
+        /// </summary>
+        public void ApplySchema()
+        {
+            DataAccess.ExecuteSQL(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Database", "ExSurveyInspection.sql")));
+        }
+
+        /// <summary>
+        /// Runs one statement whose ? placeholders take the values in order (null as NULL).
+        /// </summary>
+        public static void Run(string sql, params object[] values)
+        {
+            DataAccess.ExecuteSQLParameterized(sql, values.Select(v => new SQLiteParameter { Value = v ?? DBNull.Value }).ToList());
         }
 
         public void Dispose()
