@@ -36,6 +36,7 @@ namespace ExInspectionSurvey.Tests
                     id, Val("Name"), Val("7"), "ann", table == "ExPassFail" ? DateTime.Now.ToString() : DateTime.Now, "bob", DateTime.Now, "SYNCED");
             TempDatabase.Run("INSERT INTO ExInspectionZone (ZoneID, ZoneName, RigID, CreatedOn, SyncId) VALUES (?, ?, ?, ?, ?)", id, Val("Name"), 2, DateTime.Now, Val("7"));
             TempDatabase.Run("INSERT INTO ExInternalRigLocations (Id, Name, RigId, CreatedOn, SyncId) VALUES (?, ?, ?, ?, ?)", id, Val("Name"), 2, DateTime.Now, Val("7"));
+            TempDatabase.Run("INSERT INTO ItemTypeManufacturer (ItemTypeManufactureId, ManufactureId, ManufactureName, ItemTypeId, ItemTypeName, SyncId) VALUES (?, ?, ?, ?, ?, ?)", id, id, Val("Name"), 4, "Motor", Val("7"));
         }
 
         static (int?, string, string) Only<T>(IEnumerable<T> list, Func<T, (int?, string, string)> fields) => fields(Assert.Single(list));
@@ -54,6 +55,7 @@ namespace ExInspectionSurvey.Tests
             Only(h.ExIPName, x => (x.ExIPNameId, x.ExName, x.SyncId)),
             Only(h.ExPassFail, x => (x.ExPassFailId, x.ExPassFailName, x.SyncId)),
             Only(h.Locations, x => (x.id, x.name, x.syncId)),
+            Only(h.Manufactures, x => (x.ManufactureId, x.ManufactureName, x.SyncId)),
         };
 
         [Fact]
@@ -86,7 +88,7 @@ namespace ExInspectionSurvey.Tests
                 var h = new HelperClassForImportingData();
 
                 var nullIds = new[] { 1, 3, 11 }; // ExGasGroups, Zones2List, Locations keep a NULL id as null
-                Assert.Equal(Enumerable.Range(0, 12).Select(i => (nullIds.Contains(i) ? null : (int?)0, "", "")), AllLists(h));
+                Assert.Equal(Enumerable.Range(0, 13).Select(i => (nullIds.Contains(i) ? null : (int?)0, "", "")), AllLists(h));
                 Assert.Equal((3, "Name", ""), Only(h.ItemTypes, x => (x.ItemTypeID, x.itemTypeName, x.syncId)));
             }
         }
@@ -101,7 +103,7 @@ namespace ExInspectionSurvey.Tests
                 var h = new HelperClassForImportingData();
 
                 Assert.All(new IEnumerable<object>[] { h.Zones, h.ExGasGroups, h.ItemTypes, h.GroupClasses, h.Zones2List, h.ExTypes, h.ExCatNumbers,
-                    h.ExTRatingList, h.ExCertAuthority, h.ExInspectType, h.ExIPName, h.ExPassFail, h.Locations }, Assert.Empty);
+                    h.ExTRatingList, h.ExCertAuthority, h.ExInspectType, h.ExIPName, h.ExPassFail, h.Locations, h.Manufactures }, Assert.Empty);
                 Assert.Null(h.Inspectors);
             }
         }
