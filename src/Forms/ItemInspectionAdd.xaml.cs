@@ -29,10 +29,12 @@ namespace ExInspectionSurveyApp.Forms
         /// Saves the form's edits to one inspection record. The record is posted to the server as a
         /// one-item ExItemInspections array. Only when the server answers with a non-empty list is
         /// the local SQLite row overwritten and marked SYNCED. The inventory list is refreshed
-        /// afterwards unless validation fails or an exception is thrown.
+        /// afterwards unless validation fails or an exception is thrown. Returns whether the record
+        /// was saved.
         /// </summary>
-        public async Task SendJsonDataAsyncForUpdate()
+        public async Task<bool> SendJsonDataAsyncForUpdate()
         {
+            bool isSaved = false;
 
 
             int newSyncId = await GetNextSyncIdAsync();
@@ -161,7 +163,7 @@ namespace ExInspectionSurveyApp.Forms
                 // Returns before any network or database work, so an invalid form changes nothing
                 // and the list is not refreshed.
                 AnimatedMessageBox.ShowAnimatedMessageBox("Validation Error, Inspector and Condition must be selected.");
-                return;
+                return isSaved;
             }
 
 
@@ -385,6 +387,7 @@ WHERE
                                 }
                             }
 
+                            isSaved = true;
                             AnimatedMessageBox.ShowAnimatedMessageBox("Data Updated Successfully");
                         }
                     }
@@ -410,15 +413,18 @@ WHERE
                     if (ItemIdforImage == 0)
                     {
 
-                        // No result is checked here; the image upload runs whenever
-                        // SendJsonDataAsync returns without throwing.
                         await SendJsonDataAsync();
 
 
                         // ItemIdforImage is read again after the await, so a value set during
-                        // SendJsonDataAsync is used. If it is still 0, the images go to the
-                        // selected row's id.
-                        await UploadImagesAsync(ItemIdforImage != 0 ? ItemIdforImage : selectedRow.ExItemInspectionId);
+                        // SendJsonDataAsync is used. As in SavetoServerAndUploadImagesAsync, the
+                        // images are uploaded only when there is an item id, that is when the add
+                        // was saved.
+                        if (selectedRow.ExItemInspectionId != 0 || ItemIdforImage != 0)
+                        {
+                            await UploadImagesAsync(ItemIdforImage != 0 ? ItemIdforImage : selectedRow.ExItemInspectionId);
+                            isSaved = true;
+                        }
                     }
                     else
                     {
@@ -597,6 +603,7 @@ WHERE
                                     }
                                 }
 
+                                isSaved = true;
                                 AnimatedMessageBox.ShowAnimatedMessageBox("Data Updated Successfully");
                             }
                         }
@@ -626,7 +633,7 @@ WHERE
                 Console.WriteLine("Exception: " + ex.Message);
             }
 
-
+            return isSaved;
 
         }
     }

@@ -197,9 +197,10 @@ namespace ExInspectionSurveyApp.Forms
         }
         /// <summary>
         /// Saves the inspection, then decides whether the window closes. When online, the data is
-        /// sent to the server. When offline, a new record goes to SaveLocally222 and an edited one
-        /// goes to SaveLocally. In every branch, a "Fail" condition keeps the window open on the
-        /// corrective-action tab; any other condition closes the window.
+        /// sent to the server, and the window is left as it is when the update was not saved. When
+        /// offline, a new record goes to SaveLocally222 and an edited one goes to SaveLocally. Once
+        /// saved, a "Fail" condition keeps the window open on the corrective-action tab; any other
+        /// condition closes the window.
         /// </summary>
         private async void InpsectionUpdateBtn_Click(object sender, RoutedEventArgs e)
         {
@@ -213,10 +214,15 @@ namespace ExInspectionSurveyApp.Forms
 
                 // This is awaited so the loading overlay stays visible until the send has
                 // finished.
-                await SendJsonDataAsyncForUpdate();
+                bool isSaved = await SendJsonDataAsyncForUpdate();
 
                 // Hide the loading screen
                 loadingGrid2.Visibility = Visibility.Collapsed;
+                // A rejected or failed update keeps the window open with the user's edits.
+                if (!isSaved)
+                {
+                    return;
+                }
                 // Assuming CombItemTypes contains ItemTypeList objects
                 ItemTypeResponse.ItemTypeList selectedItem = CombItemTypes.SelectedItem as ItemTypeResponse.ItemTypeList;
                 // Declare a nullable int variable
@@ -567,6 +573,11 @@ namespace ExInspectionSurveyApp.Forms
         {
             correctivePopup.IsOpen = true;
             CorrectiveActionStatus = RetrieveValuesForCombo("Select * from CorrectiveActionStatus");
+            // The property raises no change notification, so the reloaded table is handed to the
+            // combo here, keeping the status already chosen.
+            object selectedStatus = cmboCorrectiveStatus.SelectedValue;
+            cmboCorrectiveStatus.ItemsSource = CorrectiveActionStatus?.DefaultView;
+            cmboCorrectiveStatus.SelectedValue = selectedStatus;
         }
         /// <summary>
         /// A null id leaves the current highlighting untouched. Otherwise every border is reset to

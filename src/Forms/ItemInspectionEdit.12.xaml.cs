@@ -190,8 +190,8 @@ namespace ExInspectionSurveyApp.Forms
                                     string sendParameter;
 
                                     // A positive inspection id means the row is matched by
-                                    // ExItemInspectionId. Otherwise it is matched by
-                                    // ExItemInspectionSyncId, using existingSyncId.
+                                    // ExItemInspectionId. Otherwise it is matched by its own
+                                    // SyncId, using existingSyncId.
                                     if(CorrectiveExItemInspectionId > 0)
                                     {
                                         query = "SELECT CarID FROM Corrective_Actions WHERE ExItemInspectionId = @ExItemInspectionId";
@@ -199,7 +199,7 @@ namespace ExInspectionSurveyApp.Forms
                                     }
                                     else
                                     {
-                                        query = "SELECT Id FROM Corrective_Actions WHERE ExItemInspectionSyncId = @ExItemInspectionId";
+                                        query = "SELECT Id FROM Corrective_Actions WHERE SyncId = @ExItemInspectionId";
                                         sendParameter = existingSyncId.ToString();
                                     }
 
@@ -375,8 +375,8 @@ namespace ExInspectionSurveyApp.Forms
                             string sendParameter;
 
                            
-                            // Unlike the online path, a missing inspection id is matched against
-                            // the row's own SyncId column, not ExItemInspectionSyncId.
+                            // As in the online path, a missing inspection id is matched against
+                            // the row's own SyncId column.
                             if (CorrectiveExItemInspectionId > 0)
                             {
                                 query = "SELECT Id FROM Corrective_Actions WHERE ExItemInspectionId = @ExItemInspectionId";

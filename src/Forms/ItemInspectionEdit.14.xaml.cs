@@ -580,24 +580,17 @@ namespace ExInspectionSurveyApp.Forms
             {
                 string searchText = comboBox.Text.ToLower();
 
-                // Assuming the ItemsSource is bound to a DataTable
-                DataView dataView = comboBox.ItemsSource as DataView;
-                if (dataView != null)
+                // As with the item types, Locations is filtered by a case-insensitive substring
+                // test on the name and ItemsSource is replaced with the result.
+                var filteredItems = Locations.Where(item => item.name.ToLower().Contains(searchText)).ToList();
+
+                comboBox.ItemsSource = filteredItems;
+                comboBox.IsDropDownOpen = true; // Optionally, open the dropdown as the user types
+
+                // Optional: Select the first item if only one match is found
+                if (filteredItems.Count == 1)
                 {
-                    // Single quotes are doubled so that RowFilter parses the text as one literal.
-                    // For example, Pump's Room becomes 'Pump''s Room'. The filter stays set on the
-                    // view until the next key release.
-                    dataView.RowFilter = $"Name LIKE '%{searchText.Replace("'", "''")}%'";
-
-                    comboBox.IsDropDownOpen = true; // Optionally, open the dropdown as the user types
-
-                    // Optional: Select the first item if only one match is found
-                    if (dataView.Count == 1)
-                    {
-                        // With exactly one match left, it is selected, so SelectionChanged fires
-                        // and can reveal the free-text box.
-                        comboBox.SelectedItem = dataView[0];
-                    }
+                    comboBox.SelectedItem = filteredItems.First();
                 }
             }
         }

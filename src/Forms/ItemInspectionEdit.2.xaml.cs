@@ -152,12 +152,17 @@ namespace ExInspectionSurveyApp.Forms
         private async Task BindExItemTypesToComboBox()
         {
             var exTypes = await helperClass.LoadItemTypesAsync();
+            // ItemTypes is kept in step so the item-type filter also finds a newly added type, and
+            // the chosen item type is selected again in the new list.
+            ItemTypes = new ObservableCollection<ItemTypeResponse.ItemTypeList>(exTypes);
+            object selectedItemTypeId = CombItemTypes.SelectedValue;
 
             CombItemTypes.ItemsSource = exTypes;
             CombItemTypes.DisplayMemberPath = "Name";
-            // SelectedValue yields ExItemTypeID, while the selection handler reads ItemTypeID from
-            // the selected item itself.
-            CombItemTypes.SelectedValuePath = "ExItemTypeID";
+            // SelectedValue yields ItemTypeID, the same id the selection handler reads from the
+            // selected item itself.
+            CombItemTypes.SelectedValuePath = "ItemTypeID";
+            CombItemTypes.SelectedValue = selectedItemTypeId;
         }
 
         /// <summary>
@@ -477,7 +482,7 @@ namespace ExInspectionSurveyApp.Forms
         /// manufacturer list is emptied and the corrective action tab flag is cleared instead of
         /// querying.
         /// </summary>
-        private void CombItemTypes_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        private async void CombItemTypes_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
             var selectedItem = CombItemTypes.SelectedItem as ItemTypeResponse.ItemTypeList;
 
@@ -489,6 +494,8 @@ namespace ExInspectionSurveyApp.Forms
             {
                 // Populate manufacturers based on selected item type
                 PopulateManufacturers(selectedItemTypeId);
+                // The sections of the corrective-actions tab follow the item type as well.
+                await BindSectionsToVerticalTabsAsync(selectedItemTypeId);
             }
             else
             {
@@ -522,6 +529,23 @@ namespace ExInspectionSurveyApp.Forms
                         VerticalTabs.SelectedItem = firstVerticalTab;
                     }
                 }
+            }
+        }
+
+        /// <summary>
+        /// Fills VerticalTabs with one ListBoxItem per shown Section row of the item type, in
+        /// SectionOrder, with SectionName as content and SectionId as Tag, the id that
+        /// VerticalTabs_SelectionChanged reads.
+        /// </summary>
+        private async Task BindSectionsToVerticalTabsAsync(int itemTypeId)
+        {
+            string query = "SELECT SectionId, SectionName FROM Section WHERE ItemTypeId = @ItemTypeId AND IsShowSection = 1 ORDER BY CAST(SectionOrder AS INT)";
+            DataTable sections = await ExecuteSQLQueryAsync2(query, new SQLiteParameter("@ItemTypeId", itemTypeId));
+
+            VerticalTabs.Items.Clear();
+            foreach (DataRow row in sections.Rows)
+            {
+                VerticalTabs.Items.Add(new ListBoxItem { Content = row["SectionName"].ToString(), Tag = row["SectionId"] });
             }
         }
 
@@ -589,6 +613,8 @@ namespace ExInspectionSurveyApp.Forms
         public void PopulateLocations()
         {
             var locationList = GetLocationsForComb(); // Get all locations
+            // Locations is kept in step so the location filter also finds a newly added location.
+            Locations = new ObservableCollection<InternalRigLocationResponse.LocationList>(locationList);
             CombLocations.ItemsSource = locationList; // Set the ItemsSource
             // The lowercase "id" and "name" match the property names of LocationList, not the
             // database column names.

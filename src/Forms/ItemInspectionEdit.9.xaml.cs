@@ -565,7 +565,7 @@ namespace ExInspectionSurveyApp.Forms
                                         command.Parameters.AddWithValue("@ModifiedBy", modifiedby);
                                         command.Parameters.AddWithValue("@ModifiedOn", modifiedon);
                                         command.Parameters.AddWithValue("@SyncId", newSyncId);
-                                        command.Parameters.AddWithValue("@SyncStatus", "SYNED");
+                                        command.Parameters.AddWithValue("@SyncStatus", "SYNCED");
 
                                         await command.ExecuteNonQueryAsync();
                                     }
