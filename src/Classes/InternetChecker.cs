@@ -6,7 +6,7 @@ namespace ExInspectionSurveyApp.Classes
     internal static class InternetChecker
     {
         /// <summary>
-        /// Sends a single ping with the default timeout. Any non-Success status or exception
+        /// Sends a single ping to the PingHost setting's host with the default timeout. Any non-Success status or exception
         /// returns false, so false can also mean the host or network does not answer pings.
         /// </summary>
         public static bool CheckForInternetConnection()
@@ -17,7 +17,7 @@ namespace ExInspectionSurveyApp.Classes
                 Ping myPing;
                 PingReply Reply;
                 myPing = new Ping();
-                Reply = myPing.Send("www.google.com.pk");
+                Reply = myPing.Send(Properties.Settings.Default.PingHost);
                 if (Reply.Status.ToString() == "Success")
                 {
                     return true;

@@ -495,6 +495,15 @@ namespace ExInspectionSurveyApp.Forms
             
         }
 
+        /// <summary>
+        /// Closing the login window in any way ends the program, even while hidden windows (an
+        /// earlier login, an unshown IPSettings) remain.
+        /// </summary>
+        private void Window_Closed(object sender, EventArgs e)
+        {
+            Application.Current.Shutdown();
+        }
+
         private async void btnLogin_Click(object sender, RoutedEventArgs e)
         {
             IPSettings IP = new IPSettings();

@@ -36,5 +36,17 @@ namespace ExInspectionSurveyApp.Properties {
                 this["RemembermeChk"] = value;
             }
         }
+        
+        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("www.google.com.pk")]
+        public string PingHost {
+            get {
+                return ((string)(this["PingHost"]));
+            }
+            set {
+                this["PingHost"] = value;
+            }
+        }
     }
 }

@@ -1921,8 +1921,12 @@ namespace ExInspectionSurveyApp.UserControls
                 if (MyMessageBox.Confirmation == 1)
                 {
                     MyMessageBox.Confirmation = 0;
+                // Without a connection nothing is downloaded or emptied, but execution still falls
+                // through to the ItemInventory navigation below.
+                if (InternetChecker.CheckForInternetConnection())
+                {
                 // The saved selection is replaced and ExItemInspections emptied only once the
-                // user has confirmed.
+                // user has confirmed and the connection is there.
                 ClearDataBase.DeleteTable("FetchDataParam");
                 ClearDataBase.DeleteTable("ExItemInspections");
                 // All three values pass through Convert.ToInt32, so only integers reach the SQL
@@ -1930,10 +1934,6 @@ namespace ExInspectionSurveyApp.UserControls
                 // first, so LoadCombos always reads back this single row.
                 string query = "INSERT INTO FetchDataParam (rigId, jobNo, clientId) VALUES (" + Convert.ToInt32(CmboRig.SelectedValue) + ", " + Convert.ToInt32(CmboJob.SelectedValue) +", "+ Convert.ToInt32(CmboClient.SelectedValue)+")";
                 DataAccess.ExecuteSQL(query);
-                // Without a connection nothing is downloaded, but execution still falls through to
-                // the ItemInventory navigation below.
-                if (InternetChecker.CheckForInternetConnection())
-                {
                         // The calls run strictly in sequence, and each loader empties its table
                         // before its request. A non-success status or an unexpected body only
                         // shows a message, leaves that table empty, and lets the next call run. An
