@@ -151,7 +151,9 @@ namespace ExInspectionSurveyApp.HelperMethods
                 using (SQLiteConnection connection = new SQLiteConnection(DataAccess.Connection.ConnectionString))
                 {
                     await connection.OpenAsync();
-                    string updateQuery = "UPDATE ExItemInspections SET ManufactureId = @entityId WHERE ExManufactureSyncId = @syncid";
+                    // Inspections hold the SyncId of an item-type/manufacturer link, so they are
+                    // matched through the links that carry this manufacturer's name.
+                    string updateQuery = "UPDATE ExItemInspections SET ManufactureId = @entityId WHERE ExManufactureSyncId IN (SELECT ItemTypeManufacturer.SyncId FROM ItemTypeManufacturer JOIN Manufacture ON Manufacture.ManufactureName = ItemTypeManufacturer.ManufactureName WHERE Manufacture.SyncId = @syncid)";
                     using (SQLiteCommand command = new SQLiteCommand(updateQuery, connection))
                     {
                         command.Parameters.AddWithValue("@entityId", entityId);

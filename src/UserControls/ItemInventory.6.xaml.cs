@@ -615,6 +615,8 @@ namespace ExInspectionSurveyApp.UserControls
 
                     // Read columns
                     bool headerRow = true;
+                    // The worksheet column of each named header, in the order of the columns.
+                    List<int> headerColumns = new List<int>();
                     // The first row yielded by Rows() becomes the header; every later row is data.
                     foreach (var row in worksheet.Rows())
                     {
@@ -623,15 +625,15 @@ namespace ExInspectionSurveyApp.UserControls
                             foreach (var cell in row.Cells())
                             {
                                 string columnName = cell.Value.ToString();
-                                // A blank header cell adds no column. Data cells are still placed
-                                // by their order in row.Cells(), not by the header above them. For
-                                // example, headers "A", "", "C" give columns A and C, and the
-                                // second data cell lands in C.
+                                // A blank header cell adds no column. Data cells are placed by
+                                // the header above them, so with headers "A", "", "C" the cell
+                                // under "" is dropped.
                                 if (!string.IsNullOrWhiteSpace(columnName))
                                 {
                                     // A repeated header name makes Columns.Add throw
                                     // DuplicateNameException and ends the import.
                                     dataTable.Columns.Add(columnName);
+                                    headerColumns.Add(cell.Address.ColumnNumber);
                                 }
                             }
                             headerRow = false;
@@ -639,17 +641,14 @@ namespace ExInspectionSurveyApp.UserControls
                         else
                         {
                             DataRow dataRow = dataTable.NewRow();
-                            int columnIndex = 0;
-                            foreach (var cell in row.Cells())
+                            // Cells are read by column position, since row.Cells() yields only
+                            // the used cells and would shift every value after a blank one.
+                            for (int columnIndex = 0; columnIndex < headerColumns.Count; columnIndex++)
                             {
-                                // Cells past the number of named columns are dropped.
-                                if (columnIndex < dataTable.Columns.Count)
-                                {
-                                    // Every value is stored as a string, and empty cells become
-                                    // string.Empty.
-                                    dataRow[columnIndex] = !cell.IsEmpty() ? cell.GetValue<string>() : string.Empty;
-                                    columnIndex++;
-                                }
+                                var cell = row.Cell(headerColumns[columnIndex]);
+                                // Every value is stored as a string, and empty cells become
+                                // string.Empty.
+                                dataRow[columnIndex] = !cell.IsEmpty() ? cell.GetValue<string>() : string.Empty;
                             }
                             dataTable.Rows.Add(dataRow);
                         }

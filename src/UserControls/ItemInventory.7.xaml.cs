@@ -393,7 +393,7 @@ namespace ExInspectionSurveyApp.UserControls
                                             ManufactureId = 0,
                                             ManufactureName = manufacturer,
                                             ItemtypeId = itemTypeId,
-                                             ItemtypeIdlist = new List<int> { itemTypeId.Value },
+                                             ItemtypeIdlist = itemTypeId.HasValue ? new List<int> { itemTypeId.Value } : new List<int>(),
                                             SyncId = newSyncId.ToString(),
                                             Address = "",
                                             ClientID = null,

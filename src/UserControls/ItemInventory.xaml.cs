@@ -368,7 +368,7 @@ namespace ExInspectionSurveyApp.UserControls
 
             // Filter the inspection list based on the search text
             var filteredWells = DisplayList.Where(well =>
-                Regex.IsMatch(well.ItemtypeName, pattern, RegexOptions.IgnoreCase) ||
+                (well.ItemtypeName != null && Regex.IsMatch(well.ItemtypeName, pattern, RegexOptions.IgnoreCase)) ||
                 Regex.IsMatch(well.SerialNumber, pattern, RegexOptions.IgnoreCase) ||
                 Regex.IsMatch(well.ExTagNumber, pattern, RegexOptions.IgnoreCase));
 
