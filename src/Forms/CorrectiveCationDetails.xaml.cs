@@ -654,8 +654,15 @@ namespace ExInspectionSurveyApp.Forms
                                         command.Parameters.AddWithValue("@CreatedByName", LoginModel.Username);
                                         command.Parameters.AddWithValue("@ModifiedByName", LoginModel.Username);
                                         // SYNCED here versus NOT SYNCED offline tells a later sync
-                                        // which rows still need sending.
-                                        command.Parameters.AddWithValue("@SyncStatus", "SYNCED");
+                                        // which rows still need sending. An action whose
+                                        // inspection has no server id yet stays NOT SYNCED, so
+                                        // Sync sends it again with that id.
+                                        command.Parameters.AddWithValue("@SyncStatus", CorrectiveAction.ExItemInspectionId != 0 ? "SYNCED" : "NOT SYNCED");
+                                        command.ExecuteNonQuery();
+
+                                        // Pictures added offline are linked only by the action's
+                                        // SyncId; they take its CarID now that it is set.
+                                        command.CommandText = "UPDATE Corrective_Actions_Pictures SET CarID = @CarID WHERE ExCorrectiveSyncId = @SyncId";
                                         command.ExecuteNonQuery();
                                     }
 

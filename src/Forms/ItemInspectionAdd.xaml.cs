@@ -379,8 +379,9 @@ WHERE
                                     command.Parameters.AddWithValue("@ExPassFailSyncId", exPassFailSyncId);
                                     // This is the only place in the edit branch that sets
                                     // SyncStatus; a failed post leaves the stored status
-                                    // unchanged.
-                                    command.Parameters.AddWithValue("@SyncStatus", "SYNCED");
+                                    // unchanged. A row without a server id stays NOT SYNCED, so
+                                    // that Sync writes that id into it and its dependants.
+                                    command.Parameters.AddWithValue("@SyncStatus", selectedRow.ExItemInspectionId == 0 ? "NOT SYNCED" : "SYNCED");
 
                                     // Execute the query
                                     await command.ExecuteNonQueryAsync();

@@ -63,7 +63,7 @@ namespace ExInspectionSurveyApp.Forms
         /// <summary>
         /// Saves the corrective action for the selected inspection. When the internet check passes,
         /// the record is posted to the server, and the local row is then inserted or updated as
-        /// SYNCED. Otherwise only the local row is written, as NOT SYNCED. In both cases the
+        /// SYNCED, or NOT SYNCED while its inspection has no server id. Otherwise only the local row is written, as NOT SYNCED. In both cases the
         /// selected pictures are stored next, then the list is refreshed and the window closes.
         /// </summary>
         public async Task SendJsonDataAsyncForCorrectiveActions()
@@ -76,8 +76,9 @@ namespace ExInspectionSurveyApp.Forms
 
 
             // Existing rows keep this SyncId on update, and it also serves as a lookup key when
-            // the inspection has no positive id.
-            string existingSyncId = await GetSyncIdByExItemInspectionSyncIdAsync(selectedRow.SyncId);
+            // the inspection has no positive id. The action is found through the inspection's own
+            // sync id, which is NewItemSyncId for an inspection just added offline.
+            string existingSyncId = await GetSyncIdByExItemInspectionSyncIdAsync((selectedRow.SyncId != null) ? selectedRow.SyncId : NewItemSyncId);
 
 
             var selectedItem = CombItemTypes.SelectedItem as ItemTypeResponse.ItemTypeList;
@@ -123,18 +124,21 @@ namespace ExInspectionSurveyApp.Forms
                     string apiUrl = Properties.Settings.Default.IP + "/api/correctiveActions/saveCorrectiveActions";
 
 
-                    // The server receives a one-element list under "list". CarID is sent as 0, and
-                    // the server's id for the record comes back as EntityId.
-                    // ExItemInspectionSyncId falls back to NewItemSyncId when the selected row has
-                    // no SyncId yet.
+                    // The server receives a one-element list under "list". An existing action is
+                    // sent with its own CarID and SyncId, so the server updates it; a new one goes
+                    // with CarID 0 and a new SyncId. The server's id for the record comes back as
+                    // EntityId. ExItemInspectionSyncId falls back to NewItemSyncId when the
+                    // selected row has no SyncId yet.
+                    System.Data.DataTable existingAction = await ExecuteSQLQueryAsync2("SELECT CarID FROM Corrective_Actions WHERE SyncId = @SyncId", new SQLiteParameter("@SyncId", existingSyncId));
+                    int existingActionCarId = existingAction.Rows.Count > 0 && existingAction.Rows[0]["CarID"] != DBNull.Value ? Convert.ToInt32(existingAction.Rows[0]["CarID"]) : 0;
                     var payload = new
                     {
                         list = new ObservableCollection<CorrectiveActionResponse.CorrectiveActionList>
                             {
                                new CorrectiveActionResponse.CorrectiveActionList
                                 {
-                                    CarID = 0,
-                                    SyncId = newSyncId.ToString(),
+                                    CarID = existingActionCarId,
+                                    SyncId = existingSyncId.Any() ? existingSyncId : newSyncId.ToString(),
                                     JobNo = Validations.ComboJobID,
                                     ItemId = null,
                                     ExItemInspectionId = CorrectiveExItemInspectionId,
@@ -317,8 +321,9 @@ namespace ExInspectionSurveyApp.Forms
                                     command.Parameters.AddWithValue("@ModifiedByName", LoginModel.Username);
                                     command.Parameters.AddWithValue("@ActionNumber", 0);
                                     // The row was accepted by the server in this call, so it is
-                                    // stored as already synced.
-                                    command.Parameters.AddWithValue("@SyncStatus", "SYNCED");
+                                    // stored as already synced, unless its inspection has no
+                                    // server id yet: Sync then sends it again with that id.
+                                    command.Parameters.AddWithValue("@SyncStatus", CorrectiveExItemInspectionId != 0 ? "SYNCED" : "NOT SYNCED");
 
                                     command.ExecuteNonQuery();
                                 }
@@ -386,13 +391,6 @@ namespace ExInspectionSurveyApp.Forms
                             {
                                 query = "SELECT Id FROM Corrective_Actions WHERE SyncId = @ExItemInspectionId";
                                 sendParameter = (existingSyncId).ToString();
-                                // When there is no existing corrective SyncId, the new
-                                // inspection's sync id is used as the lookup value instead.
-                                if ((sendParameter == null) || (sendParameter == ""))
-                                {
-                                    sendParameter = NewItemSyncId;
-                                }
-                               
                             }
 
                             command.CommandText = query;

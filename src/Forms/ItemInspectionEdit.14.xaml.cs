@@ -474,8 +474,9 @@ namespace ExInspectionSurveyApp.Forms
 
         private void cmboCorrectiveStatus_Loaded(object sender, RoutedEventArgs e)
         {
-            // SelectedIndex is set only when the combo has items to choose from.
-            if (cmboCorrectiveStatus.Items.Count > 0)
+            // The first status is the default only for a combo with nothing selected, so an
+            // existing action's status is kept each time the tab loads.
+            if (cmboCorrectiveStatus.Items.Count > 0 && cmboCorrectiveStatus.SelectedIndex < 0)
             {
                 cmboCorrectiveStatus.SelectedIndex = 0;
             }

@@ -38,7 +38,8 @@ namespace ExInspectionSurveyApp.Forms
         /// <summary>
         /// Collects the form, posts one record to the server, then mirrors it into SQLite. The edit
         /// path updates the existing row; the add path checks for duplicates and inserts a new row.
-        /// The tab switch at the end happens only if nothing throws inside the try.
+        /// The tab switch at the end happens only if nothing throws inside the try and the server
+        /// accepts an add.
         /// </summary>
         public async Task SendJsonDataAsync()
         {
@@ -322,7 +323,9 @@ WHERE
                                     command.Parameters.AddWithValue("@InspectorId", inspectiors != null ? Convert.ToInt32(inspectiors) : selectedRow.InspectorId);
                                     command.Parameters.AddWithValue("@ExPassFailId", exPassFailId.HasValue ? Convert.ToInt32(exPassFailId.Value) : selectedRow.ExPassFailId);
                                     command.Parameters.AddWithValue("@ExPassFailSyncId", exPassFailSyncId ?? (object)DBNull.Value);
-                                    command.Parameters.AddWithValue("@SyncStatus", "SYNCED");
+                                    // A row without a server id stays NOT SYNCED, so that Sync
+                                    // writes that id into it, its pictures and its corrective actions.
+                                    command.Parameters.AddWithValue("@SyncStatus", selectedRow.ExItemInspectionId == 0 && ItemIdforImage == 0 ? "NOT SYNCED" : "SYNCED");
 
                                     // If no row matches, the statement changes nothing and raises
                                     // no error.
@@ -518,18 +521,31 @@ WHERE
                                 // The window now holds the record just added, so the reload below
                                 // and a later save use its values and JobNo.
                                 selectedRow = ExItemInspectionsResponse.MapDataTableToRoot(await ExecuteSQLQueryAsync2("SELECT * FROM ExItemInspections WHERE SyncId = @SyncId", new SQLiteParameter("@SyncId", newSyncId.ToString()))).InspectionItems[0];
+                                // From here the window edits the record just added, so a further
+                                // Save updates it rather than adding it again.
+                                isAdding = false;
+                                isEditing = true;
+                                Checker = 0;
                             }
                             else
                             {
                                 AnimatedMessageBox.ShowAnimatedMessageBox("Error" + response.StatusCode + " - " + response.ReasonPhrase);
+                                return;
                             }
+                        }
+                        else
+                        {
+                            // A refused add shows the error and leaves the form as it is.
+                            AnimatedMessageBox.ShowAnimatedMessageBox("Error" + response.StatusCode + " - " + response.ReasonPhrase);
+                            return;
                         }
                     }
                 }
 
 
 
-                // Reached after either branch completes without an exception.
+                // Reached after the edit branch, or an add the server accepted, completes without
+                // an exception.
                 AnimatedMessageBox.ShowAnimatedMessageBox("Sent, Data Sent to Server");
                 // The details tab is enabled first and then selected at index 1.
                 Inspectiondetailtab.IsEnabled = true;
