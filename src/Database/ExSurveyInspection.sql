@@ -1,6 +1,6 @@
 -- Tables of the local database (Documents\ExSurveyInspection\ExSurveyInspection.db), applied by
 -- App.OnStartup on every start: IF NOT EXISTS creates missing tables and leaves existing ones as
--- they are. Column types follow the readers (see shared/reference/schema.md):
+-- they are. Column types follow the readers:
 --   int      ids read with an (int) cast or GetInt32 (System.Data.SQLite gives Int32 for "int",
 --            Int64 for INTEGER); server ids are not keys (0 or NULL until synced).
 --   TEXT     read with GetString or a (string) cast; dates stored as culture text.

@@ -218,9 +218,9 @@ namespace ExInspectionSurveyApp.Forms
 
                                     if (existingCarId.HasValue)
                                     {
-                                        // The UPDATE key follows the same rule as the lookup: the
-                                        // inspection id when it is non-zero, otherwise the
-                                        // inspection's sync id.
+                                        // The UPDATE key is the inspection id when it is non-zero,
+                                        // otherwise the inspection's sync id, through which the
+                                        // action's own SyncId used by the lookup was found.
                                         if (CorrectiveExItemInspectionId != 0)
                                         {
 

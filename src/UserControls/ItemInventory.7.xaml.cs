@@ -63,8 +63,8 @@ namespace ExInspectionSurveyApp.UserControls
             ExItemInspectionForm exItemInspectionForm = new ExItemInspectionForm();
             var inspectionItems = new ObservableCollection<ExItemInspectionsList>();
             // ToList copies each reference collection once, before any row is read. Matching
-            // inside the loop uses these copies, and they are not reloaded while the rows are
-            // processed.
+            // inside the loop uses these copies; they are not reloaded, but the item types and
+            // manufacturers that the import creates are added to them as the rows are processed.
             exItemInspectionForm.ExInspectionZoneList = helperClassForImporting.Zones.ToList();
             exItemInspectionForm.ItemTypeList = helperClassForImporting.ItemTypes.ToList();
             exItemInspectionForm.ItemTypeManufacturerList = helperClassForImporting.Manufactures.ToList();

@@ -1,7 +1,7 @@
 // Stand-in for the company's API server that the desktop client talks to at
 // Properties.Settings.Default.IP, written for local running and testing: that server can't be
-// had here. It serves only the endpoints the program calls (shared/reference/endpoints.md), each
-// doing its work on an in-memory store seeded from seed.json; nothing is kept after it stops.
+// had here. It serves only the endpoints the program calls, each doing its work on an in-memory
+// store seeded from seed.json; nothing is kept after it stops.
 //
 //   dotnet run --project stubs/ApiServer --urls http://127.0.0.1:5080
 //
