@@ -63,8 +63,9 @@ namespace ExInspectionSurveyApp.Forms
         /// <summary>
         /// Saves the corrective action for the selected inspection. When the internet check passes,
         /// the record is posted to the server, and the local row is then inserted or updated as
-        /// SYNCED, or NOT SYNCED while its inspection has no server id. Otherwise only the local row is written, as NOT SYNCED. In both cases the
-        /// selected pictures are stored next, then the list is refreshed and the window closes.
+        /// SYNCED, or NOT SYNCED while its inspection has no server id. Otherwise only the local
+        /// row is written, as NOT SYNCED. In both cases the selected pictures are stored next,
+        /// then the list is refreshed and the window closes.
         /// </summary>
         public async Task SendJsonDataAsyncForCorrectiveActions()
         {

@@ -324,7 +324,8 @@ WHERE
                                     command.Parameters.AddWithValue("@ExPassFailId", exPassFailId.HasValue ? Convert.ToInt32(exPassFailId.Value) : selectedRow.ExPassFailId);
                                     command.Parameters.AddWithValue("@ExPassFailSyncId", exPassFailSyncId ?? (object)DBNull.Value);
                                     // A row without a server id stays NOT SYNCED, so that Sync
-                                    // writes that id into it, its pictures and its corrective actions.
+                                    // writes that id into it, its pictures and its corrective
+                                    // actions.
                                     command.Parameters.AddWithValue("@SyncStatus", selectedRow.ExItemInspectionId == 0 && ItemIdforImage == 0 ? "NOT SYNCED" : "SYNCED");
 
                                     // If no row matches, the statement changes nothing and raises
