@@ -288,12 +288,7 @@ namespace ExInspectionSurveyApp.Forms
 
                             await command.ExecuteNonQueryAsync();
                         }
-                        // From here the window edits the row just added, so a further Save
-                        // updates it rather than inserting it again.
-                        selectedRow = ExItemInspectionsResponse.MapDataTableToRoot(await ExecuteSQLQueryAsync2("SELECT * FROM ExItemInspections WHERE SyncId = @SyncId", new SQLiteParameter("@SyncId", newSyncId.ToString()))).InspectionItems[0];
-                        isAdding = false;
-                        isEditing = true;
-                        Checker = 0;
+                        await EditAddedRecordAsync(newSyncId.ToString());
 
                     }
                     else if (isEditing)

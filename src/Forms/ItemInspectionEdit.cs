@@ -521,12 +521,7 @@ WHERE
                                 UpdateExItemIdInDatabase(res.SyncId, ItemIdforImage);
                                 // The window now holds the record just added, so the reload below
                                 // and a later save use its values and JobNo.
-                                selectedRow = ExItemInspectionsResponse.MapDataTableToRoot(await ExecuteSQLQueryAsync2("SELECT * FROM ExItemInspections WHERE SyncId = @SyncId", new SQLiteParameter("@SyncId", newSyncId.ToString()))).InspectionItems[0];
-                                // From here the window edits the record just added, so a further
-                                // Save updates it rather than adding it again.
-                                isAdding = false;
-                                isEditing = true;
-                                Checker = 0;
+                                await EditAddedRecordAsync(newSyncId.ToString());
                             }
                             else
                             {
@@ -560,6 +555,18 @@ WHERE
                 // Failures end here, so the confirmation and tab switch above are skipped.
                 Console.WriteLine("Exception: " + ex.Message);
             }       
+        }
+
+        /// <summary>
+        /// Loads the row just added into selectedRow and puts the window in edit mode, so a further
+        /// Save updates that row rather than adding it again.
+        /// </summary>
+        private async Task EditAddedRecordAsync(string syncId)
+        {
+            selectedRow = ExItemInspectionsResponse.MapDataTableToRoot(await ExecuteSQLQueryAsync2("SELECT * FROM ExItemInspections WHERE SyncId = @SyncId", new SQLiteParameter("@SyncId", syncId))).InspectionItems[0];
+            isAdding = false;
+            isEditing = true;
+            Checker = 0;
         }
     }
 }

@@ -491,7 +491,7 @@ namespace ExInspectionSurveyApp.Forms
 
         private void btnClose_Click(object sender, RoutedEventArgs e)
         {
-            Application.Current.Shutdown();
+            Close();
             
         }
 
