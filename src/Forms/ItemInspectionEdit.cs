@@ -338,6 +338,7 @@ WHERE
                             else
                             {
                                 AnimatedMessageBox.ShowAnimatedMessageBox("Error" + response.StatusCode + " - " + response.ReasonPhrase);
+                                return;
                             }
 
                         }
@@ -540,8 +541,8 @@ WHERE
 
 
 
-                // Reached after the edit branch, or an add the server accepted, completes without
-                // an exception.
+                // Reached after an edit or an add that the server accepted completes without an
+                // exception.
                 AnimatedMessageBox.ShowAnimatedMessageBox("Sent, Data Sent to Server");
                 // The details tab is enabled first and then selected at index 1.
                 Inspectiondetailtab.IsEnabled = true;

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Data.SQLite;
 using ExInspectionSurveyApp;
@@ -57,6 +58,34 @@ namespace ExInspectionSurvey.Tests
                 Assert.Equal(1, DataAccess.DataChecker("Select * from Login where UserName='ann' and Password = 'pw'"));
                 Assert.Equal(0, DataAccess.DataChecker("Select * from Login where UserName='ann' and Password = 'other'"));
                 Assert.Equal("007", DataAccess.GetDataTable("Select * from Login where UserName='ann'").Rows[0]["Id"].ToString());
+            }
+        }
+
+        /// <summary>
+        /// The status and criticality lookups read one row and leave their reader undisposed.
+        /// Closing the connection has to free the file, or the next write (a save, a Sync id
+        /// update) fails with "database is locked".
+        /// </summary>
+        [Fact]
+        public void AWriteSucceedsAfterALookupLeftItsReaderOpen()
+        {
+            using (var db = new TempDatabase())
+            {
+                db.ApplySchema();
+                TempDatabase.Run("INSERT INTO CorrectiveActionStatus (Id, Name) VALUES (?, ?)", 1, "Open");
+                SQLiteDataReader reader;
+                using (SQLiteConnection connection = new SQLiteConnection(DataAccess.Connection.ConnectionString))
+                {
+                    connection.Open();
+                    SQLiteCommand selectCommand = new SQLiteCommand("SELECT Name FROM CorrectiveActionStatus WHERE Id = @Id", connection);
+                    selectCommand.Parameters.AddWithValue("@Id", 1);
+                    reader = selectCommand.ExecuteReader();
+                    Assert.True(reader.Read());
+                }
+
+                Assert.Equal(1, DataAccess.ExecuteSQLParameterized("UPDATE CorrectiveActionStatus SET Name = @Name WHERE Id = @Id",
+                    new List<SQLiteParameter> { new SQLiteParameter("@Name", "Closed"), new SQLiteParameter("@Id", 1) }));
+                GC.KeepAlive(reader);
             }
         }
     }

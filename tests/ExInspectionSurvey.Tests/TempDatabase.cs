@@ -1,4 +1,5 @@
 using System;
+using System.Configuration;
 using System.Data.SQLite;
 using System.IO;
 using System.Linq;
@@ -8,7 +9,8 @@ using Xunit;
 namespace ExInspectionSurvey.Tests
 {
     /// <summary>
-    /// Points the program's static DataAccess connection at a SQLite file in a temp folder.
+    /// Points the program's static DataAccess connection at a SQLite file in a temp folder, with
+    /// the options of the program's ExSurveyInspectionDB connection string (App.config).
     /// Tests that use it share one collection, so they never run side by side.
     /// </summary>
     public sealed class TempDatabase : IDisposable
@@ -18,7 +20,8 @@ namespace ExInspectionSurvey.Tests
         public TempDatabase()
         {
             Directory.CreateDirectory(Folder);
-            DataAccess.Connection = new SQLiteConnection("Data Source=" + Path.Combine(Folder, "ExSurveyInspection.db") + ";Version=3;");
+            string connectionString = ConfigurationManager.OpenExeConfiguration(typeof(DataAccess).Assembly.Location).ConnectionStrings.ConnectionStrings["ExSurveyInspectionDB"].ConnectionString;
+            DataAccess.Connection = new SQLiteConnection(new SQLiteConnectionStringBuilder(connectionString) { DataSource = Path.Combine(Folder, "ExSurveyInspection.db") }.ConnectionString);
         }
 
         /// <summary>
