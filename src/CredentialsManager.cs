@@ -3,6 +3,8 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Security;
 using System.Windows;
 
 
@@ -12,11 +14,16 @@ namespace ExInspectionSurveyApp
     {
         private string settingsFolderPath;
         private string settingsFilePath;
-        Login login = new Login();
+        Login login;
 
-        private CredentialsManager()
+        /// <summary>
+        /// Loads the saved credentials into the given login window, the one the user sees.
+        /// </summary>
+        private CredentialsManager(Login login)
         {
-            settingsFolderPath = settingsFilePath = Path.Combine(settingsFolderPath, "Settings.config");
+            this.login = login;
+            settingsFolderPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), "ExSurveyInspection");
+            settingsFilePath = Path.Combine(settingsFolderPath, "Settings.config");
         }
 
 
@@ -46,11 +53,12 @@ namespace ExInspectionSurveyApp
                 return "";
             }
 
-            int valueIndex = content.IndexOf("value=\"", keyIndex) + "value=\"".Length;
+            int valueIndex = content.IndexOf("value=\"", keyIndex);
             if (valueIndex == -1)
             {
                 return "";
             }
+            valueIndex += "value=\"".Length;
 
             int endIndex = content.IndexOf("\"", valueIndex);
             if (endIndex == -1)
@@ -59,7 +67,7 @@ namespace ExInspectionSurveyApp
             }
 
             string value = content.Substring(valueIndex, endIndex - valueIndex);
-            return value;
+            return WebUtility.HtmlDecode(value);
         }
 
 
@@ -75,18 +83,28 @@ namespace ExInspectionSurveyApp
                 // Check if the file contains the new credentials
                 if (!ContainsCredentials(fileContent, username, password))
                 {
+                    // Drop the stored credentials, so that the new ones are the ones loaded
+                    fileContent = RemoveCredentialsFromContent(fileContent, ExtractValue(fileContent, "Username"), ExtractValue(fileContent, "Password"));
+
+                    // A missing file, or one without the section, gets the layout IPSettings writes
+                    if (!fileContent.Contains("<appSettings>") || !fileContent.Contains("</appSettings>"))
+                    {
+                        fileContent = "<configuration>\n\t<appSettings>\n\t</appSettings>\n</configuration>";
+                    }
+
                     // Append the new credentials to the existing file contents
                     int appSettingsStartIndex = fileContent.IndexOf("<appSettings>") + "<appSettings>".Length;
                     int appSettingsEndIndex = fileContent.IndexOf("</appSettings>");
                     string appSettingsContent = fileContent.Substring(appSettingsStartIndex, appSettingsEndIndex - appSettingsStartIndex);
 
-                    string newCredentials = $"<add key=\"Username\" value=\"{username}\"/>\n<add key=\"Password\" value=\"{password}\"/>";
+                    string newCredentials = $"<add key=\"Username\" value=\"{SecurityElement.Escape(username)}\"/>\n<add key=\"Password\" value=\"{SecurityElement.Escape(password)}\"/>";
                     appSettingsContent += newCredentials;
 
                     fileContent = fileContent.Remove(appSettingsStartIndex, appSettingsEndIndex - appSettingsStartIndex);
                     fileContent = fileContent.Insert(appSettingsStartIndex, appSettingsContent);
 
                     // Save the updated settings file
+                    Directory.CreateDirectory(settingsFolderPath);
                     System.IO.File.WriteAllText(settingsFilePath, fileContent);
                 }
             }
@@ -98,8 +116,8 @@ namespace ExInspectionSurveyApp
 
         public bool ContainsCredentials(string content, string username, string password)
         {
-            return content.Contains($"<add key=\"Username\" value=\"{username}\"") &&
-                   content.Contains($"<add key=\"Password\" value=\"{password}\"");
+            return content.Contains($"<add key=\"Username\" value=\"{SecurityElement.Escape(username)}\"") &&
+                   content.Contains($"<add key=\"Password\" value=\"{SecurityElement.Escape(password)}\"");
         }
 
         public void RemoveCredentials(string username, string password)
@@ -126,8 +144,8 @@ namespace ExInspectionSurveyApp
         private string RemoveCredentialsFromContent(string content, string username, string password)
         {
             // Find the start and end index of the credentials in the file content
-            string startStr = "<add key=\"Username\" value=\"" + username + "\"/>";
-            string endstr = "<add key=\"Password\" value=\"" + password + "\"/>";
+            string startStr = "<add key=\"Username\" value=\"" + SecurityElement.Escape(username) + "\"/>";
+            string endstr = "<add key=\"Password\" value=\"" + SecurityElement.Escape(password) + "\"/>";
 
             // Remove the credentials from the file content
             content = content.Replace(startStr, "");

@@ -14,9 +14,8 @@ namespace ExInspectionSurveyApp.Classes
 
             try
             {
-                Ping myPing;
                 PingReply Reply;
-                myPing = new Ping();
+                using Ping myPing = new Ping();
                 Reply = myPing.Send(Properties.Settings.Default.PingHost);
                 if (Reply.Status.ToString() == "Success")
                 {

@@ -105,8 +105,11 @@ namespace ExInspectionSurveyApp.Forms
                 return;
             }
 
-            // Save the cleaned IP address directly
-            SaveIPAddress(enteredIP);
+            // Save the cleaned IP address directly; a failed save shows its error and keeps the window open
+            if (!SaveIPAddress(enteredIP))
+            {
+                return;
+            }
 
             // Show success message
             AnimatedMessageBox.ShowAnimatedMessageBox("IP Address saved successfully.");
@@ -117,7 +120,7 @@ namespace ExInspectionSurveyApp.Forms
 
 
 
-        private void SaveIPAddress(string ipAddress)
+        private bool SaveIPAddress(string ipAddress)
         {
             try
             {
@@ -128,11 +131,14 @@ namespace ExInspectionSurveyApp.Forms
                          "\t\t<add key=\"IP\" value=\"" + ipAddress + "\"/>\n" +
                          "\t</appSettings>\n" + 
                          "</configuration>";
+                Directory.CreateDirectory(settingsFolderPath);
                 File.WriteAllText(settingsFilePath, content);
+                return true;
             }
             catch (Exception ex)
             {
                 MessageBox.Show("Error saving IP address: " + ex.Message, "Error", MessageBoxButton.OK, MessageBoxImage.Error);
+                return false;
             }
         }
 

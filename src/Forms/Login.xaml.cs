@@ -6,7 +6,9 @@ using System.Collections.Generic;
 using System.Data;
 using System.IO;
 using System.Linq;
+using System.Net;
 using System.Net.Http;
+using System.Security;
 using System.Text;
 using System.Threading.Tasks;
 using System.Windows;
@@ -94,14 +96,14 @@ namespace ExInspectionSurveyApp.Forms
         {
             try
             {
-                // Load credentials if "Remember Me" is checked
+                // Load credentials and log in with them only if "Remember Me" is checked
                 if (IsRemembered)
                 {
                     LoadCredentials();
-                }
 
-                // Fire the login API call
-                await MainTrigger();
+                    // Fire the login API call
+                    await MainTrigger();
+                }
             }
             catch (Exception ex)
             {
@@ -119,13 +121,14 @@ namespace ExInspectionSurveyApp.Forms
             }
 
             // Move to the value part
-            keyIndex = content.IndexOf("value=\"", keyIndex) + "value=\"".Length;
+            keyIndex = content.IndexOf("value=\"", keyIndex);
 
             // Check if the value part is not found
             if (keyIndex == -1)
             {
                 return ""; // Value part not found, return empty string or handle accordingly
             }
+            keyIndex += "value=\"".Length;
 
             // Find the closing double quote
             int endIndex = content.IndexOf("\"", keyIndex);
@@ -138,7 +141,7 @@ namespace ExInspectionSurveyApp.Forms
 
             // Extract and return the value
             string value = content.Substring(keyIndex, endIndex - keyIndex);
-            return value;
+            return WebUtility.HtmlDecode(value);
 
         }
        
@@ -152,14 +155,20 @@ namespace ExInspectionSurveyApp.Forms
                 string fileContent = File.Exists(settingsFilePath) ? File.ReadAllText(settingsFilePath) : "";
                 if (!ContainsCredentials(fileContent, username, password))
                 {
+                    // A missing file, or one without the section, gets the layout IPSettings writes
+                    if (!fileContent.Contains("<appSettings>") || !fileContent.Contains("</appSettings>"))
+                    {
+                        fileContent = "<configuration>\n\t<appSettings>\n\t</appSettings>\n</configuration>";
+                    }
                     int appSettingsStart = fileContent.IndexOf("<appSettings>") + "<appSettings>".Length;
                     int appSettingsEnd = fileContent.IndexOf("</appSettings>");
                     string appSettingsSection = fileContent.Substring(appSettingsStart, appSettingsEnd - appSettingsStart);
-                    string newCredentials = "<add key=\"Username\" value=\"" + username + "\"/>\n" +
-                                            "<add key=\"Password\" value=\"" + password + "\"/>";
+                    string newCredentials = "<add key=\"Username\" value=\"" + SecurityElement.Escape(username) + "\"/>\n" +
+                                            "<add key=\"Password\" value=\"" + SecurityElement.Escape(password) + "\"/>";
                     appSettingsSection += newCredentials;
                     fileContent = fileContent.Remove(appSettingsStart, appSettingsEnd - appSettingsStart);
                     fileContent = fileContent.Insert(appSettingsStart, appSettingsSection);
+                    Directory.CreateDirectory(settingsFolderPath);
                     File.WriteAllText(settingsFilePath, fileContent);
                 }              
             }
@@ -170,8 +179,8 @@ namespace ExInspectionSurveyApp.Forms
         }
         private bool ContainsCredentials(string content, string username, string password)
         {
-            return content.Contains($"<add key=\"Username\" value=\"{username}\"") &&
-                   content.Contains($"<add key=\"Password\" value=\"{password}\"");
+            return content.Contains($"<add key=\"Username\" value=\"{SecurityElement.Escape(username)}\"") &&
+                   content.Contains($"<add key=\"Password\" value=\"{SecurityElement.Escape(password)}\"");
         }
 
 
@@ -198,8 +207,8 @@ namespace ExInspectionSurveyApp.Forms
         }
         public string RemoveCredentialsFromContent(string content, string username, string password)
         {
-            string usernameValue = $"<add key=\"Username\" value=\"{username}\"/>";
-            string passwordValue = $"<add key=\"Password\" value=\"{password}\"/>";
+            string usernameValue = $"<add key=\"Username\" value=\"{SecurityElement.Escape(username)}\"/>";
+            string passwordValue = $"<add key=\"Password\" value=\"{SecurityElement.Escape(password)}\"/>";
 
             content = content.Replace(usernameValue, "");
             content = content.Replace(passwordValue, "");
@@ -380,7 +389,10 @@ namespace ExInspectionSurveyApp.Forms
                     LoginModel.InspectorId = inspectorId;
                     if (Validate != null && Validate == "true") 
                     {
-                        SaveCredentials(txtUser.Text, txtPass.Password);
+                        if (IsRemembered)
+                        {
+                            SaveCredentials(txtUser.Text, txtPass.Password);
+                        }
                         string userRole = responseData.UserRoles[0].Role;
                         var query = "INSERT INTO Login (UserName, Password, Id, Email, InspectorId, Role) VALUES ('" +
                                             SqlText(responseData.username) + "','" +
@@ -541,7 +553,14 @@ namespace ExInspectionSurveyApp.Forms
                             RemoveCredentials(username, password);                          
 
                         }
-                        await LoginApi();
+                        try
+                        {
+                            await LoginApi();
+                        }
+                        catch (Exception ex)
+                        {
+                            MyMessage.Show("Exception", ex.Message, "Error");
+                        }
                         loadingGrid2.Visibility = Visibility.Collapsed;
 
                     }

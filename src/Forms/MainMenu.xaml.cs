@@ -339,7 +339,14 @@ namespace ExInspectionSurveyApp.Forms
         /// </summary>
         public async void GetInspectiorsAPI()
         {
-            await InspectorsApi();
+            try
+            {
+                await InspectorsApi();
+            }
+            catch (Exception ex)
+            {
+                MyMessage.Show("Exception", ex.Message, "Error");
+            }
         }
         #endregion
 

@@ -55,11 +55,11 @@ namespace ExInspectionSurveyApp.Forms
         {
             // Reverse the storyboard after a delay
             DispatcherTimer timer = new DispatcherTimer();
-            // While Checker is 1 the tick does nothing and the timer keeps running, so a
-            // confirmation box closes only through its buttons.
+            // While Checker is 1 the tick does nothing and the timer keeps running until the box
+            // closes, so a confirmation box closes only through its buttons.
             timer.Tick += (s, args) =>
             {
-                if(Checker == 0)
+                if(Checker != 1)
                 { 
                 ReverseAnimation();
                 timer.Stop();
@@ -67,6 +67,7 @@ namespace ExInspectionSurveyApp.Forms
             };
             timer.Interval = TimeSpan.FromSeconds(1); // Delay before reversing animation
             timer.Start();
+            Closed += (s, args) => timer.Stop();
         }
 
         private void ReverseAnimation()
