@@ -173,7 +173,7 @@ namespace ExInspectionSurveyApp
                     OleDbDataAdapter ad = new OleDbDataAdapter(@"select * from [" + ExcelTab + "$]", cn);
                     ad.Fill(ds);
                 }
-                catch (Exception ex) { }
+                catch (Exception ex) { throw new Exception(ex.Message); }
             }
 
             return ds;
@@ -196,6 +196,7 @@ namespace ExInspectionSurveyApp
                 }
                 catch (Exception ex)
                 {
+                    throw new Exception(ex.Message);
                 }
             }
 

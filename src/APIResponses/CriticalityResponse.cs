@@ -41,8 +41,8 @@ namespace ExInspectionSurveyApp.APIResponses
             {
                 connection.Open();
                 string selectCommand = $"SELECT CriticalityId, CriticalityName, ColorCode, ColorHexCode FROM Criticality";
-                var command = new SQLiteCommand(selectCommand, connection);
-                var reader = command.ExecuteReader();
+                using var command = new SQLiteCommand(selectCommand, connection);
+                using var reader = command.ExecuteReader();
                 while (reader.Read())
                 {
                     // All four columns must be non-NULL, because GetInt32 and GetString throw on

@@ -29,7 +29,7 @@ namespace ExInspectionSurveyApp.APIResponses
 
         public class Root
         {
-            public ObservableCollection<ExCatNumberResponse.ExCatNumberList> ExPassFailList { get; set; }
+            public ObservableCollection<ExPassFailList> ExPassFailList { get; set; }
             public bool IsAdminUser { get; set; }
             public int TotalRecords { get; set; }
             public int Id { get; set; }

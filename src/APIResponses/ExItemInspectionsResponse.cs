@@ -46,7 +46,7 @@ namespace ExInspectionSurveyApp.APIResponses
                     cmd.Parameters.AddWithValue("@InspectionId", syncId);
                 }
 
-                SQLiteDataReader reader = cmd.ExecuteReader();
+                using SQLiteDataReader reader = cmd.ExecuteReader();
                 while (reader.Read())
                 {
                     path = reader["PicturePath"].ToString();

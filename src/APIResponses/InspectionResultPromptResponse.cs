@@ -21,8 +21,8 @@ namespace ExInspectionSurveyApp.APIResponses
             using (SQLiteConnection connection = new SQLiteConnection(DataAccess.Connection.ConnectionString))
             {
                 connection.Open();
-                SQLiteCommand cmd = new SQLiteCommand("SELECT * FROM InspectionResultOption", connection);
-                SQLiteDataReader reader = cmd.ExecuteReader();
+                using SQLiteCommand cmd = new SQLiteCommand("SELECT * FROM InspectionResultOption", connection);
+                using SQLiteDataReader reader = cmd.ExecuteReader();
                 while (reader.Read())
                 {
                     // The option id is assigned before the flags. Initializer assignments run in

@@ -72,9 +72,10 @@ namespace ExInspectionSurveyApp.HelperMethods
 
             catch (Exception ex)
             {
-                // The exception is shown and then swallowed. The returned Task completes normally,
-                // so an awaiting caller cannot tell that some keys were left unchanged.
+                // The exception is shown and passed on, so an awaiting caller knows that some keys
+                // were left unchanged.
                 MessageBox.Show("Error updating ItemTypeId in database: " + ex.Message);
+                throw;
             }
 
 
@@ -120,6 +121,7 @@ namespace ExInspectionSurveyApp.HelperMethods
             catch (Exception ex)
             {
                 MessageBox.Show("Error updating ExCerId in database: " + ex.Message);
+                throw;
             }
 
 
@@ -166,6 +168,7 @@ namespace ExInspectionSurveyApp.HelperMethods
             catch (Exception ex)
             {
                 MessageBox.Show("Error updating ExCerId in database: " + ex.Message);
+                throw;
             }
 
 
@@ -209,6 +212,7 @@ namespace ExInspectionSurveyApp.HelperMethods
             catch (Exception ex)
             {
                 MessageBox.Show("Error updating ExPictureId in database: " + ex.Message);
+                throw;
             }
 
         }
@@ -248,6 +252,7 @@ namespace ExInspectionSurveyApp.HelperMethods
             catch (Exception ex)
             {
                 MessageBox.Show("Error updating ExPictureId in database: " + ex.Message);
+                throw;
             }
 
         }
@@ -287,6 +292,7 @@ namespace ExInspectionSurveyApp.HelperMethods
             catch (Exception ex)
             {
                 MessageBox.Show("Error updating ExPictureId in database: " + ex.Message);
+                throw;
             }
 
         }
@@ -326,6 +332,7 @@ namespace ExInspectionSurveyApp.HelperMethods
             catch (Exception ex)
             {
                 MessageBox.Show("Error updating ExPictureId in database: " + ex.Message);
+                throw;
             }
 
         }
@@ -365,6 +372,7 @@ namespace ExInspectionSurveyApp.HelperMethods
             catch (Exception ex)
             {
                 MessageBox.Show("Error updating ExPictureId in database: " + ex.Message);
+                throw;
             }
 
         }
@@ -404,6 +412,7 @@ namespace ExInspectionSurveyApp.HelperMethods
             catch (Exception ex)
             {
                 MessageBox.Show("Error updating ExPictureId in database: " + ex.Message);
+                throw;
             }
 
         }
@@ -443,6 +452,7 @@ namespace ExInspectionSurveyApp.HelperMethods
             catch (Exception ex)
             {
                 MessageBox.Show("Error updating ExCerId in database: " + ex.Message);
+                throw;
             }
 
 
@@ -485,6 +495,7 @@ namespace ExInspectionSurveyApp.HelperMethods
             catch (Exception ex)
             {
                 MessageBox.Show("Error updating ExCerId in database: " + ex.Message);
+                throw;
             }
 
 
@@ -528,6 +539,7 @@ namespace ExInspectionSurveyApp.HelperMethods
             catch (Exception ex)
             {
                 MessageBox.Show("Error updating ExCerId in database: " + ex.Message);
+                throw;
             }
 
 
@@ -570,6 +582,7 @@ namespace ExInspectionSurveyApp.HelperMethods
             catch (Exception ex)
             {
                 MessageBox.Show("Error updating ExCerId in database: " + ex.Message);
+                throw;
             }
 
 
@@ -613,6 +626,7 @@ namespace ExInspectionSurveyApp.HelperMethods
             catch (Exception ex)
             {
                 MessageBox.Show("Error updating ExCerId in database: " + ex.Message);
+                throw;
             }
 
 

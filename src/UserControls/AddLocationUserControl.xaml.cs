@@ -173,13 +173,25 @@ namespace ExInspectionSurveyApp.UserControls
         private async void saveRigLocationBtn_Click(object sender, RoutedEventArgs e)
         {
             loadingGrid.Visibility = Visibility.Visible;
-            await SaveLocation();
-            MyMessage.Show("Success", "New Location Added Successfully!", "Ok");
-            Window.GetWindow(this).Close();
+            try
+            {
+                if (await SaveLocation())
+                {
+                    MyMessage.Show("Success", "New Location Added Successfully!", "Ok");
+                    Window.GetWindow(this).Close();
+                }
+            }
+            catch (Exception ex)
+            {
+                MyMessage.Show("Exception", ex.Message, "Error");
+            }
             loadingGrid.Visibility = Visibility.Collapsed;
         }
 
-        private async Task SaveLocation()
+        /// <summary>
+        /// Returns true only when the server has taken the location and it is stored locally.
+        /// </summary>
+        private async Task<bool> SaveLocation()
         {
             var now = DateTime.Now;
             var userId = LoginModel.ID;
@@ -190,7 +202,7 @@ namespace ExInspectionSurveyApp.UserControls
             if (string.IsNullOrWhiteSpace(locationName))
             {
                 MessageBox.Show("Please Enter a Location Name.");
-                return;
+                return false;
             }
 
             var exIpName = new
@@ -251,6 +263,7 @@ namespace ExInspectionSurveyApp.UserControls
                         await ExLocationsAPI();
                         RefreshLocationComboBox();
                         SomeMethod();
+                        return true;
                     }
                 }
                 else
@@ -258,14 +271,13 @@ namespace ExInspectionSurveyApp.UserControls
                     MessageBox.Show($"Error: {response.StatusCode} - {response.ReasonPhrase}");
                 }
             }
+            return false;
         }
 
         private async Task ExLocationsAPI()
         {
             FetchData fetchData = new FetchData();
 
-            // Clear existing records in the database
-            ClearDataBase.DeleteTable("ExLocations");
             int Number = 0;
             // Construct the API URL with query parameters from filters
 
@@ -282,6 +294,8 @@ namespace ExInspectionSurveyApp.UserControls
                     APIResponses.LocationResponse.Root zoneResponse = JsonConvert.DeserializeObject<APIResponses.LocationResponse.Root>(responseContent);
                     if (zoneResponse != null && zoneResponse.LocationList != null)
                     {
+                        // Clear existing records in the database
+                        ClearDataBase.DeleteTable("ExLocations");
                         foreach (APIResponses.LocationResponse.LocationsList location in zoneResponse.LocationList)
                         {
 

@@ -122,7 +122,7 @@ namespace ExInspectionSurveyApp.UserControls
             }
             else
             {
-                Manufactures.Clear();
+                ManufacturersListBox.Items.Clear();
             }
         }
         private void PopulateManufacturersForListBox(int itemTypeId)
@@ -184,17 +184,14 @@ namespace ExInspectionSurveyApp.UserControls
         }
         private async Task ExItemTypeManufacturerAPI()
         {
-            // The table is emptied before the request is made. A failed status or an empty
-            // response leaves ItemTypeManufacturer with no rows until the next successful
-            // download.
-            ClearDataBase.DeleteTable("ItemTypeManufacturer");
+            // The table is emptied only once the reply holds the list. A failed status, an empty
+            // response or a network exception leaves the stored rows as they were.
             int Number = 0;
             string apiUrl = Properties.Settings.Default.IP + "/api/itemTypeManufacturer/getAllItemTypesManufacturer";
 
             using (var httpClient = new HttpClient())
             {
-                // Network exceptions are not caught here and propagate to the awaiting save, after
-                // the table has already been emptied.
+                // Network exceptions are not caught here and propagate to the awaiting save.
                 HttpResponseMessage response = await httpClient.GetAsync(apiUrl);
                 if (response.IsSuccessStatusCode)
                 {
@@ -205,11 +202,12 @@ namespace ExInspectionSurveyApp.UserControls
 
                     if (itemTypeResponse != null && itemTypeResponse.ItemType_M_List != null)
                     {
+                        ClearDataBase.DeleteTable("ItemTypeManufacturer");
                         foreach (var manufacturer in itemTypeResponse.ItemType_M_List)
                         {
                             Number++;
-                            string insertQuery = "INSERT INTO ItemTypeManufacturer (ItemTypeManufactureId, ManufactureId, ManufactureName, ItemTypeId, ItemTypeName) " +
-                                                 "VALUES (@ItemTypeManufactureId, @ManufactureId, @ManufactureName, @ItemTypeId, @ItemTypeName)";
+                            string insertQuery = "INSERT INTO ItemTypeManufacturer (ItemTypeManufactureId, ManufactureId, ManufactureName, ItemTypeId, ItemTypeName, SyncId) " +
+                                                 "VALUES (@ItemTypeManufactureId, @ManufactureId, @ManufactureName, @ItemTypeId, @ItemTypeName, @SyncId)";
 
                             List<SQLiteParameter> paramList = new List<SQLiteParameter>();
                             paramList.Add(new SQLiteParameter("@ItemTypeManufactureId", manufacturer.ItemTypeManufactureId));
@@ -217,8 +215,6 @@ namespace ExInspectionSurveyApp.UserControls
                             paramList.Add(new SQLiteParameter("@ManufactureName", manufacturer.ManufactureName));
                             paramList.Add(new SQLiteParameter("@ItemTypeId", manufacturer.ItemTypeId));
                             paramList.Add(new SQLiteParameter("@ItemTypeName", manufacturer.ItemTypeName));
-                            // The insert text has no @SyncId placeholder, so this value is not
-                            // written.
                             paramList.Add(new SQLiteParameter("@SyncId", manufacturer.SyncId));
                             DataAccess.ExecuteSQLParameterized(insertQuery, paramList);
                         }
@@ -236,26 +232,37 @@ namespace ExInspectionSurveyApp.UserControls
         }
 
         /// <summary>
-        /// The overlay stays visible while the save is awaited. The parent window is closed before
-        /// the overlay is hidden again.
+        /// The overlay stays visible while the save is awaited. On success the parent window is
+        /// closed before the overlay is hidden again; otherwise the popup stays open.
         /// </summary>
         private async void saveItemTypeBtn_Click(object sender, RoutedEventArgs e)
         {
             // Show loading animation
             loadingGrid.Visibility = Visibility.Visible;
 
-            // Perform the save operation asynchronously
-            await SaveManufacture();
-
-            SomeMethod();
-            MyMessage.Show("Success", "New Manufacturer Added Successfully!", "Ok");
-            Window.GetWindow(this)?.Close();
+            try
+            {
+                // Perform the save operation asynchronously
+                if (await SaveManufacture())
+                {
+                    SomeMethod();
+                    MyMessage.Show("Success", "New Manufacturer Added Successfully!", "Ok");
+                    Window.GetWindow(this)?.Close();
+                }
+            }
+            catch (Exception ex)
+            {
+                MyMessage.Show("Exception", ex.Message, "Error");
+            }
 
             // Hide loading animation when the save operation is complete
             loadingGrid.Visibility = Visibility.Hidden;
         }
 
-        private async Task SaveManufacture()
+        /// <summary>
+        /// Returns true once the manufacturer is saved, on the server or, offline, locally.
+        /// </summary>
+        private async Task<bool> SaveManufacture()
         {
             DateTime currentDateTime = DateTime.Now;
             string userId = LoginModel.ID;
@@ -263,17 +270,17 @@ namespace ExInspectionSurveyApp.UserControls
             string newManufacturerName = manufacturerTextBox.Text;
             var selectedItem = CombItemTypes.SelectedItem as ItemTypeList;
 
-            // Either failed check returns without saving, and control goes back to the click
-            // handler.
+            // Either failed check returns false without saving, and control goes back to the
+            // click handler.
             if (selectedItem == null)
             {
                 MessageBox.Show("Please select an item type.");
-                return;
+                return false;
             }
             if (string.IsNullOrWhiteSpace(newManufacturerName))
             {
                 MessageBox.Show("Please enter a manufacturer name.");
-                return;
+                return false;
             }
             // The SyncId is taken before the connectivity check, so both branches insert the row
             // with it. Online, the same value is sent to the server and is what the later
@@ -359,12 +366,13 @@ namespace ExInspectionSurveyApp.UserControls
                         await ExItemTypeManufacturerAPI();
                         int itemTypeId = selectedItem?.ItemTypeID ?? -1;
                         PopulateManufacturersForListBox(itemTypeId);
-
+                        return true;
                     }
                     else
                     {
                         // Handle the error if the request failed
                         MessageBox.Show($"Error: {response.StatusCode} - {response.ReasonPhrase}");
+                        return false;
                     }
                 }
             }
@@ -376,21 +384,25 @@ namespace ExInspectionSurveyApp.UserControls
                     await connection.OpenAsync();
 
                     // Insert new Manufacture into the database
-                    string insertQuery = @"INSERT INTO Manufacture(ManufactureName,SyncId) 
-                               VALUES (@ManufactureName,@SyncId)";
+                    string insertQuery = @"INSERT INTO Manufacture(ManufactureName,ItemtypeId,ItemtypeName,SyncId,SyncStatus) 
+                               VALUES (@ManufactureName,@ItemtypeId,@ItemtypeName,@SyncId,@SyncStatus)";
                     using (SQLiteCommand command = new SQLiteCommand(insertQuery, connection))
                     {
                         // Set parameter values for the new Manufacture
                         command.Parameters.AddWithValue("@ManufactureName", newManufacturerName);
+                        command.Parameters.AddWithValue("@ItemtypeId", selectedItem.ItemTypeID);
+                        command.Parameters.AddWithValue("@ItemtypeName", selectedItem.Name);
                         command.Parameters.AddWithValue("@SyncId", newSyncId);
+                        command.Parameters.AddWithValue("@SyncStatus", "NOT SYNCED");
 
                         await command.ExecuteNonQueryAsync();
                     }
 
-                    // Offline, only the name and SyncId are stored, and no ManufactureId is set
-                    // here.
+                    // Offline, no ManufactureId is set here. The row is stored NOT SYNCED with its
+                    // item type, so the next sync sends it.
                     MyMessage.Show("No Internet", "Manufacture Saved Locally!! ", "OK");
                 }
+                return true;
             }
 
         }

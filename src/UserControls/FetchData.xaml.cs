@@ -2088,7 +2088,7 @@ namespace ExInspectionSurveyApp.UserControls
                     loadingGrid2.Visibility = Visibility.Hidden;
                 }
             }
-            catch(Exception ex) { MessageBox.Show(ex.Message, "Error", MessageBoxButton.OK, MessageBoxImage.Error); }
+            catch(Exception ex) { MessageBox.Show(ex.Message, "Error", MessageBoxButton.OK, MessageBoxImage.Error); loadingGrid2.Visibility = Visibility.Hidden; }
         }
     }
 }
