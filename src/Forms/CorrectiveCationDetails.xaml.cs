@@ -761,9 +761,9 @@ namespace ExInspectionSurveyApp.Forms
             }
             catch (Exception ex)
             {
-                // Every failure inside the try, including HTTP and SQLite errors, ends here with
-                // only console output. The user sees no message, and the window stays open.
-                Console.WriteLine("Exception: " + ex.Message);
+                // Every failure inside the try, including HTTP and SQLite errors, ends here. The
+                // error is shown, and the window stays open.
+                MyMessage.Show("Exception", ex.Message, "Error");
             }
         }
 
@@ -1201,13 +1201,13 @@ namespace ExInspectionSurveyApp.Forms
                 inventoryItemInspections.LoadData();
 
                 string countUploadedItems = "Select * from Corrective_Actions";
-                // The shown view is only swapped when this check returns 1 and the owning window
-                // is a MainMenu.
+                // The shown view is only swapped when this check returns 1 and a MainMenu window
+                // is open.
                 if (DataAccess.DataChecker(countUploadedItems) == 1)
                 {
                     DataTable dt = DataAccess.GetDataTable(countUploadedItems);
 
-                    var mainWindow = Window.GetWindow(this) as MainMenu;
+                    var mainWindow = Application.Current.Windows.OfType<MainMenu>().FirstOrDefault();
                     if (mainWindow != null)
                     {
                         mainWindow.contentControl.Content = inventoryItemInspections;

@@ -185,9 +185,9 @@ namespace ExInspectionSurveyApp.UserControls
                         ColorCode = colorHexCode,
                         ItemTypeName = itemTypeName,
                         SerialNumber = serialNumber,
-                        SyncId = syncId.ToString(),
+                        SyncId = syncId?.ToString(),
 
-                        CorrectiveActionPictures = RetrievePicturesForCorrective(Convert.ToInt32(reader["CarID"]), reader["SyncId"].ToString()),
+                        CorrectiveActionPictures = RetrievePicturesForCorrective(carId, reader["SyncId"].ToString()),
                     });
                 }
             }
@@ -455,6 +455,7 @@ namespace ExInspectionSurveyApp.UserControls
                 }
                 catch (Exception ex)
                 {
+                    loadingGrid2.Visibility = Visibility.Collapsed;
                     AnimatedMessageBox.ShowAnimatedMessageBox("Exception: " + ex.Message);
                 }
             }
@@ -854,9 +855,9 @@ namespace ExInspectionSurveyApp.UserControls
 
 
                 string SyncId = GetExExItemInspectionSyncId(selectedRow.SyncId);
-                // Convert.ToInt32 throws FormatException when the lookup returns an empty string.
-                // The action's inspection sync id must therefore exist and be numeric.
-                string exTagNumber = GetExTagNumberByExItemInspectionId(Convert.ToInt32(SyncId));
+                // An action without a numeric inspection sync id (for example one whose SyncId is
+                // NULL) shows no tag number.
+                string exTagNumber = int.TryParse(SyncId, out int exItemInspectionSyncId) ? GetExTagNumberByExItemInspectionId(exItemInspectionSyncId) : string.Empty;
                 int criticalityId = GetCriticalityId(Convert.ToInt32(selectedRow.SyncId));
 
 
@@ -1050,7 +1051,7 @@ namespace ExInspectionSurveyApp.UserControls
             }
             catch (Exception ex)
             {
-                Console.WriteLine("Exception: " + ex.Message);
+                MyMessage.Show("Exception", ex.Message, "Error");
             }
         }
 
@@ -1260,7 +1261,7 @@ namespace ExInspectionSurveyApp.UserControls
             }
             catch (Exception ex)
             {
-                Console.WriteLine("Exception: " + ex.Message);
+                MyMessage.Show("Exception", ex.Message, "Error");
             }
         }
 
