@@ -146,9 +146,9 @@ namespace ExInspectionSurveyApp.Forms
             using (SQLiteConnection connection = new SQLiteConnection(DataAccess.Connection.ConnectionString))
             {
                 connection.Open();
-                SQLiteCommand command = new SQLiteCommand("SELECT Id, car_pic_ID, carID, LocalCarId, PictureName, PicturePath, CreatedOn, ModifiedOn, CreatedById, ModifiedById, SyncId, IsDeleted, ThumbnailPath, IsUpdated, CarImageBinary, ImageBase64, SyncStatus, CreatedByName, ModifiedByName, ExCorrectiveSyncId FROM Corrective_Actions_Pictures WHERE ExCorrectiveSyncId = @correctiveActionId", connection);
+                using SQLiteCommand command = new SQLiteCommand("SELECT Id, car_pic_ID, carID, LocalCarId, PictureName, PicturePath, CreatedOn, ModifiedOn, CreatedById, ModifiedById, SyncId, IsDeleted, ThumbnailPath, IsUpdated, CarImageBinary, ImageBase64, SyncStatus, CreatedByName, ModifiedByName, ExCorrectiveSyncId FROM Corrective_Actions_Pictures WHERE ExCorrectiveSyncId = @correctiveActionId", connection);
                 command.Parameters.AddWithValue("@correctiveActionId", correctiveActionId);
-                SQLiteDataReader reader = command.ExecuteReader();
+                using SQLiteDataReader reader = command.ExecuteReader();
 
                 while (reader.Read())
                 {
@@ -187,7 +187,7 @@ namespace ExInspectionSurveyApp.Forms
         {
             if (InternetChecker.CheckForInternetConnection())
             {
-                HttpClient client = new HttpClient();
+                using HttpClient client = new HttpClient();
                 string apiUrl = Properties.Settings.Default.IP + "/api/CorrectiveActionPictures/DeleteCorectiveImage";
                 bool allDeleted = true;
 

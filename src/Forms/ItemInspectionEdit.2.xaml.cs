@@ -329,11 +329,11 @@ namespace ExInspectionSurveyApp.Forms
                     paramValue = syncId; // Use ExItemInspectionSyncId if ExItemInspectionId is zero
                 }
 
-                var cmd = new SQLiteCommand(cmdText, conn);
+                using var cmd = new SQLiteCommand(cmdText, conn);
                 // The value is always bound as text, whichever column is being matched.
                 cmd.Parameters.AddWithValue("@InspectionId", paramValue); // Pass the appropriate value
 
-                var reader = cmd.ExecuteReader();
+                using var reader = cmd.ExecuteReader();
 
                 while (reader.Read())
                 {

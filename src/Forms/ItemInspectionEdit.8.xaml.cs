@@ -51,12 +51,12 @@ namespace ExInspectionSurveyApp.Forms
                     query = "SELECT * FROM Corrective_Actions WHERE ExItemInspectionSyncId = @ExItemInspectionId";
                     incpId = syncId.ToString();
                 }
-                var command = new SQLiteCommand(query, connection);
+                using var command = new SQLiteCommand(query, connection);
                 // Both queries use the same parameter name, so this one binding serves either
                 // branch. The id is bound as text, not as an integer.
                 command.Parameters.AddWithValue("@ExItemInspectionId", incpId);
 
-                var reader = command.ExecuteReader();
+                using var reader = command.ExecuteReader();
                 while (reader.Read())
                 {
                     var action = new CorrectiveActionList
