@@ -87,8 +87,12 @@ namespace ExInspectionSurveyApp.Forms
 
             string getObservationText = Observationtxt.Text;
             string getRecommendActions = txtRecommendedActions.Text;
-            // A status must be selected before this runs. The cast throws if SelectedValue is
-            // null, and this line sits outside the try block.
+            // A status must be selected; without one the save stops here, before the cast.
+            if (cmboCorrectiveStatus.SelectedValue == null)
+            {
+                AnimatedMessageBox.ShowAnimatedMessageBox("Observation, Recommendations and Status is mendatory!");
+                return;
+            }
             int selectedStatusId = (int)cmboCorrectiveStatus.SelectedValue;
 
 
@@ -367,6 +371,11 @@ namespace ExInspectionSurveyApp.Forms
                         }
 
                     }
+                    else
+                    {
+                        // A refused save stores nothing locally; the window stays open to try again.
+                        MyMessage.Show("Error", $"{response.StatusCode} - {response.ReasonPhrase}", "Error");
+                    }
                 }
                 else
                 {
@@ -508,9 +517,9 @@ namespace ExInspectionSurveyApp.Forms
             }
             catch (Exception ex)
             {
-                // Any failure, including a failed request or conversion, is only written to the
-                // console. No message is shown and the window stays open.
-                Console.WriteLine("Exception: " + ex.Message);
+                // Any failure, including a failed request or conversion, is shown, and the window
+                // stays open.
+                MyMessage.Show("Exception", ex.Message, "Error");
             }
         }
 

@@ -92,9 +92,20 @@ namespace ExInspectionSurveyApp.Forms
                 return;
             }
             loadingGrid3.Visibility = System.Windows.Visibility.Visible;
-            await SaveLocation();
-            AnimatedMessageBox.ShowAnimatedMessageBox("New Location Added Successfully!");
-            LocationPopup.IsOpen = false;
+            try
+            {
+                // Success is reported and the popup closed only when the location was stored. A
+                // refusal has shown its own message and leaves the popup open.
+                if (await SaveLocation())
+                {
+                    AnimatedMessageBox.ShowAnimatedMessageBox("New Location Added Successfully!");
+                    LocationPopup.IsOpen = false;
+                }
+            }
+            catch (Exception ex)
+            {
+                Classes.MyMessage.Show("Exception", ex.Message, "Error");
+            }
             loadingGrid3.Visibility = System.Windows.Visibility.Hidden;
         }
         private void canclLocationPopup_Click(object sender, RoutedEventArgs e)
@@ -272,7 +283,11 @@ namespace ExInspectionSurveyApp.Forms
         }
 
 
-        private async Task SaveLocation()
+        /// <summary>
+        /// Returns true once the location is stored locally, online after the server accepted it
+        /// or offline as NOT SYNCED. A refused post or an empty reply returns false.
+        /// </summary>
+        private async Task<bool> SaveLocation()
         {
             DateTime currentDateTime = DateTime.Now;
             string createdBy = LoginModel.ID;
@@ -362,7 +377,9 @@ namespace ExInspectionSurveyApp.Forms
                             await ExLocationsAPI();
                             RefreshLocationComboBox();
                             PopulateLocations();
+                            return true;
                         }
+                        Classes.MyMessage.Show("Error", "Location not saved - No Data Found", "Error");
                     }
                     else
                     {
@@ -370,6 +387,7 @@ namespace ExInspectionSurveyApp.Forms
                         MessageBox.Show($"Error: {response.StatusCode} - {response.ReasonPhrase}");
                     }
                 }
+                return false;
             }
             else
             {
@@ -405,7 +423,7 @@ namespace ExInspectionSurveyApp.Forms
                 }
                 AnimatedMessageBox.ShowAnimatedMessageBox("No Internet, Location Saved Locally!! ");
             }
-
+            return true;
 
 
 

@@ -26,326 +26,335 @@ namespace ExInspectionSurveyApp.Forms
         private async void saveItemTypeBtn_Click(object sender, RoutedEventArgs e)
         {
             // The button stays disabled while the save is running. Each early return re-enables
-            // it, and so does the final line.
+            // it, and so does the final line, also after a failure.
             saveItemTypeBtn.IsEnabled = false;
-            // A single timestamp is used so that CreatedOn and ModifiedOn of the new row are
-            // identical.
-            DateTime dateTime = DateTime.Now;
-            string userId = LoginModel.ID;
-            // This holds either the new item type name or the new zone name. Which one depends on
-            // isItemType or isZone.
-            string newWellNumber = txtBoxSaveWell.Text;
-            if (isItemType)
+            try
             {
-                if (InternetChecker.CheckForInternetConnection())
+                // A single timestamp is used so that CreatedOn and ModifiedOn of the new row are
+                // identical.
+                DateTime dateTime = DateTime.Now;
+                string userId = LoginModel.ID;
+                // This holds either the new item type name or the new zone name. Which one depends on
+                // isItemType or isZone.
+                string newWellNumber = txtBoxSaveWell.Text;
+                if (isItemType)
                 {
-                    if (await ItemTypeExistsAsync(newWellNumber))
+                    if (InternetChecker.CheckForInternetConnection())
                     {
-                        AnimatedMessageBox.ShowAnimatedMessageBox("This Item Type number already exists!");
-                        saveItemTypeBtn.IsEnabled = true;
-                        return;
-                    }
-
-                    // Both the online and offline paths reject a blank name, including
-                    // whitespace-only text.
-                    if (string.IsNullOrWhiteSpace(newWellNumber))
-                    {
-                        AnimatedMessageBox.ShowAnimatedMessageBox("Validations, Please enter a Item Type Name.");
-                        saveItemTypeBtn.IsEnabled = true;
-                        return;
-                    }
-
-                    int newSyncId = await GetNextSyncIdForItemTypeAsync(); // Sync ID ko server ko saath bhejne ke liye tayyar karo
-                    var Data = new List<ItemTypeList>
-                    {
-                            new ItemTypeList
-                            {
-                                ItemTypeID = 0,// Item Type ID=0 k ketay or syncs da foran multiple records bytch Insert ho jatay hain.
-                                itemTypeName = newWellNumber, // Yahan naye Item Type ka naam bhejte hain
-                                categoryID = new int[] { 23 }, // Itemtype for well Exdetailservey
-                                categoryTypeId = 17, // Inspection category
-                                categoryTypeName = "Ex Inspection Survey", // Inspection type name
-                                modifiedBy = userId, // User jo modify kar raha hai
-                                syncId = newSyncId.ToString(),
-                                Categories = "Ex Items Register"
-                            }
-                    };
-                    var wellData = new
-                    {
-                        itemTypeJson = Data
-                    };
-                    using (HttpClient httpClient = new HttpClient())
-                    {
-                        string jsonData = JsonConvert.SerializeObject(wellData); // Convert wellData to JSON
-                        string apiUrl = Properties.Settings.Default.IP + "/api/itemTypes/saveItemTypeForMobile"; // API ka endpoint
-
-                        var content = new StringContent(jsonData, Encoding.UTF8, "application/json");
-                        var response = await httpClient.PostAsync(apiUrl, content); // API ko POST request bhejte hain
-
-                        if (response.IsSuccessStatusCode)
+                        if (await ItemTypeExistsAsync(newWellNumber))
                         {
-                            var responseContent = await response.Content.ReadAsStringAsync(); // API se wapas ane wala data read karte hain
-                            AnimatedMessageBox.ShowAnimatedMessageBox("New Item Type Added Successfully!");
+                            AnimatedMessageBox.ShowAnimatedMessageBox("This Item Type number already exists!");
+                            saveItemTypeBtn.IsEnabled = true;
+                            return;
+                        }
 
-                            List<SyncResponse> responseObject = JsonConvert.DeserializeObject<List<SyncResponse>>(responseContent);
-                            // If the server returns an empty list, no local row is written. The
-                            // success message has already been shown, and the popup still closes.
-                            if (responseObject.Count > 0)
-                            {
+                        // Both the online and offline paths reject a blank name, including
+                        // whitespace-only text.
+                        if (string.IsNullOrWhiteSpace(newWellNumber))
+                        {
+                            AnimatedMessageBox.ShowAnimatedMessageBox("Validations, Please enter a Item Type Name.");
+                            saveItemTypeBtn.IsEnabled = true;
+                            return;
+                        }
+
+                        int newSyncId = await GetNextSyncIdForItemTypeAsync(); // Sync ID ko server ko saath bhejne ke liye tayyar karo
+                        var Data = new List<ItemTypeList>
+                        {
+                                new ItemTypeList
                                 {
+                                    ItemTypeID = 0,// Item Type ID=0 k ketay or syncs da foran multiple records bytch Insert ho jatay hain.
+                                    itemTypeName = newWellNumber, // Yahan naye Item Type ka naam bhejte hain
+                                    categoryID = new int[] { 23 }, // Itemtype for well Exdetailservey
+                                    categoryTypeId = 17, // Inspection category
+                                    categoryTypeName = "Ex Inspection Survey", // Inspection type name
+                                    modifiedBy = userId, // User jo modify kar raha hai
+                                    syncId = newSyncId.ToString(),
+                                    Categories = "Ex Items Register"
+                                }
+                        };
+                        var wellData = new
+                        {
+                            itemTypeJson = Data
+                        };
+                        using (HttpClient httpClient = new HttpClient())
+                        {
+                            string jsonData = JsonConvert.SerializeObject(wellData); // Convert wellData to JSON
+                            string apiUrl = Properties.Settings.Default.IP + "/api/itemTypes/saveItemTypeForMobile"; // API ka endpoint
+
+                            var content = new StringContent(jsonData, Encoding.UTF8, "application/json");
+                            var response = await httpClient.PostAsync(apiUrl, content); // API ko POST request bhejte hain
+
+                            if (response.IsSuccessStatusCode)
+                            {
+                                var responseContent = await response.Content.ReadAsStringAsync(); // API se wapas ane wala data read karte hain
+                                AnimatedMessageBox.ShowAnimatedMessageBox("New Item Type Added Successfully!");
+
+                                List<SyncResponse> responseObject = JsonConvert.DeserializeObject<List<SyncResponse>>(responseContent);
+                                // If the server returns an empty list, no local row is written. The
+                                // success message has already been shown, and the popup still closes.
+                                if (responseObject.Count > 0)
+                                {
+                                    {
+                                        using (var connection = new SQLiteConnection(DataAccess.Connection.ConnectionString))
+                                        {
+                                            await connection.OpenAsync();
+
+                                            // ItemTypeID is left out of this insert. The real id comes
+                                            // from the server's EntityId and is written afterwards by
+                                            // UpdateItemTypeIdInDatabase, which finds this row through
+                                            // the same newSyncId. That is why the SyncId sent in the
+                                            // request and the one stored here must be identical.
+                                            string insertQuery = @"INSERT INTO ExItemTypes (ItemTypeName,CategoryID,CategoryTypeId, ModifiedBy, SyncId,Categories,CategoryTypeName,CreatedByName,ModifiedByName,CreatedOn,ModifiedOn, SyncStatus) 
+                                       VALUES (@ItemTypeName, @CategoryID, @CategoryTypeId, @ModifiedBy, @SyncId,@Categories,@CategoryTypeName,@CreatedByName,@ModifiedByName, @CreatedOn, @ModifiedOn, @SyncStatus)";
+
+                                            // Execute the insert query
+                                            using (var command = new SQLiteCommand(insertQuery, connection))
+                                            {
+
+                                                command.Parameters.AddWithValue("@ItemTypeName", newWellNumber); // Assuming newWellNumber is your new Item Type
+                                                command.Parameters.AddWithValue("@CategoryID", 23); // Keep Same
+                                                command.Parameters.AddWithValue("@CategoryTypeId", 17); // Keep Same
+                                                command.Parameters.AddWithValue("@ModifiedBy", userId); // Assuming userId is the user who modified the record
+                                                command.Parameters.AddWithValue("@SyncId", newSyncId.ToString()); // Assuming newSyncId is the sync ID
+                                                command.Parameters.AddWithValue("@Categories", "Ex Items Register"); // Keep Same
+                                                command.Parameters.AddWithValue("@CategoryTypeName", "Ex Inspection Survey"); // Keep Same
+                                                command.Parameters.AddWithValue("@CreatedByName", LoginModel.Username);
+                                                command.Parameters.AddWithValue("@ModifiedByName", LoginModel.Username);
+                                                command.Parameters.AddWithValue("@CreatedOn", dateTime); // Assuming dateTime is DateTime.Now
+                                                command.Parameters.AddWithValue("@ModifiedOn", dateTime); // Assuming dateTime is DateTime.Now
+                                                command.Parameters.AddWithValue("@SyncStatus", "SYNCED");
+
+                                                await command.ExecuteNonQueryAsync();
+
+                                            }
+                                        }
+
+                                    }
+                                    var well = responseObject[0];
+                                    int entityId = well.EntityId;
+                                    // Only the first response entry is used, because the request
+                                    // carries exactly one item type. UpdateItemTypeIdInDatabase is
+                                    // async void and cannot be awaited, so its failures are reported
+                                    // inside it rather than here.
+                                    UpdateItemTypeIdInDatabase(well.SyncId, entityId); // Update Item Type ID if different or equal both cases
+                                    await BindExItemTypesToComboBox();
+                                }
+                                AddItemTypePopup.IsOpen = false; // Popup close karna
+                            }
+                            else
+                            {
+                                // On a non-success status nothing is stored locally and the popup
+                                // stays open. The method then falls through to re-enable the button at
+                                // the end.
+                                MessageBox.Show($"Error: {response.StatusCode} - {response.ReasonPhrase}");
+                            }
+                        }
+                    }
+                    else
+                    {
+
+
+                        // Offline, the SyncId comes only from local rows. The record is marked NOT
+                        // SYNCED and keeps ItemTypeID 0 until it is matched to a server id.
+                        int newSyncId = await GetNextSyncIdForItemTypeAsync();
+                        if (await ItemTypeExistsAsync(newWellNumber))
+                        {
+                            AnimatedMessageBox.ShowAnimatedMessageBox("This Item Type number already exists!");
+                            saveItemTypeBtn.IsEnabled = true;
+                            return;
+                        }
+                        if (string.IsNullOrWhiteSpace(newWellNumber))
+                        {
+                            AnimatedMessageBox.ShowAnimatedMessageBox("Validations, Please enter a Item Type Name.");
+                            saveItemTypeBtn.IsEnabled = true;
+                            return;
+                        }
+
+                        // No internet, toh data offline mode mein save karo
+
+                        using (var connection = new SQLiteConnection(DataAccess.Connection.ConnectionString))
+                        {
+                            await connection.OpenAsync();
+                            string insertQuery = @"INSERT INTO ExItemTypes (ItemTypeID,ItemTypeName,CategoryID,CategoryTypeId, ModifiedBy, SyncId,Categories,CategoryTypeName,CreatedByName,ModifiedByName,CreatedOn,ModifiedOn, SyncStatus) 
+                                       VALUES (@ItemTypeID, @ItemTypeName, @CategoryID, @CategoryTypeId, @ModifiedBy, @SyncId,@Categories,@CategoryTypeName,@CreatedByName,@ModifiedByName, @CreatedOn, @ModifiedOn, @SyncStatus)";
+
+                            // Execute the insert query
+                            using (var command = new SQLiteCommand(insertQuery, connection))
+                            {
+                                command.Parameters.AddWithValue("@ItemTypeID", 0); // Item Type ID=0 k ketay or syncs da foran multiple records bytch Insert ho jatay hain.
+                                command.Parameters.AddWithValue("@ItemTypeName", newWellNumber); // Assuming newWellNumberin (Item Type Name) your new Item Type
+                                command.Parameters.AddWithValue("@CategoryID", 23); // Keep Same
+                                command.Parameters.AddWithValue("@CategoryTypeId", 17); // Keep Same
+                                command.Parameters.AddWithValue("@ModifiedBy", userId); // Assuming userId is the user who modified the record
+                                command.Parameters.AddWithValue("@SyncId", newSyncId.ToString()); // Assuming newSyncId is the sync ID
+                                command.Parameters.AddWithValue("@Categories", "Ex Items Register"); // Keep Same
+                                command.Parameters.AddWithValue("@CategoryTypeName", "Ex Inspection Survey"); // Keep Same
+                                command.Parameters.AddWithValue("@CreatedByName", LoginModel.Username);
+                                command.Parameters.AddWithValue("@ModifiedByName", LoginModel.Username);
+                                command.Parameters.AddWithValue("@CreatedOn", dateTime); // Assuming dateTime is DateTime.Now
+                                command.Parameters.AddWithValue("@ModifiedOn", dateTime); // Assuming dateTime is DateTime.Now
+                                command.Parameters.AddWithValue("@SyncStatus", "NOT SYNCED"); // Assuming "NOT SYNCED" as the sync status
+
+                                await command.ExecuteNonQueryAsync(); // Insert the new Item Type into the database
+
+                            }
+                            await BindExItemTypesToComboBox(); // ComboBox update karna
+                            AddItemTypePopup.IsOpen = false; // Popup close karna
+                        }
+
+                        AnimatedMessageBox.ShowAnimatedMessageBox("No Internet, Item Type Saved Locally");
+                    }
+                }
+
+                else if (isZone)
+                {
+                    if (InternetChecker.CheckForInternetConnection())
+                    {
+                        if (string.IsNullOrWhiteSpace(newWellNumber))
+                        {
+                            AnimatedMessageBox.ShowAnimatedMessageBox("Validations, Please Enter a Zone Name.");
+                            saveItemTypeBtn.IsEnabled = true;
+                            return;
+                        }
+                        FetchData data = new FetchData();
+                        // Convert.ToInt32 turns a null SelectedValue into 0, so a zone saved with no
+                        // rig selected gets RigID 0.
+                        int rigId = Convert.ToInt32(data.CmboRig.SelectedValue);
+                        int newSyncId = await helperClass.GetNextSyncIdAsyncForExZones(); // Sync ID ko server ko saath bhejne ke liye tayyar karo
+                        var zoneList = new List<ExInspectionZoneList>
+                        {
+                                new ExInspectionZoneList
+                                {
+                                    ZoneID = 0,// Zone ID=0 k ketay or syncs da foran multiple records bytch Insert ho jatay hain.
+                                    ZoneName = newWellNumber, // Yahan naye Zone ka naam bhejte hain
+                                    SyncId = newSyncId.ToString(),
+                                    RigID =rigId,
+                                    ZoneOrder = 1,
+                                    CreatedBy =userId ,
+                                    CreatedOn = dateTime,
+                                    ModifiedBy = userId,
+                                    ModifiedOn = dateTime,
+                                    ModifiedById = userId,
+                                    CreatedById = userId,
+                                }
+                        };
+                        var wellData = new
+                        {
+                            zoneJson = zoneList
+                        };
+                        using (HttpClient httpClient = new HttpClient())
+                        {
+                            string jsonData = JsonConvert.SerializeObject(wellData); // Convert wellData to JSON
+                            string apiUrl = Properties.Settings.Default.IP + "/api/ExInspectionZones/SaveExInspectionZone"; // API ka endpoint
+
+                            var content = new StringContent(jsonData, Encoding.UTF8, "application/json");
+                            var response = await httpClient.PostAsync(apiUrl, content); // API ko POST request bhejte hain
+
+                            if (response.IsSuccessStatusCode)
+                            {
+                                var responseContent = await response.Content.ReadAsStringAsync(); // API se wapas ane wala data read karte hain
+                                AnimatedMessageBox.ShowAnimatedMessageBox("New Zone Added Successfully!");
+
+                                List<SyncResponse> responseObject = JsonConvert.DeserializeObject<List<SyncResponse>>(responseContent);
+                                if (responseObject.Count > 0)
+                                {
+                                    // As with item types, ZoneID is omitted here.
+                                    // UpdateZoneIdInDatabase then sets it from the server's EntityId,
+                                    // matched on SyncId.
                                     using (var connection = new SQLiteConnection(DataAccess.Connection.ConnectionString))
                                     {
                                         await connection.OpenAsync();
 
-                                        // ItemTypeID is left out of this insert. The real id comes
-                                        // from the server's EntityId and is written afterwards by
-                                        // UpdateItemTypeIdInDatabase, which finds this row through
-                                        // the same newSyncId. That is why the SyncId sent in the
-                                        // request and the one stored here must be identical.
-                                        string insertQuery = @"INSERT INTO ExItemTypes (ItemTypeName,CategoryID,CategoryTypeId, ModifiedBy, SyncId,Categories,CategoryTypeName,CreatedByName,ModifiedByName,CreatedOn,ModifiedOn, SyncStatus) 
-                                   VALUES (@ItemTypeName, @CategoryID, @CategoryTypeId, @ModifiedBy, @SyncId,@Categories,@CategoryTypeName,@CreatedByName,@ModifiedByName, @CreatedOn, @ModifiedOn, @SyncStatus)";
+                                        string insertQuery = @"INSERT INTO ExInspectionZone (ZoneName,RigID, ZoneOrder,  CreatedBy, CreatedOn, ModifiedBy, ModifiedOn, SyncId, CreatedById, ModifiedById, SyncStatus) 
+                                       VALUES (@ZoneName, @RigID, @ZoneOrder, @CreatedBy, @CreatedOn, @ModifiedBy, @ModifiedOn, @SyncId, @CreatedById, @ModifiedById, @SyncStatus)";
+
 
                                         // Execute the insert query
                                         using (var command = new SQLiteCommand(insertQuery, connection))
                                         {
-
-                                            command.Parameters.AddWithValue("@ItemTypeName", newWellNumber); // Assuming newWellNumber is your new Item Type
-                                            command.Parameters.AddWithValue("@CategoryID", 23); // Keep Same
-                                            command.Parameters.AddWithValue("@CategoryTypeId", 17); // Keep Same
-                                            command.Parameters.AddWithValue("@ModifiedBy", userId); // Assuming userId is the user who modified the record
-                                            command.Parameters.AddWithValue("@SyncId", newSyncId.ToString()); // Assuming newSyncId is the sync ID
-                                            command.Parameters.AddWithValue("@Categories", "Ex Items Register"); // Keep Same
-                                            command.Parameters.AddWithValue("@CategoryTypeName", "Ex Inspection Survey"); // Keep Same
-                                            command.Parameters.AddWithValue("@CreatedByName", LoginModel.Username);
-                                            command.Parameters.AddWithValue("@ModifiedByName", LoginModel.Username);
+                                            command.Parameters.AddWithValue("@ZoneName", newWellNumber);
+                                            command.Parameters.AddWithValue("@RigID", rigId);
+                                            command.Parameters.AddWithValue("@ZoneOrder", 1);
+                                            command.Parameters.AddWithValue("@CreatedBy", userId); // Assuming userId is the user who created the record
                                             command.Parameters.AddWithValue("@CreatedOn", dateTime); // Assuming dateTime is DateTime.Now
+                                            command.Parameters.AddWithValue("@ModifiedBy", userId);
                                             command.Parameters.AddWithValue("@ModifiedOn", dateTime); // Assuming dateTime is DateTime.Now
+                                            command.Parameters.AddWithValue("@SyncId", newSyncId);
+                                            command.Parameters.AddWithValue("@CreatedById", userId);   // Keep Same
+                                            command.Parameters.AddWithValue("@ModifiedById", userId); // Keep Same
                                             command.Parameters.AddWithValue("@SyncStatus", "SYNCED");
 
-                                            await command.ExecuteNonQueryAsync();
+                                            await command.ExecuteNonQueryAsync(); // Insert the new Zone into the database
 
                                         }
                                     }
+                                    var well = responseObject[0];
+                                    int entityId = well.EntityId;
+                                    helperClass.UpdateZoneIdInDatabase(well.SyncId, entityId); // Update Zone ID if different or equal both cases
+                                    await BindZonesToComboBox();
 
                                 }
-                                var well = responseObject[0];
-                                int entityId = well.EntityId;
-                                // Only the first response entry is used, because the request
-                                // carries exactly one item type. UpdateItemTypeIdInDatabase is
-                                // async void and cannot be awaited, so its failures are reported
-                                // inside it rather than here.
-                                UpdateItemTypeIdInDatabase(well.SyncId, entityId); // Update Item Type ID if different or equal both cases
-                                await BindExItemTypesToComboBox();
+                                AddItemTypePopup.IsOpen = false; // Popup close karna
                             }
+                            else
+                            {
+                                MessageBox.Show($"Error: {response.StatusCode} - {response.ReasonPhrase}");
+                            }
+                        }
+                    }
+                    else
+                    {
+                        FetchData data = new FetchData();
+                        int rigId = Convert.ToInt32(data.CmboRig.SelectedValue);
+                        int newSyncId = await helperClass.GetNextSyncIdAsyncForExZones();
+                        if (string.IsNullOrWhiteSpace(newWellNumber))
+                        {
+                            AnimatedMessageBox.ShowAnimatedMessageBox("Validations, Please Enter a Zone Name.");
+                            saveItemTypeBtn.IsEnabled = true;
+                            return;
+                        }
+
+                        // No internet, toh data offline mode mein save karo
+
+                        using (var connection = new SQLiteConnection(DataAccess.Connection.ConnectionString))
+                        {
+                            await connection.OpenAsync();
+                            string insertQuery = @"INSERT INTO ExInspectionZone (ZoneID,ZoneName,RigID, ZoneOrder,  CreatedBy, CreatedOn, ModifiedBy, ModifiedOn, SyncId, CreatedById, ModifiedById, SyncStatus) 
+                                       VALUES (@ZoneID,@ZoneName, @RigID, @ZoneOrder, @CreatedBy, @CreatedOn, @ModifiedBy, @ModifiedOn, @SyncId, @CreatedById, @ModifiedById, @SyncStatus)";
+
+
+                            // Execute the insert query
+                            using (var command = new SQLiteCommand(insertQuery, connection))
+                            {
+                                command.Parameters.AddWithValue("@ZoneID", 0); // Zone ID=0 k ketay or syncs da foran multiple records bytch Insert ho jatay hain.
+                                command.Parameters.AddWithValue("@ZoneName",newWellNumber);
+                                command.Parameters.AddWithValue("@RigID", rigId);
+                                command.Parameters.AddWithValue("@ZoneOrder", 1);
+                                command.Parameters.AddWithValue("@CreatedBy", userId); // Assuming userId is the user who created the record
+                                command.Parameters.AddWithValue("@CreatedOn", dateTime); // Assuming dateTime is DateTime.Now
+                                command.Parameters.AddWithValue("@ModifiedBy",userId);
+                                command.Parameters.AddWithValue("@ModifiedOn", dateTime); // Assuming dateTime is DateTime.Now
+                                command.Parameters.AddWithValue("@SyncId",  newSyncId);
+                                command.Parameters.AddWithValue("@CreatedById",  userId);   // Keep Same
+                                command.Parameters.AddWithValue("@ModifiedById", userId); // Keep Same
+                                command.Parameters.AddWithValue("@SyncStatus", "NOT SYNCED"); // Assuming "NOT SYNCED" as the sync status
+
+                                await command.ExecuteNonQueryAsync(); // Insert the new Zone into the database
+
+                            }
+                            await BindZonesToComboBox(); // ComboBox update karna
                             AddItemTypePopup.IsOpen = false; // Popup close karna
                         }
-                        else
-                        {
-                            // On a non-success status nothing is stored locally and the popup
-                            // stays open. The method then falls through to re-enable the button at
-                            // the end.
-                            MessageBox.Show($"Error: {response.StatusCode} - {response.ReasonPhrase}");
-                        }
+
+                        AnimatedMessageBox.ShowAnimatedMessageBox("No Internet, Zone Saved Locally");
                     }
-                }
-                else
-                {
-
-
-                    // Offline, the SyncId comes only from local rows. The record is marked NOT
-                    // SYNCED and keeps ItemTypeID 0 until it is matched to a server id.
-                    int newSyncId = await GetNextSyncIdForItemTypeAsync();
-                    if (await ItemTypeExistsAsync(newWellNumber))
-                    {
-                        AnimatedMessageBox.ShowAnimatedMessageBox("This Item Type number already exists!");
-                        saveItemTypeBtn.IsEnabled = true;
-                        return;
-                    }
-                    if (string.IsNullOrWhiteSpace(newWellNumber))
-                    {
-                        AnimatedMessageBox.ShowAnimatedMessageBox("Validations, Please enter a Item Type Name.");
-                        saveItemTypeBtn.IsEnabled = true;
-                        return;
-                    }
-
-                    // No internet, toh data offline mode mein save karo
-
-                    using (var connection = new SQLiteConnection(DataAccess.Connection.ConnectionString))
-                    {
-                        await connection.OpenAsync();
-                        string insertQuery = @"INSERT INTO ExItemTypes (ItemTypeID,ItemTypeName,CategoryID,CategoryTypeId, ModifiedBy, SyncId,Categories,CategoryTypeName,CreatedByName,ModifiedByName,CreatedOn,ModifiedOn, SyncStatus) 
-                                   VALUES (@ItemTypeID, @ItemTypeName, @CategoryID, @CategoryTypeId, @ModifiedBy, @SyncId,@Categories,@CategoryTypeName,@CreatedByName,@ModifiedByName, @CreatedOn, @ModifiedOn, @SyncStatus)";
-
-                        // Execute the insert query
-                        using (var command = new SQLiteCommand(insertQuery, connection))
-                        {
-                            command.Parameters.AddWithValue("@ItemTypeID", 0); // Item Type ID=0 k ketay or syncs da foran multiple records bytch Insert ho jatay hain.
-                            command.Parameters.AddWithValue("@ItemTypeName", newWellNumber); // Assuming newWellNumberin (Item Type Name) your new Item Type
-                            command.Parameters.AddWithValue("@CategoryID", 23); // Keep Same
-                            command.Parameters.AddWithValue("@CategoryTypeId", 17); // Keep Same
-                            command.Parameters.AddWithValue("@ModifiedBy", userId); // Assuming userId is the user who modified the record
-                            command.Parameters.AddWithValue("@SyncId", newSyncId.ToString()); // Assuming newSyncId is the sync ID
-                            command.Parameters.AddWithValue("@Categories", "Ex Items Register"); // Keep Same
-                            command.Parameters.AddWithValue("@CategoryTypeName", "Ex Inspection Survey"); // Keep Same
-                            command.Parameters.AddWithValue("@CreatedByName", LoginModel.Username);
-                            command.Parameters.AddWithValue("@ModifiedByName", LoginModel.Username);
-                            command.Parameters.AddWithValue("@CreatedOn", dateTime); // Assuming dateTime is DateTime.Now
-                            command.Parameters.AddWithValue("@ModifiedOn", dateTime); // Assuming dateTime is DateTime.Now
-                            command.Parameters.AddWithValue("@SyncStatus", "NOT SYNCED"); // Assuming "NOT SYNCED" as the sync status
-
-                            await command.ExecuteNonQueryAsync(); // Insert the new Item Type into the database
-
-                        }
-                        await BindExItemTypesToComboBox(); // ComboBox update karna
-                        AddItemTypePopup.IsOpen = false; // Popup close karna
-                    }
-
-                    AnimatedMessageBox.ShowAnimatedMessageBox("No Internet, Item Type Saved Locally");
                 }
             }
-
-            else if (isZone)
+            catch (Exception ex)
             {
-                if (InternetChecker.CheckForInternetConnection())
-                {
-                    if (string.IsNullOrWhiteSpace(newWellNumber))
-                    {
-                        AnimatedMessageBox.ShowAnimatedMessageBox("Validations, Please Enter a Zone Name.");
-                        saveItemTypeBtn.IsEnabled = true;
-                        return;
-                    }
-                    FetchData data = new FetchData();
-                    // Convert.ToInt32 turns a null SelectedValue into 0, so a zone saved with no
-                    // rig selected gets RigID 0.
-                    int rigId = Convert.ToInt32(data.CmboRig.SelectedValue);
-                    int newSyncId = await helperClass.GetNextSyncIdAsyncForExZones(); // Sync ID ko server ko saath bhejne ke liye tayyar karo
-                    var zoneList = new List<ExInspectionZoneList>
-                    {
-                            new ExInspectionZoneList
-                            {
-                                ZoneID = 0,// Zone ID=0 k ketay or syncs da foran multiple records bytch Insert ho jatay hain.
-                                ZoneName = newWellNumber, // Yahan naye Zone ka naam bhejte hain
-                                SyncId = newSyncId.ToString(),
-                                RigID =rigId,
-                                ZoneOrder = 1,
-                                CreatedBy =userId ,
-                                CreatedOn = dateTime,
-                                ModifiedBy = userId,
-                                ModifiedOn = dateTime,
-                                ModifiedById = userId,
-                                CreatedById = userId,
-                            }
-                    };
-                    var wellData = new
-                    {
-                        zoneJson = zoneList
-                    };
-                    using (HttpClient httpClient = new HttpClient())
-                    {
-                        string jsonData = JsonConvert.SerializeObject(wellData); // Convert wellData to JSON
-                        string apiUrl = Properties.Settings.Default.IP + "/api/ExInspectionZones/SaveExInspectionZone"; // API ka endpoint
-
-                        var content = new StringContent(jsonData, Encoding.UTF8, "application/json");
-                        var response = await httpClient.PostAsync(apiUrl, content); // API ko POST request bhejte hain
-
-                        if (response.IsSuccessStatusCode)
-                        {
-                            var responseContent = await response.Content.ReadAsStringAsync(); // API se wapas ane wala data read karte hain
-                            AnimatedMessageBox.ShowAnimatedMessageBox("New Zone Added Successfully!");
-
-                            List<SyncResponse> responseObject = JsonConvert.DeserializeObject<List<SyncResponse>>(responseContent);
-                            if (responseObject.Count > 0)
-                            {
-                                // As with item types, ZoneID is omitted here.
-                                // UpdateZoneIdInDatabase then sets it from the server's EntityId,
-                                // matched on SyncId.
-                                using (var connection = new SQLiteConnection(DataAccess.Connection.ConnectionString))
-                                {
-                                    await connection.OpenAsync();
-
-                                    string insertQuery = @"INSERT INTO ExInspectionZone (ZoneName,RigID, ZoneOrder,  CreatedBy, CreatedOn, ModifiedBy, ModifiedOn, SyncId, CreatedById, ModifiedById, SyncStatus) 
-                                   VALUES (@ZoneName, @RigID, @ZoneOrder, @CreatedBy, @CreatedOn, @ModifiedBy, @ModifiedOn, @SyncId, @CreatedById, @ModifiedById, @SyncStatus)";
-
-
-                                    // Execute the insert query
-                                    using (var command = new SQLiteCommand(insertQuery, connection))
-                                    {
-                                        command.Parameters.AddWithValue("@ZoneName", newWellNumber);
-                                        command.Parameters.AddWithValue("@RigID", rigId);
-                                        command.Parameters.AddWithValue("@ZoneOrder", 1);
-                                        command.Parameters.AddWithValue("@CreatedBy", userId); // Assuming userId is the user who created the record
-                                        command.Parameters.AddWithValue("@CreatedOn", dateTime); // Assuming dateTime is DateTime.Now
-                                        command.Parameters.AddWithValue("@ModifiedBy", userId);
-                                        command.Parameters.AddWithValue("@ModifiedOn", dateTime); // Assuming dateTime is DateTime.Now
-                                        command.Parameters.AddWithValue("@SyncId", newSyncId);
-                                        command.Parameters.AddWithValue("@CreatedById", userId);   // Keep Same
-                                        command.Parameters.AddWithValue("@ModifiedById", userId); // Keep Same
-                                        command.Parameters.AddWithValue("@SyncStatus", "SYNCED");
-
-                                        await command.ExecuteNonQueryAsync(); // Insert the new Zone into the database
-
-                                    }
-                                }
-                                var well = responseObject[0];
-                                int entityId = well.EntityId;
-                                helperClass.UpdateZoneIdInDatabase(well.SyncId, entityId); // Update Zone ID if different or equal both cases
-                                await BindZonesToComboBox();
-
-                            }
-                            AddItemTypePopup.IsOpen = false; // Popup close karna
-                        }
-                        else
-                        {
-                            MessageBox.Show($"Error: {response.StatusCode} - {response.ReasonPhrase}");
-                        }
-                    }
-                }
-                else
-                {
-                    FetchData data = new FetchData();
-                    int rigId = Convert.ToInt32(data.CmboRig.SelectedValue);
-                    int newSyncId = await helperClass.GetNextSyncIdAsyncForExZones();
-                    if (string.IsNullOrWhiteSpace(newWellNumber))
-                    {
-                        AnimatedMessageBox.ShowAnimatedMessageBox("Validations, Please Enter a Zone Name.");
-                        saveItemTypeBtn.IsEnabled = true;
-                        return;
-                    }
-
-                    // No internet, toh data offline mode mein save karo
-
-                    using (var connection = new SQLiteConnection(DataAccess.Connection.ConnectionString))
-                    {
-                        await connection.OpenAsync();
-                        string insertQuery = @"INSERT INTO ExInspectionZone (ZoneID,ZoneName,RigID, ZoneOrder,  CreatedBy, CreatedOn, ModifiedBy, ModifiedOn, SyncId, CreatedById, ModifiedById, SyncStatus) 
-                                   VALUES (@ZoneID,@ZoneName, @RigID, @ZoneOrder, @CreatedBy, @CreatedOn, @ModifiedBy, @ModifiedOn, @SyncId, @CreatedById, @ModifiedById, @SyncStatus)";
-
-
-                        // Execute the insert query
-                        using (var command = new SQLiteCommand(insertQuery, connection))
-                        {
-                            command.Parameters.AddWithValue("@ZoneID", 0); // Zone ID=0 k ketay or syncs da foran multiple records bytch Insert ho jatay hain.
-                            command.Parameters.AddWithValue("@ZoneName",newWellNumber);
-                            command.Parameters.AddWithValue("@RigID", rigId);
-                            command.Parameters.AddWithValue("@ZoneOrder", 1);
-                            command.Parameters.AddWithValue("@CreatedBy", userId); // Assuming userId is the user who created the record
-                            command.Parameters.AddWithValue("@CreatedOn", dateTime); // Assuming dateTime is DateTime.Now
-                            command.Parameters.AddWithValue("@ModifiedBy",userId);
-                            command.Parameters.AddWithValue("@ModifiedOn", dateTime); // Assuming dateTime is DateTime.Now
-                            command.Parameters.AddWithValue("@SyncId",  newSyncId);
-                            command.Parameters.AddWithValue("@CreatedById",  userId);   // Keep Same
-                            command.Parameters.AddWithValue("@ModifiedById", userId); // Keep Same
-                            command.Parameters.AddWithValue("@SyncStatus", "NOT SYNCED"); // Assuming "NOT SYNCED" as the sync status
-
-                            await command.ExecuteNonQueryAsync(); // Insert the new Zone into the database
-
-                        }
-                        await BindZonesToComboBox(); // ComboBox update karna
-                        AddItemTypePopup.IsOpen = false; // Popup close karna
-                    }
-
-                    AnimatedMessageBox.ShowAnimatedMessageBox("No Internet, Zone Saved Locally");
-                }
+                // A failed request, such as an unreachable server, or a failed local write is shown
+                // here, and the button is re-enabled below.
+                MyMessage.Show("Exception", ex.Message, "Error");
             }
             saveItemTypeBtn.IsEnabled = true;
         }

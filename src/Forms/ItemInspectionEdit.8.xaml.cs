@@ -192,9 +192,9 @@ namespace ExInspectionSurveyApp.Forms
 
                     // Set UI
                     var control = new ItemInventory();
-                    var mainWindow = Window.GetWindow(this) as MainMenu;
-                    // Content is replaced only when the window found is a MainMenu. Otherwise the
-                    // new control is never shown.
+                    // This window is a dialog of its own, so the visible MainMenu is looked up
+                    // among the application's windows; without one the control is not shown.
+                    var mainWindow = Application.Current.Windows.OfType<MainMenu>().FirstOrDefault();
                     if (mainWindow != null)
                     {
                         mainWindow.contentControl.Content = control;
