@@ -132,7 +132,8 @@ namespace ExInspectionSurveyApp.APIResponses
                 PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
             }
             /// <summary>
-            /// MapDataTableToRoot does not fill the sync id fields below, so it leaves them null.
+            /// The sync ids of the lookups the ids above point to. MapDataTableToRoot reads them
+            /// from the row, a NULL as null.
             /// </summary>
             public string ExGasGroupSyncId { get; set; }
             public string ExGroupClassSyncId { get; set; }
@@ -217,7 +218,7 @@ namespace ExInspectionSurveyApp.APIResponses
                 // DBNull. Dates stored as text are parsed with the current culture. A null
                 // AddedFromMobile reads false, never null. Each row also runs its own picture
                 // query on a fresh connection. That query is keyed on the id, or on SyncId when
-                // the id is 0.
+                // the id is 0. The lookups' sync ids, text as well, stay null when NULL.
                 ExItemInspectionsList item = new ExItemInspectionsList
                 {
                     ExItemInspectionId = row["ExItemInspectionId"] != DBNull.Value ? Convert.ToInt32(row["ExItemInspectionId"]) : 0,
@@ -266,6 +267,20 @@ namespace ExInspectionSurveyApp.APIResponses
                     PicturePath = row["PicturePath"] != DBNull.Value ? row["PicturePath"].ToString() : string.Empty,
                     ThumbnailPath = row["ThumbnailPath"] != DBNull.Value ? row["ThumbnailPath"].ToString() : string.Empty,
                     AddedFromMobile = row["AddedFromMobile"] != DBNull.Value ? Convert.ToBoolean(row["AddedFromMobile"]) : false,
+                    ExGasGroupSyncId = row["ExGasGroupSyncId"] != DBNull.Value ? row["ExGasGroupSyncId"].ToString() : null,
+                    ExGroupClassSyncId = row["ExGroupClassSyncId"] != DBNull.Value ? row["ExGroupClassSyncId"].ToString() : null,
+                    ExZone2SyncId = row["ExZone2SyncId"] != DBNull.Value ? row["ExZone2SyncId"].ToString() : null,
+                    ExTypeSyncId = row["ExTypeSyncId"] != DBNull.Value ? row["ExTypeSyncId"].ToString() : null,
+                    ExCatNumberSyncId = row["ExCatNumberSyncId"] != DBNull.Value ? row["ExCatNumberSyncId"].ToString() : null,
+                    ExTRatingSyncId = row["ExTRatingSyncId"] != DBNull.Value ? row["ExTRatingSyncId"].ToString() : null,
+                    ExCertSyncId = row["ExCertSyncId"] != DBNull.Value ? row["ExCertSyncId"].ToString() : null,
+                    ExInspectTypeSyncId = row["ExInspectTypeSyncId"] != DBNull.Value ? row["ExInspectTypeSyncId"].ToString() : null,
+                    ExIPNameSyncId = row["ExIPNameSyncId"] != DBNull.Value ? row["ExIPNameSyncId"].ToString() : null,
+                    ExPassFailSyncId = row["ExPassFailSyncId"] != DBNull.Value ? row["ExPassFailSyncId"].ToString() : null,
+                    ExItemTypeSyncId = row["ExItemTypeSyncId"] != DBNull.Value ? row["ExItemTypeSyncId"].ToString() : null,
+                    ExManufactureSyncId = row["ExManufactureSyncId"] != DBNull.Value ? row["ExManufactureSyncId"].ToString() : null,
+                    ExZoneSyncId = row["ExZoneSyncId"] != DBNull.Value ? row["ExZoneSyncId"].ToString() : null,
+                    ExLocationSyncId = row["ExLocationSyncId"] != DBNull.Value ? row["ExLocationSyncId"].ToString() : null,
                     InspectionItemPictures = RetrievePicturesForInspection(
                     Convert.ToInt32(row["ExItemInspectionId"] != DBNull.Value ? Convert.ToInt32(row["ExItemInspectionId"]) : 0),
                     row["SyncId"].ToString())

@@ -45,19 +45,19 @@ namespace ExInspectionSurveyApp.Forms
 
         
             // Only the add branch uses this sync id; the edit branch posts and stores
-            // selectedRow.SyncId instead. The selected row's id is used when it is positive,
-            // otherwise ItemIdforImage.
-            string syncId = await GetSyncIdForInspectionIdAsync(selectedRow.ExItemInspectionId > 0 ? selectedRow.ExItemInspectionId : ItemIdforImage);
+            // selectedRow.SyncId instead. ItemIdforImage is used when it is positive, otherwise
+            // the selected row's id, the same order the add branch posts and stores with.
+            string syncId = await GetSyncIdForInspectionIdAsync(ItemIdforImage > 0 ? ItemIdforImage : selectedRow.ExItemInspectionId);
 
 
 
 
 
-            // Each lookup below yields an id and its sync id. A null selection gives null for
-            // both; later the id falls back to the stored record while the sync id stays null.
+            // Each lookup below yields an id and its sync id. A null selection gives a null id,
+            // which later falls back to the stored record, and the stored record's sync id.
             var selectedItem = CombItemTypes.SelectedItem as ItemTypeResponse.ItemTypeList;
-            // -1 stands for no item type chosen. Item type is the one lookup with no fallback to
-            // the record, so -1 is what gets posted and stored when the box is empty.
+            // -1 stands for no item type chosen. The add branch posts and stores it when the box
+            // is empty; the edit branch keeps the record's item type, as for the other lookups.
             var selectedItemTypeID = selectedItem?.ItemTypeID ?? -1;
             string ItemTypeSyncId = selectedItem?.syncId?.ToString();
 
@@ -68,7 +68,7 @@ namespace ExInspectionSurveyApp.Forms
             // Retrieve the selected Manufacturer ID
             var selectedManufacturerID = CombManufactures.SelectedItem as ItemTypeManufactureResponse.ItemTypeManufacturer;
             int? ManufactureId = selectedManufacturerID?.ManufactureId;
-            string ManufactureSyncId = selectedManufacturerID?.SyncId?.ToString();
+            string ManufactureSyncId = selectedManufacturerID?.SyncId?.ToString() ?? selectedRow.ExManufactureSyncId;
 
 
 
@@ -76,57 +76,57 @@ namespace ExInspectionSurveyApp.Forms
 
             var exzone2 = cbZone2.SelectedItem as ExZones2Response.Zones2List;
             int? exZone2Id = exzone2?.ExZone2Id;
-            string exzone2SyncId = exzone2?.SyncId?.ToString();
+            string exzone2SyncId = exzone2?.SyncId?.ToString() ?? selectedRow.ExZone2SyncId;
 
 
             var exType = cbExType.SelectedItem as ExTypeResponse.ExtypeList;
             int? exTypeId = exType?.ExTypeId;
-            string exTypeSyncId = exType?.SyncId?.ToString();
+            string exTypeSyncId = exType?.SyncId?.ToString() ?? selectedRow.ExTypeSyncId;
 
             var exGasGroup = cbGasGroup.SelectedItem as ExGasClassResponse.ExGasGroupList;
             int? exGasGroupId = exGasGroup?.ExGasGroupId;
-            string GasGroupsyncID = exGasGroup?.SyncId?.ToString();
+            string GasGroupsyncID = exGasGroup?.SyncId?.ToString() ?? selectedRow.ExGasGroupSyncId;
 
 
             // exZones is read with ?., so a null control behaves like no zone chosen and the
             // stored ZoneID is kept.
             var selectedZoneID = exZones?.SelectedItem as ZonesResponse.ExInspectionZoneList;
             int? exZoneId = selectedZoneID?.ZoneID;
-            string exZoneSyncId = selectedZoneID?.SyncId?.ToString();
+            string exZoneSyncId = selectedZoneID?.SyncId?.ToString() ?? selectedRow.ExZoneSyncId;
 
             // Retrieve the selected Location ID
             var LocationId = CombLocations.SelectedItem as InternalRigLocationResponse.LocationList;
             int? locationID = LocationId?.id;
-            string locationSyncId = LocationId?.syncId?.ToString();
+            string locationSyncId = LocationId?.syncId?.ToString() ?? selectedRow.ExLocationSyncId;
 
             var exgroupcClass = cbExGroupClass.SelectedItem as ExGroupClassResponse.GroupClassList;
             int? groupClassId = exgroupcClass?.ExGroupClassId;
-            string groupClassSyncId = exgroupcClass?.SyncId?.ToString();
+            string groupClassSyncId = exgroupcClass?.SyncId?.ToString() ?? selectedRow.ExGroupClassSyncId;
 
 
             var catNumber = cbCatNumber.SelectedItem as ExCatNumberResponse.ExCatNumberList;
             int? CatNumberId = catNumber?.ExCatNumberId;
-            string CatNumberSyncId = catNumber?.SyncId?.ToString();
+            string CatNumberSyncId = catNumber?.SyncId?.ToString() ?? selectedRow.ExCatNumberSyncId;
 
             var exTRating = cbTRating.SelectedItem as ExTRatingResponse.ExTRatingList;
             int? tRatingId = exTRating?.ExTRatingId;
-            string tRatingSyncId = exTRating?.SyncId?.ToString();
+            string tRatingSyncId = exTRating?.SyncId?.ToString() ?? selectedRow.ExTRatingSyncId;
 
 
             // An empty certification number falls back to the stored one in both the payload and
-            // the local update, unlike the other text fields.
+            // the local update, as the other text fields do in the edit branch.
             string certificationNumber = txtCertificationNumber.Text;
             var certiyingAuthority = cbCertifyingAuthority.SelectedItem as ExCertifyingAuthorityResponse.ExCertifificationAuthorityList;
             int? certId = certiyingAuthority?.ExCertAuthorityId;
-            string certSyncId = certiyingAuthority?.SyncId?.ToString();
+            string certSyncId = certiyingAuthority?.SyncId?.ToString() ?? selectedRow.ExCertSyncId;
 
             var inspectype = cbInspectType.SelectedItem as ExInspectTypeResponse.ExInspectTypeList;
             int? inspectTypeID = inspectype?.ExInspectTypeId;
-            string inspectTypeSyncID = inspectype?.SyncId?.ToString();
+            string inspectTypeSyncID = inspectype?.SyncId?.ToString() ?? selectedRow.ExInspectTypeSyncId;
 
             var ipName = cbIPName.SelectedItem as ExIPNameResponse.IPNameList;
             int? IPNameId = ipName?.ExIPNameId;
-            string IPNameSyncId = ipName?.SyncId?.ToString();
+            string IPNameSyncId = ipName?.SyncId?.ToString() ?? selectedRow.ExIPNameSyncId;
 
             // Retrieve the selected date for initial inspection
             DateTime? initialInspectionDate = dpInitialInspectionDate.SelectedDate;
@@ -143,7 +143,7 @@ namespace ExInspectionSurveyApp.Forms
 
             var exCondition = cbCondition.SelectedItem as ExPassFailResponse.ExPassFailList;
             int? exPassFailId = exCondition?.ExPassFailId;
-            string exPassFailSyncId = exCondition?.SyncId?.ToString();
+            string exPassFailSyncId = exCondition?.SyncId?.ToString() ?? selectedRow.ExPassFailSyncId;
 
 
             // Text is read untrimmed and later tested with IsNullOrEmpty, so a box holding only
@@ -195,14 +195,14 @@ namespace ExInspectionSurveyApp.Forms
     new ExItemInspectionsResponse.ExItemInspectionsList
     {
         ExItemInspectionId = selectedRow.ExItemInspectionId != 0 ? selectedRow.ExItemInspectionId : ItemIdforImage,
-        ExTagNumber = exTagNumber,
-        EquipmentID = equipmentID,
-        LayoutDrawingNumber = layoutDrawingNumber,
-        HADrawingNumber2 = haDrawingNumber2,
-        ModelPartNumber = modelPartNumber,
-        SerialNumber = serialNumber,
+        ExTagNumber = !string.IsNullOrEmpty(exTagNumber) ? exTagNumber : selectedRow.ExTagNumber,
+        EquipmentID = !string.IsNullOrEmpty(equipmentID) ? equipmentID : selectedRow.EquipmentID,
+        LayoutDrawingNumber = !string.IsNullOrEmpty(layoutDrawingNumber) ? layoutDrawingNumber : selectedRow.LayoutDrawingNumber,
+        HADrawingNumber2 = !string.IsNullOrEmpty(haDrawingNumber2) ? haDrawingNumber2 : selectedRow.HADrawingNumber2,
+        ModelPartNumber = !string.IsNullOrEmpty(modelPartNumber) ? modelPartNumber : selectedRow.ModelPartNumber,
+        SerialNumber = !string.IsNullOrEmpty(serialNumber) ? serialNumber : selectedRow.SerialNumber,
         ZoneID = exZoneId.HasValue ? (int?)Convert.ToInt32(exZoneId) : selectedRow.ZoneID,
-        ItemtypeId = (int?)Convert.ToInt32(selectedItemTypeID),
+        ItemtypeId = selectedItem != null ? (int?)Convert.ToInt32(selectedItemTypeID) : selectedRow.ItemtypeId,
         LocationId = locationID.HasValue ? (int?)Convert.ToInt32(locationID) : selectedRow.LocationId,
         SyncId = selectedRow.SyncId,  
         ManufactureId = ManufactureId.HasValue ? (int?)Convert.ToInt32(ManufactureId) : selectedRow.ManufactureId,
@@ -279,6 +279,7 @@ SET
     ExZoneSyncId = @ExZoneSyncId,
     ItemtypeId = @ItemtypeId,
     ExItemTypeSyncId = @ExItemTypeSyncId,
+    ItemtypeName = @ItemtypeName,
     LocationId = @LocationId,
     ExLocationSyncId = @ExLocationSyncId,
     SyncId = @SyncId,
@@ -316,16 +317,15 @@ SET
 WHERE 
     ExItemInspectionId = @ExItemInspectionId AND (@ExItemInspectionId <> 0 OR SyncId = @SyncId)";
 
-                                // A row whose ExItemInspectionId is still 0 is found by its SyncId,
-                                // as SaveLocally does, so other unsynced rows are left alone.
+                                // The row is matched on the id the payload was posted with. When
+                                // that is 0, it is found by its SyncId, as SaveLocally does, so
+                                // other unsynced rows are left alone.
                                 using (SQLiteCommand command = new SQLiteCommand(updateQuery, connection))
                                 {
                                     // Add parameters to the query
-                                    command.Parameters.AddWithValue("@ExItemInspectionId", selectedRow.ExItemInspectionId);
-                                    // A blank text box keeps the stored value in the local row.
-                                    // The payload above sends the raw text, so an emptied field
-                                    // reaches the server as an empty string while the local copy
-                                    // keeps the old value.
+                                    command.Parameters.AddWithValue("@ExItemInspectionId", selectedRow.ExItemInspectionId == 0 ? ItemIdforImage : selectedRow.ExItemInspectionId);
+                                    // A blank text box keeps the stored value, here as in the
+                                    // payload above.
                                     command.Parameters.AddWithValue("@ExTagNumber", !string.IsNullOrEmpty(exTagNumber) ? exTagNumber : selectedRow.ExTagNumber);
                                     command.Parameters.AddWithValue("@EquipmentID", !string.IsNullOrEmpty(equipmentID) ? equipmentID : selectedRow.EquipmentID);
                                     command.Parameters.AddWithValue("@LayoutDrawingNumber", !string.IsNullOrEmpty(layoutDrawingNumber) ? layoutDrawingNumber : selectedRow.LayoutDrawingNumber);
@@ -333,13 +333,13 @@ WHERE
                                     command.Parameters.AddWithValue("@ModelPartNumber", !string.IsNullOrEmpty(modelPartNumber) ? modelPartNumber : selectedRow.ModelPartNumber);
                                     command.Parameters.AddWithValue("@SerialNumber", !string.IsNullOrEmpty(serialNumber) ? serialNumber : selectedRow.SerialNumber);
                                     command.Parameters.AddWithValue("@ZoneID", exZoneId.HasValue ? (int?)Convert.ToInt32(exZoneId) : selectedRow.ZoneID);
-                                    // Sync ids have no fallback. With no selection this writes
-                                    // NULL over the stored sync id, while the matching id above
-                                    // keeps the record's value. The same holds for every sync id
+                                    // With no selection, the sync id keeps the record's value, as
+                                    // the matching id above does. The same holds for every sync id
                                     // parameter below.
                                     command.Parameters.AddWithValue("@ExZoneSyncId", exZoneSyncId);
-                                    command.Parameters.AddWithValue("@ItemtypeId", selectedItemTypeID);
-                                    command.Parameters.AddWithValue("@ExItemTypeSyncId", ItemTypeSyncId);
+                                    command.Parameters.AddWithValue("@ItemtypeId", selectedItem != null ? selectedItemTypeID : selectedRow.ItemtypeId);
+                                    command.Parameters.AddWithValue("@ExItemTypeSyncId", ItemTypeSyncId ?? selectedRow.ExItemTypeSyncId);
+                                    command.Parameters.AddWithValue("@ItemtypeName", selectedItem != null ? selectedItemTypeName : selectedRow.ItemtypeName);
                                     command.Parameters.AddWithValue("@LocationId", locationID.HasValue ? (int?)Convert.ToInt32(locationID) : selectedRow.LocationId);
                                     command.Parameters.AddWithValue("@ExLocationSyncId", locationSyncId);
                                     command.Parameters.AddWithValue("@SyncId", selectedRow.SyncId);
@@ -381,7 +381,7 @@ WHERE
                                     // SyncStatus; a failed post leaves the stored status
                                     // unchanged. A row without a server id stays NOT SYNCED, so
                                     // that Sync writes that id into it and its dependants.
-                                    command.Parameters.AddWithValue("@SyncStatus", selectedRow.ExItemInspectionId == 0 ? "NOT SYNCED" : "SYNCED");
+                                    command.Parameters.AddWithValue("@SyncStatus", selectedRow.ExItemInspectionId == 0 && ItemIdforImage == 0 ? "NOT SYNCED" : "SYNCED");
 
                                     // Execute the query
                                     await command.ExecuteNonQueryAsync();
@@ -437,9 +437,8 @@ WHERE
 {
     new ExItemInspectionsResponse.ExItemInspectionsList
     {
-        // The id order here is the reverse of the sync id lookup at the top of the method: there
-        // the selected row's id wins when positive, here ItemIdforImage wins when positive. When
-        // both are positive and differ, the SyncId sent belongs to the selected row's record.
+        // ItemIdforImage wins when positive, as in the sync id lookup at the top of the method,
+        // so the SyncId sent belongs to this record.
         ExItemInspectionId = ItemIdforImage > 0 ? ItemIdforImage : selectedRow.ExItemInspectionId,
         ExTagNumber = exTagNumber,
         EquipmentID = equipmentID,
@@ -509,6 +508,7 @@ SET
     ExZoneSyncId = @ExZoneSyncId,
     ItemtypeId = @ItemtypeId,
     ExItemTypeSyncId = @ExItemTypeSyncId,
+    ItemtypeName = @ItemtypeName,
     LocationId = @LocationId,
     ExLocationSyncId = @ExLocationSyncId,
     SyncId = @SyncId,
@@ -563,6 +563,7 @@ WHERE
                                         command.Parameters.AddWithValue("@ExZoneSyncId", exZoneSyncId);
                                         command.Parameters.AddWithValue("@ItemtypeId", selectedItemTypeID);
                                         command.Parameters.AddWithValue("@ExItemTypeSyncId", ItemTypeSyncId);
+                                        command.Parameters.AddWithValue("@ItemtypeName", selectedItemTypeName);
                                         command.Parameters.AddWithValue("@LocationId", locationID.HasValue ? (int?)Convert.ToInt32(locationID) : selectedRow.LocationId);
                                         command.Parameters.AddWithValue("@ExLocationSyncId", locationSyncId);
                                         command.Parameters.AddWithValue("@SyncId", syncId);
@@ -629,9 +630,8 @@ WHERE
 
             catch (Exception ex)
             {
-                // The user gets no message for an exception, and only its message text is written,
-                // without the stack trace.
-                Console.WriteLine("Exception: " + ex.Message);
+                // The exception is shown and the window stays open with the user's edits.
+                MyMessage.Show("Exception", ex.Message, "Error");
             }
 
             return isSaved;

@@ -50,66 +50,66 @@ namespace ExInspectionSurveyApp.Forms
             // Assigned before any write runs, and left in place if the save throws or takes an
             // update path.
             NewItemSyncId = newSyncId.ToString();
-            // The item type has no fallback to selectedRow. Every path writes -1 when nothing is
-            // selected or the selection is not an ItemTypeList.
+            // With no item type selected (or a selection that is not an ItemTypeList) the insert
+            // writes -1, while both UPDATEs keep selectedRow's item type, its sync id and name.
             var selectedItem = CombItemTypes.SelectedItem != null ? CombItemTypes.SelectedItem as ItemTypeResponse.ItemTypeList : null;
             int selectedItemTypeID = selectedItem?.ItemTypeID ?? -1; // Default to -1 if no selection
             string ItemTypeSyncId = selectedItem?.syncId?.ToString();
-            // Taken from the combo's text, not from the selected item. Only the INSERT writes it;
-            // neither UPDATE sets ItemtypeName.
+            // Taken from the combo's text, not from the selected item.
             string selectedItemTypeName = CombItemTypes.Text;
 
             //Getting Item Manufacture Values from Control
             var selectedManufacturerID = CombManufactures.SelectedItem != null ? CombManufactures.SelectedItem as ItemTypeManufactureResponse.ItemTypeManufacturer : null;
             // Each lookup below has this shape. The 'as' cast gives null for no selection or for
-            // an item of another type, and that null drives the fallbacks in the writes.
+            // an item of another type, and that null drives the fallbacks in the writes; the sync
+            // id then keeps selectedRow's, as the id does.
             int? ManufactureId = selectedManufacturerID?.ManufactureId; // Safe access
-            string ManufactureSyncId = selectedManufacturerID?.SyncId?.ToString();
+            string ManufactureSyncId = selectedManufacturerID?.SyncId?.ToString() ?? selectedRow.ExManufactureSyncId;
 
             //Getting Zone 2 Values from Control
             var exzone2 = cbZone2.SelectedItem != null ? cbZone2.SelectedItem as ExZones2Response.Zones2List : null;
             int? exZone2Id = exzone2?.ExZone2Id; // Safe access
-            string exzone2SyncId = exzone2?.SyncId?.ToString();
+            string exzone2SyncId = exzone2?.SyncId?.ToString() ?? selectedRow.ExZone2SyncId;
 
             //Getting Ex Type Values from Control
             var exType = cbExType.SelectedItem != null ? cbExType.SelectedItem as ExTypeResponse.ExtypeList : null;
             int? exTypeId = exType?.ExTypeId; // Safe access
-            string exTypeSyncId = exType?.SyncId?.ToString();
+            string exTypeSyncId = exType?.SyncId?.ToString() ?? selectedRow.ExTypeSyncId;
 
             //Getting Gas Group Id from Control
             var exGasGroup = cbGasGroup.SelectedItem != null ? cbGasGroup.SelectedItem as ExGasClassResponse.ExGasGroupList : null;
             int? exGasGroupId = exGasGroup?.ExGasGroupId; // Safe access
-            string GasGroupsyncID = exGasGroup?.SyncId?.ToString();
+            string GasGroupsyncID = exGasGroup?.SyncId?.ToString() ?? selectedRow.ExGasGroupSyncId;
 
 
             //Getting Zone Values from Control
             var selectedZoneID = exZones?.SelectedItem as ZonesResponse.ExInspectionZoneList;
             int? exZoneId = selectedZoneID?.ZoneID; // Safe access
-            string exZoneSyncId = selectedZoneID?.SyncId?.ToString();
+            string exZoneSyncId = selectedZoneID?.SyncId?.ToString() ?? selectedRow.ExZoneSyncId;
 
 
 
             //Getting Location Values from Control
             var LocationId = CombLocations.SelectedItem != null ? CombLocations.SelectedItem as InternalRigLocationResponse.LocationList : null;
             int? locationID = LocationId?.id; // Safe access
-            string locationSyncId = LocationId?.syncId?.ToString();
+            string locationSyncId = LocationId?.syncId?.ToString() ?? selectedRow.ExLocationSyncId;
 
             //Getting Exzone Group class from Control
             var exgroupcClass = cbExGroupClass.SelectedItem != null ? cbExGroupClass.SelectedItem as ExGroupClassResponse.GroupClassList : null;
             int? groupClassId = exgroupcClass?.ExGroupClassId; // Safe access
-            string groupClassSyncId = exgroupcClass?.SyncId?.ToString();
+            string groupClassSyncId = exgroupcClass?.SyncId?.ToString() ?? selectedRow.ExGroupClassSyncId;
 
 
             //Getting Catagory Number Values from Control
             var catNumber = cbCatNumber.SelectedItem != null ? cbCatNumber.SelectedItem as ExCatNumberResponse.ExCatNumberList : null;
             int? CatNumberId = catNumber?.ExCatNumberId; // Safe access
-            string CatNumberSyncId = catNumber?.SyncId?.ToString();
+            string CatNumberSyncId = catNumber?.SyncId?.ToString() ?? selectedRow.ExCatNumberSyncId;
 
 
             //Getting T Rating Values from Control
             var exTRating = cbTRating.SelectedItem != null ? cbTRating.SelectedItem as ExTRatingResponse.ExTRatingList : null;
             int? tRatingId = exTRating?.ExTRatingId; // Safe access
-            string tRatingSyncId = exTRating?.SyncId?.ToString();
+            string tRatingSyncId = exTRating?.SyncId?.ToString() ?? selectedRow.ExTRatingSyncId;
 
 
             //Getting Certification Values from Control
@@ -118,18 +118,18 @@ namespace ExInspectionSurveyApp.Forms
             //Getting Certifying Authority Values from Control
             var certiyingAuthority = cbCertifyingAuthority.SelectedItem != null ? cbCertifyingAuthority.SelectedItem as ExCertifyingAuthorityResponse.ExCertifificationAuthorityList : null;
             int? certId = certiyingAuthority?.ExCertAuthorityId; // Safe access
-            string certSyncId = certiyingAuthority?.SyncId?.ToString();
+            string certSyncId = certiyingAuthority?.SyncId?.ToString() ?? selectedRow.ExCertSyncId;
 
 
             //Getting Inspection Type Values from Control
             var inspectype = cbInspectType.SelectedItem != null ? cbInspectType.SelectedItem as ExInspectTypeResponse.ExInspectTypeList : null;
             int? inspectTypeID = inspectype?.ExInspectTypeId; // Safe access
-            string inspectTypeSyncID = inspectype?.SyncId?.ToString();
+            string inspectTypeSyncID = inspectype?.SyncId?.ToString() ?? selectedRow.ExInspectTypeSyncId;
 
             //Getting IPName Values from Control
             var ipName = cbIPName.SelectedItem != null ? cbIPName.SelectedItem as ExIPNameResponse.IPNameList : null;
             int? IPNameId = ipName?.ExIPNameId; // Safe access
-            string IPNameSyncId = ipName?.SyncId?.ToString();
+            string IPNameSyncId = ipName?.SyncId?.ToString() ?? selectedRow.ExIPNameSyncId;
 
             //Getting Initial Inspection Date Values from Control
             DateTime? initialInspectionDate = dpInitialInspectionDate.SelectedDate;
@@ -143,7 +143,7 @@ namespace ExInspectionSurveyApp.Forms
             //Getting Condition Values from Control
             var exCondition = cbCondition.SelectedItem != null ? cbCondition.SelectedItem as ExPassFailResponse.ExPassFailList : null;
             int? exPassFailId = exCondition?.ExPassFailId; // Safe access
-            string exPassFailSyncId = exCondition?.SyncId?.ToString();
+            string exPassFailSyncId = exCondition?.SyncId?.ToString() ?? selectedRow.ExPassFailSyncId;
 
 
             //Getting ExTag No from Control
@@ -229,8 +229,8 @@ namespace ExInspectionSurveyApp.Forms
                             // value. The (object) cast lets both branches of the conditional share
                             // one type.
                             command.Parameters.AddWithValue("@ZoneID", exZoneId.HasValue ? Convert.ToInt32(exZoneId) : (object)selectedRow.ZoneID);
-                            // On insert, a missing sync id is stored as DBNull rather than falling
-                            // back to selectedRow.
+                            // On insert, a sync id that neither the selection nor selectedRow
+                            // holds is stored as DBNull.
                             command.Parameters.AddWithValue("@ExZoneSyncId", (object)exZoneSyncId ?? DBNull.Value);
                             command.Parameters.AddWithValue("@ItemtypeId", selectedItemTypeID);
                             command.Parameters.AddWithValue("@ExItemTypeSyncId", (object)ItemTypeSyncId ?? DBNull.Value);
@@ -314,6 +314,7 @@ SET
     ExZoneSyncId = @ExZoneSyncId,
     ItemtypeId = @ItemtypeId,
     ExItemTypeSyncId = @ExItemTypeSyncId,
+    ItemtypeName = @ItemtypeName,
     LocationId = @LocationId,
     ExLocationSyncId = @ExLocationSyncId,
    
@@ -346,7 +347,8 @@ SET
     RemedialInspectionDate = @RemedialInspectionDate,
     InspectorId = @InspectorId,
     ExPassFailId = @ExPassFailId,
-    ExPassFailSyncId = @ExPassFailSyncId
+    ExPassFailSyncId = @ExPassFailSyncId,
+    SyncStatus = @SyncStatus
 WHERE 
      SyncId = @SyncId";
 
@@ -361,13 +363,12 @@ WHERE
                             command.Parameters.AddWithValue("@ModelPartNumber", !string.IsNullOrEmpty(modelPartNumber) ? modelPartNumber : selectedRow.ModelPartNumber);
                             command.Parameters.AddWithValue("@SerialNumber", !string.IsNullOrEmpty(serialNumber) ? serialNumber : selectedRow.SerialNumber);
                             command.Parameters.AddWithValue("@ZoneID", exZoneId.HasValue ? Convert.ToInt32(exZoneId) : (object)selectedRow.ZoneID);
-                            // Update paths bind each sync id straight from the current selection,
-                            // with no fallback to selectedRow. With nothing selected, the id
-                            // column keeps its stored value while its sync id is bound from the
-                            // empty selection.
+                            // With nothing selected, both the id and its sync id keep
+                            // selectedRow's values.
                             command.Parameters.AddWithValue("@ExZoneSyncId", exZoneSyncId);
-                            command.Parameters.AddWithValue("@ItemtypeId", selectedItemTypeID);
-                            command.Parameters.AddWithValue("@ExItemTypeSyncId", ItemTypeSyncId);
+                            command.Parameters.AddWithValue("@ItemtypeId", selectedItem != null ? selectedItemTypeID : (object)selectedRow.ItemtypeId);
+                            command.Parameters.AddWithValue("@ExItemTypeSyncId", ItemTypeSyncId ?? selectedRow.ExItemTypeSyncId);
+                            command.Parameters.AddWithValue("@ItemtypeName", selectedItem != null ? selectedItemTypeName : selectedRow.ItemtypeName);
                             command.Parameters.AddWithValue("@LocationId", locationID.HasValue ? Convert.ToInt32(locationID) : (object)selectedRow.LocationId);
                             command.Parameters.AddWithValue("@ExLocationSyncId", locationSyncId);
                             // This is the WHERE key. It has to be the stored SyncId, not
@@ -445,6 +446,7 @@ SET
     ExZoneSyncId = @ExZoneSyncId,
     ItemtypeId = @ItemtypeId,
     ExItemTypeSyncId = @ExItemTypeSyncId,
+    ItemtypeName = @ItemtypeName,
     LocationId = @LocationId,
     ExLocationSyncId = @ExLocationSyncId,
     SyncId = @SyncId,
@@ -496,11 +498,12 @@ WHERE
                         command.Parameters.AddWithValue("@ModelPartNumber", !string.IsNullOrEmpty(modelPartNumber) ? modelPartNumber : selectedRow.ModelPartNumber);
                         command.Parameters.AddWithValue("@SerialNumber", !string.IsNullOrEmpty(serialNumber) ? serialNumber : selectedRow.SerialNumber);
                         command.Parameters.AddWithValue("@ZoneID", exZoneId.HasValue ? Convert.ToInt32(exZoneId) : (object)selectedRow.ZoneID);
-                        // Same rule as the other update: sync ids come only from the current
-                        // selection, while the ids fall back to selectedRow.
+                        // Same rule as the other update: with nothing selected, the ids and
+                        // their sync ids keep selectedRow's values.
                         command.Parameters.AddWithValue("@ExZoneSyncId", exZoneSyncId);
-                        command.Parameters.AddWithValue("@ItemtypeId", selectedItemTypeID);
-                        command.Parameters.AddWithValue("@ExItemTypeSyncId", ItemTypeSyncId);
+                        command.Parameters.AddWithValue("@ItemtypeId", selectedItem != null ? selectedItemTypeID : (object)selectedRow.ItemtypeId);
+                        command.Parameters.AddWithValue("@ExItemTypeSyncId", ItemTypeSyncId ?? selectedRow.ExItemTypeSyncId);
+                        command.Parameters.AddWithValue("@ItemtypeName", selectedItem != null ? selectedItemTypeName : selectedRow.ItemtypeName);
 
                         command.Parameters.AddWithValue("@LocationId", locationID.HasValue ? Convert.ToInt32(locationID) : (object)selectedRow.LocationId);
 

@@ -44,61 +44,60 @@ namespace ExInspectionSurveyApp.Forms
             var selectedItem = CombItemTypes.SelectedItem as ItemTypeResponse.ItemTypeList;
             // Extract details of the selected ItemType
             int selectedItemTypeID = selectedItem?.ItemTypeID ?? -1; // This will be ItemTypeID as an int
-            // Sync ids never fall back to selectedRow. If a combo has no selection, its id column
-            // keeps the stored value through the ?? fallback below, but its sync id column is
-            // given null.
+            // If a combo has no selection, its id column keeps the stored value through the
+            // fallback below, and its sync id keeps selectedRow's.
             string ItemTypeSyncId = selectedItem?.syncId?.ToString(); // This will be the ItemType sync id as a string
             string selectedItemTypeName = CombItemTypes.Text; // This will be ItemTypeName as a string
 
             // ManufactureId
             var selectedManufacturerID = CombManufactures.SelectedItem as ItemTypeManufactureResponse.ItemTypeManufacturer;
-            // Each lookup below yields a nullable id and a sync id string. Both are null when the
+            // Each lookup below yields a nullable id and a sync id string. The id is null when the
             // combo has no selection or holds an item of another type, because the as cast yields
-            // null.
+            // null; the sync id is then selectedRow's.
             int? ManufactureId = selectedManufacturerID?.ManufactureId;
-            string ManufactureSyncId = selectedManufacturerID?.SyncId?.ToString();
+            string ManufactureSyncId = selectedManufacturerID?.SyncId?.ToString() ?? selectedRow.ExManufactureSyncId;
 
             // ExZone2Id
             var exzone2 = cbZone2.SelectedItem as ExZones2Response.Zones2List;
             int? exZone2Id = exzone2?.ExZone2Id;
-            string exzone2SyncId = exzone2?.SyncId?.ToString();
+            string exzone2SyncId = exzone2?.SyncId?.ToString() ?? selectedRow.ExZone2SyncId;
 
             // ExTypeId
             var exType = cbExType.SelectedItem as ExTypeResponse.ExtypeList;
             int? exTypeId = exType?.ExTypeId;
-            string exTypeSyncId = exType?.SyncId?.ToString();
+            string exTypeSyncId = exType?.SyncId?.ToString() ?? selectedRow.ExTypeSyncId;
 
             // ExGasGroupId
             var exGasGroup = cbGasGroup.SelectedItem as ExGasClassResponse.ExGasGroupList;
             int? exGasGroupId = exGasGroup?.ExGasGroupId;
-            string GasGroupsyncID = exGasGroup?.SyncId?.ToString();
+            string GasGroupsyncID = exGasGroup?.SyncId?.ToString() ?? selectedRow.ExGasGroupSyncId;
 
             // ExZone
             var selectedZoneID = exZones?.SelectedItem as ZonesResponse.ExInspectionZoneList;
             // This is the only control read through ?. on the control itself. If exZones is null,
-            // ZoneID keeps the stored value and its sync id is given null.
+            // ZoneID and its sync id keep the stored values.
             int? exZoneId = selectedZoneID?.ZoneID;
-            string exZoneSyncId = selectedZoneID?.SyncId?.ToString();
+            string exZoneSyncId = selectedZoneID?.SyncId?.ToString() ?? selectedRow.ExZoneSyncId;
 
             // Location Id
             var LocationId = CombLocations.SelectedItem as InternalRigLocationResponse.LocationList;
             int? locationID = LocationId?.id; //This will be location id as int for rig
-            string locationSyncId = LocationId?.syncId?.ToString(); //This will be the location sync id as a string
+            string locationSyncId = LocationId?.syncId?.ToString() ?? selectedRow.ExLocationSyncId; //This will be the location sync id as a string
 
             // Gropup Class ID
             var exgroupcClass = cbExGroupClass.SelectedItem as ExGroupClassResponse.GroupClassList;
             int? groupClassId = exgroupcClass?.ExGroupClassId;
-            string groupClassSyncId = exgroupcClass?.SyncId?.ToString();
+            string groupClassSyncId = exgroupcClass?.SyncId?.ToString() ?? selectedRow.ExGroupClassSyncId;
 
             // Category Number ID
             var catNumber = cbCatNumber.SelectedItem as ExCatNumberResponse.ExCatNumberList;
             int? CatNumberId = catNumber?.ExCatNumberId;
-            string CatNumberSyncId = catNumber?.SyncId?.ToString();
+            string CatNumberSyncId = catNumber?.SyncId?.ToString() ?? selectedRow.ExCatNumberSyncId;
 
             // ExTRatingId
             var exTRating = cbTRating.SelectedItem as ExTRatingResponse.ExTRatingList;
             int? tRatingId = exTRating?.ExTRatingId;
-            string tRatingSyncId = exTRating?.SyncId?.ToString();
+            string tRatingSyncId = exTRating?.SyncId?.ToString() ?? selectedRow.ExTRatingSyncId;
 
             // Certification Number
             var certificationNumber = txtCertificationNumber.Text;
@@ -108,17 +107,17 @@ namespace ExInspectionSurveyApp.Forms
             // A null certifying authority keeps the stored ExCertAuthorityId. The certification
             // number is read from its text box and follows the empty-text rule.
             int? certId = certiyingAuthority?.ExCertAuthorityId;
-            string certSyncId = certiyingAuthority?.SyncId?.ToString();
+            string certSyncId = certiyingAuthority?.SyncId?.ToString() ?? selectedRow.ExCertSyncId;
 
             // Inspection TYpe ID
             var inspectype = cbInspectType.SelectedItem as ExInspectTypeResponse.ExInspectTypeList;
             int? inspectTypeID = inspectype?.ExInspectTypeId;
-            string inspectTypeSyncID = inspectype?.SyncId?.ToString();
+            string inspectTypeSyncID = inspectype?.SyncId?.ToString() ?? selectedRow.ExInspectTypeSyncId;
 
             // IPName ID
             var ipName = cbIPName.SelectedItem as ExIPNameResponse.IPNameList;
             int? IPNameId = ipName?.ExIPNameId;
-            string IPNameSyncId = ipName?.SyncId?.ToString();
+            string IPNameSyncId = ipName?.SyncId?.ToString() ?? selectedRow.ExIPNameSyncId;
 
             //Inspection Dates
             DateTime? initialInspectionDate = dpInitialInspectionDate.SelectedDate;
@@ -132,7 +131,7 @@ namespace ExInspectionSurveyApp.Forms
             // Pass Fail Condition
             var exCondition = cbCondition.SelectedItem as ExPassFailResponse.ExPassFailList;
             int? exPassFailId = exCondition?.ExPassFailId;
-            string exPassFailSyncId = exCondition?.SyncId?.ToString();
+            string exPassFailSyncId = exCondition?.SyncId?.ToString() ?? selectedRow.ExPassFailSyncId;
 
             // Exclusive Textbx
             string exTagNumber = TxtExTagNumber.Text; ;
@@ -181,6 +180,7 @@ SET
     ExZoneSyncId = @ExZoneSyncId,
     ItemtypeId = @ItemtypeId,
     ExItemTypeSyncId = @ExItemTypeSyncId,
+    ItemtypeName = @ItemtypeName,
     LocationId = @LocationId,
     ExLocationSyncId = @ExLocationSyncId,
    
@@ -236,11 +236,11 @@ WHERE
                                 // Convert.ToInt32 on a non-null int? just unwraps the value.
                                 command.Parameters.AddWithValue("@ZoneID", exZoneId != null ? Convert.ToInt32(exZoneId) : selectedRow.ZoneID);
                                 command.Parameters.AddWithValue("@ExZoneSyncId", exZoneSyncId);
-                                // Unlike the other ids, ItemtypeId has no fallback to the stored
-                                // row. With no item type selected it is written as -1, replacing
-                                // whatever was stored.
-                                command.Parameters.AddWithValue("@ItemtypeId", selectedItemTypeID);
-                                command.Parameters.AddWithValue("@ExItemTypeSyncId", ItemTypeSyncId);
+                                // With no item type selected, the stored item type, its sync id
+                                // and name are kept, as for the other ids.
+                                command.Parameters.AddWithValue("@ItemtypeId", selectedItem != null ? selectedItemTypeID : selectedRow.ItemtypeId);
+                                command.Parameters.AddWithValue("@ExItemTypeSyncId", ItemTypeSyncId ?? selectedRow.ExItemTypeSyncId);
+                                command.Parameters.AddWithValue("@ItemtypeName", selectedItem != null ? selectedItemTypeName : selectedRow.ItemtypeName);
                                 command.Parameters.AddWithValue("@LocationId", locationID != null ? Convert.ToInt32(locationID) : selectedRow.LocationId);
                                 command.Parameters.AddWithValue("@ExLocationSyncId", locationSyncId);
                                 // The WHERE clause uses the text box value as shown. If it matches
@@ -301,7 +301,7 @@ WHERE
                         SaveLocally();
 
                         // Upload image to the server
-                        await UploadImagesAsync(selectedRow.ExItemInspectionId != 0 ? ItemIdforImage :selectedRow.ExItemInspectionId);
+                        await UploadImagesAsync(selectedRow.ExItemInspectionId == 0 ? ItemIdforImage :selectedRow.ExItemInspectionId);
                     }
                 }
                 catch (Exception Ex)
@@ -337,6 +337,7 @@ SET
     ExZoneSyncId = @ExZoneSyncId,
     ItemtypeId = @ItemtypeId,
     ExItemTypeSyncId = @ExItemTypeSyncId,
+    ItemtypeName = @ItemtypeName,
     LocationId = @LocationId,
     ExLocationSyncId = @ExLocationSyncId,
    
@@ -390,8 +391,9 @@ WHERE
                         command.Parameters.AddWithValue("@SerialNumber", !string.IsNullOrEmpty(serialNumber) ? serialNumber : selectedRow.SerialNumber);
                         command.Parameters.AddWithValue("@ZoneID", exZoneId != null ? Convert.ToInt32(exZoneId) : selectedRow.ZoneID);
                         command.Parameters.AddWithValue("@ExZoneSyncId", exZoneSyncId);
-                        command.Parameters.AddWithValue("@ItemtypeId", selectedItemTypeID);
-                        command.Parameters.AddWithValue("@ExItemTypeSyncId", ItemTypeSyncId);
+                        command.Parameters.AddWithValue("@ItemtypeId", selectedItem != null ? selectedItemTypeID : selectedRow.ItemtypeId);
+                        command.Parameters.AddWithValue("@ExItemTypeSyncId", ItemTypeSyncId ?? selectedRow.ExItemTypeSyncId);
+                        command.Parameters.AddWithValue("@ItemtypeName", selectedItem != null ? selectedItemTypeName : selectedRow.ItemtypeName);
                         command.Parameters.AddWithValue("@LocationId", locationID != null ? Convert.ToInt32(locationID) : selectedRow.LocationId);
                         command.Parameters.AddWithValue("@ExLocationSyncId", locationSyncId);
                         command.Parameters.AddWithValue("@SyncId", syncIdExisting);

@@ -58,63 +58,63 @@ namespace ExInspectionSurveyApp.Forms
             NewItemSyncId = newSyncId.ToString();
 
             ItemTypeList selectedItem = CombItemTypes.SelectedItem as ItemTypeList;
-            // With no item type selected, -1 is sent and stored as ItemtypeId. It has no fallback
-            // to selectedRow.
+            // With no item type selected, -1 is sent and stored by the add; the edit keeps the
+            // item type on selectedRow, as it does for the other lookups.
             int selectedItemTypeID = selectedItem?.ItemTypeID ?? -1;
             string ItemTypeSyncId = selectedItem?.syncId?.ToString();
-            // The combo text, not the bound item, supplies the name. It is written only by the
-            // INSERT; the UPDATE leaves ItemtypeName unchanged.
+            // The combo text, not the bound item, supplies the name. The UPDATE keeps the stored
+            // name when no item type is selected.
             string selectedItemTypeName = CombItemTypes.Text;
 
             ItemTypeManufacturer selectedmanected = CombManufactures.SelectedItem as ItemTypeManufacturer;
             int? ManufactureId = selectedmanected?.ManufactureId;
-            string ManufactureSyncId = selectedmanected?.SyncId?.ToString();
+            string ManufactureSyncId = selectedmanected?.SyncId?.ToString() ?? selectedRow.ExManufactureSyncId;
             Zones2List exzone2 = cbZone2.SelectedItem as Zones2List;
             int? exZone2Id = exzone2?.ExZone2Id;
-            string exzone2SyncId = exzone2?.SyncId?.ToString();
+            string exzone2SyncId = exzone2?.SyncId?.ToString() ?? selectedRow.ExZone2SyncId;
 
             ExtypeList exType = cbExType.SelectedItem as ExtypeList;
             int? exTypeId = exType?.ExTypeId;
-            string exTypeSyncId = exType?.SyncId?.ToString();
+            string exTypeSyncId = exType?.SyncId?.ToString() ?? selectedRow.ExTypeSyncId;
 
             ExGasGroupList exGasGroup = cbGasGroup.SelectedItem as ExGasGroupList;
             int? exGasGroupId = exGasGroup?.ExGasGroupId;
-            string GasGroupsyncID = exGasGroup?.SyncId?.ToString();
+            string GasGroupsyncID = exGasGroup?.SyncId?.ToString() ?? selectedRow.ExGasGroupSyncId;
 
             ExInspectionZoneList selectedZoneID = exZones?.SelectedItem as ExInspectionZoneList;
             int? exZoneId = selectedZoneID?.ZoneID;
-            string exZoneSyncId = selectedZoneID?.SyncId?.ToString();
+            string exZoneSyncId = selectedZoneID?.SyncId?.ToString() ?? selectedRow.ExZoneSyncId;
 
             LocationList LocationId = CombLocations.SelectedItem as LocationList;
             int? locationID = LocationId?.id;
-            string locationSyncId = LocationId?.syncId?.ToString();
+            string locationSyncId = LocationId?.syncId?.ToString() ?? selectedRow.ExLocationSyncId;
             GroupClassList exgroupcClass = cbExGroupClass.SelectedItem as GroupClassList;
             int? groupClassId = exgroupcClass?.ExGroupClassId;
-            string groupClassSyncId = exgroupcClass?.SyncId?.ToString();
+            string groupClassSyncId = exgroupcClass?.SyncId?.ToString() ?? selectedRow.ExGroupClassSyncId;
 
             ExCatNumberList catNumber = cbCatNumber.SelectedItem as ExCatNumberList;
             int? CatNumberId = catNumber?.ExCatNumberId;
-            string CatNumberSyncId = catNumber?.SyncId?.ToString();
+            string CatNumberSyncId = catNumber?.SyncId?.ToString() ?? selectedRow.ExCatNumberSyncId;
 
 
             ExTRatingList exTRating = cbTRating.SelectedItem as ExTRatingList;
             int? tRatingId = exTRating?.ExTRatingId;
-            string tRatingSyncId = exTRating?.SyncId?.ToString();
+            string tRatingSyncId = exTRating?.SyncId?.ToString() ?? selectedRow.ExTRatingSyncId;
 
             string certificationNumber = txtCertificationNumber.Text;
 
             ExCertifificationAuthorityList certiyingAuthority = cbCertifyingAuthority.SelectedItem as ExCertifificationAuthorityList;
             int? certId = certiyingAuthority?.ExCertAuthorityId;
-            string certSyncId = certiyingAuthority?.SyncId?.ToString();
+            string certSyncId = certiyingAuthority?.SyncId?.ToString() ?? selectedRow.ExCertSyncId;
 
 
             ExInspectTypeList inspectype = cbInspectType.SelectedItem as ExInspectTypeList;
             int? inspectTypeID = inspectype?.ExInspectTypeId;
-            string inspectTypeSyncID = inspectype?.SyncId?.ToString();
+            string inspectTypeSyncID = inspectype?.SyncId?.ToString() ?? selectedRow.ExInspectTypeSyncId;
 
             IPNameList ipName = cbIPName.SelectedItem as IPNameList;
             int? IPNameId = ipName?.ExIPNameId;
-            string IPNameSyncId = ipName?.SyncId?.ToString();
+            string IPNameSyncId = ipName?.SyncId?.ToString() ?? selectedRow.ExIPNameSyncId;
 
             DateTime? initialInspectionDate = dpInitialInspectionDate.SelectedDate;
             DateTime? remedialDate = dpRemedialInspectionDate.SelectedDate;
@@ -123,7 +123,7 @@ namespace ExInspectionSurveyApp.Forms
             var inspectiors = cbInspectors.SelectedValue;
             ExPassFailList exCondition = cbCondition.SelectedItem as ExPassFailList;
             int? exPassFailId = exCondition?.ExPassFailId;
-            string exPassFailSyncId = exCondition?.SyncId?.ToString();
+            string exPassFailSyncId = exCondition?.SyncId?.ToString() ?? selectedRow.ExPassFailSyncId;
 
             string exTagNumber = TxtExTagNumber.Text;
             string equipmentID = TxtEquipmentID.Text;
@@ -156,19 +156,18 @@ namespace ExInspectionSurveyApp.Forms
                                 {
                                     // Each lookup whose combo has no selection (null id) falls
                                     // back to the value already on selectedRow, so leaving a combo
-                                    // unset keeps the stored choice. Text fields go as typed,
-                                    // empty included; only CertificationNumber falls back when
-                                    // empty.
+                                    // unset keeps the stored choice. An empty text field keeps the
+                                    // stored text, as in the local row below.
                                     ExItemInspectionId = selectedRow.ExItemInspectionId,
-                                    ExTagNumber = exTagNumber,
-                                    EquipmentID = equipmentID,
-                                    LayoutDrawingNumber = layoutDrawingNumber,
-                                    HADrawingNumber2 = haDrawingNumber2,
-                                    ModelPartNumber = modelPartNumber,
-                                    SerialNumber = serialNumber,
+                                    ExTagNumber = !string.IsNullOrEmpty(exTagNumber) ? exTagNumber : selectedRow.ExTagNumber,
+                                    EquipmentID = !string.IsNullOrEmpty(equipmentID) ? equipmentID : selectedRow.EquipmentID,
+                                    LayoutDrawingNumber = !string.IsNullOrEmpty(layoutDrawingNumber) ? layoutDrawingNumber : selectedRow.LayoutDrawingNumber,
+                                    HADrawingNumber2 = !string.IsNullOrEmpty(haDrawingNumber2) ? haDrawingNumber2 : selectedRow.HADrawingNumber2,
+                                    ModelPartNumber = !string.IsNullOrEmpty(modelPartNumber) ? modelPartNumber : selectedRow.ModelPartNumber,
+                                    SerialNumber = !string.IsNullOrEmpty(serialNumber) ? serialNumber : selectedRow.SerialNumber,
                                     ZoneID = exZoneId.HasValue ? Convert.ToInt32(exZoneId.Value) : selectedRow.ZoneID,
 
-                                    ItemtypeId = Convert.ToInt32(selectedItemTypeID),
+                                    ItemtypeId = selectedItem != null ? selectedItemTypeID : selectedRow.ItemtypeId,
                                     LocationId = locationID.HasValue ? Convert.ToInt32(locationID.Value) : selectedRow.LocationId,
                                     SyncId = selectedRow.SyncId,
                                     ManufactureId = ManufactureId.HasValue ? Convert.ToInt32(ManufactureId.Value) : selectedRow.ManufactureId,
@@ -204,7 +203,8 @@ namespace ExInspectionSurveyApp.Forms
 
 
 
-                        // A non-success status skips both the reply parsing and the local write.
+                        // A non-success status skips both the reply parsing and the local write,
+                        // and shows the error.
                         if (response.IsSuccessStatusCode)
                         {
                             string responseContent = await response.Content.ReadAsStringAsync();
@@ -232,6 +232,7 @@ SET
     ExZoneSyncId = @ExZoneSyncId,
     ItemtypeId = @ItemtypeId,
     ExItemTypeSyncId = @ExItemTypeSyncId,
+    ItemtypeName = @ItemtypeName,
     LocationId = @LocationId,
     ExLocationSyncId = @ExLocationSyncId,
     SyncId = @SyncId,
@@ -284,10 +285,12 @@ WHERE
                                     command.Parameters.AddWithValue("@ZoneID", exZoneId.HasValue ? Convert.ToInt32(exZoneId.Value) : selectedRow.ZoneID);
                                     // The (object) cast gives both sides of ?? a common type;
                                     // without it, string and DBNull do not combine. A missing
-                                    // selection is stored as NULL.
+                                    // selection keeps selectedRow's sync id; NULL is stored only
+                                    // when that is unset too.
                                     command.Parameters.AddWithValue("@ExZoneSyncId", exZoneSyncId ?? (object)DBNull.Value);
-                                    command.Parameters.AddWithValue("@ItemtypeId", selectedItemTypeID);
-                                    command.Parameters.AddWithValue("@ExItemTypeSyncId", ItemTypeSyncId ?? (object)DBNull.Value);
+                                    command.Parameters.AddWithValue("@ItemtypeId", selectedItem != null ? selectedItemTypeID : selectedRow.ItemtypeId);
+                                    command.Parameters.AddWithValue("@ExItemTypeSyncId", ItemTypeSyncId ?? selectedRow.ExItemTypeSyncId ?? (object)DBNull.Value);
+                                    command.Parameters.AddWithValue("@ItemtypeName", selectedItem != null ? selectedItemTypeName : selectedRow.ItemtypeName);
                                     command.Parameters.AddWithValue("@LocationId", locationID.HasValue ? Convert.ToInt32(locationID.Value) : selectedRow.LocationId);
                                     command.Parameters.AddWithValue("@ExLocationSyncId", locationSyncId ?? (object)DBNull.Value);
                                     command.Parameters.AddWithValue("@SyncId", selectedRow.SyncId);
@@ -341,6 +344,11 @@ WHERE
                                 return;
                             }
 
+                        }
+                        else
+                        {
+                            AnimatedMessageBox.ShowAnimatedMessageBox("Error" + response.StatusCode + " - " + response.ReasonPhrase);
+                            return;
                         }
                     }
                 }
@@ -554,7 +562,7 @@ WHERE
             catch (Exception ex)
             {
                 // Failures end here, so the confirmation and tab switch above are skipped.
-                Console.WriteLine("Exception: " + ex.Message);
+                MyMessage.Show("Exception", ex.Message, "Error");
             }       
         }
 

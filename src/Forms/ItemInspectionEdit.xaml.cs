@@ -181,11 +181,9 @@ namespace ExInspectionSurveyApp.Forms
             // loading the record opens or closes anything.
             Closing += Window_Closing;
 
-            // selectedRow is assigned just above, so it is already set when this call runs. The
-            // ternary picks selectedRow.ExItemInspectionId only when ItemIdforImage is non-zero,
-            // and the constructor never changes ItemIdforImage from its initial 0 before this
-            // point.
-            FetchDataForUpdate(ItemIdforImage != 0 ? selectedRow.ExItemInspectionId : ItemIdforImage);
+            // selectedRow is assigned just above, so it is already set when this call runs, and
+            // the form is filled from the row passed in.
+            FetchDataForUpdate(selectedRow.ExItemInspectionId);
 
             // Set last so that bindings first read these properties after every pick list has been
             // assigned. Reassigning one of these auto-properties later does not raise a change
@@ -490,9 +488,9 @@ namespace ExInspectionSurveyApp.Forms
         }
 
         /// <summary>
-        /// Returns null both when the query finds no rows and when it throws. Callers cannot tell
-        /// an empty table from a failed read. The Convert* helpers turn null into an empty
-        /// collection, but Inspectors and CorrectiveActionStatus receive the null directly.
+        /// Returns null both when the query finds no rows and when it throws; a failed read is
+        /// also shown. The Convert* helpers turn null into an empty collection, but Inspectors and
+        /// CorrectiveActionStatus receive the null directly.
         /// </summary>
         public DataTable RetrieveValuesForCombo(string query)
         {
@@ -508,8 +506,9 @@ namespace ExInspectionSurveyApp.Forms
                     return null;
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                Classes.MyMessage.Show("Exception", ex.Message, "Error");
                 return null;
             }
         }
