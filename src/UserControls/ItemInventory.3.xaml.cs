@@ -288,8 +288,8 @@ namespace ExInspectionSurveyApp.UserControls
 
         /// <summary>
         /// Inserts one picture row synchronously with the status the caller passes in. Only
-        /// "SYNCED" and "NOT SYNCED" are read elsewhere in this class. ImageBase64 is bound from a
-        /// byte array here.
+        /// "SYNCED" and "NOT SYNCED" are read elsewhere in this class. The image bytes are stored
+        /// as base64 text, as the other writers of ImageBase64 store them.
         /// </summary>
         public void InsertExItemPicture(string syncId, int exPictureId, string picturePath, string pictureName, int exItemInspectionId,
                                       DateTime createdOn, DateTime modifiedOn, string thumbnailPath, string createdById, string modifiedById,
@@ -324,7 +324,7 @@ namespace ExInspectionSurveyApp.UserControls
                     command.Parameters.AddWithValue("@ModifiedById", modifiedById);
                     command.Parameters.AddWithValue("@CreatedByName", createdByName);
                     command.Parameters.AddWithValue("@ModifiedByName", modifiedByName);
-                    command.Parameters.AddWithValue("@ImageBase64", imageBase64);
+                    command.Parameters.AddWithValue("@ImageBase64", imageBase64 != null ? Convert.ToBase64String(imageBase64) : null);
                     command.Parameters.AddWithValue("@SyncStatus", syncStatus);
 
                     command.ExecuteNonQuery();
@@ -422,9 +422,8 @@ namespace ExInspectionSurveyApp.UserControls
             catch (Exception ex)
             {
                 // Exceptions here, including failed column conversions or a failed request, are
-                // only written to the console. No message reaches the user, and the rows stay NOT
-                // SYNCED.
-                Console.WriteLine("Exception: " + ex.Message);
+                // shown to the user, and the rows stay NOT SYNCED.
+                AnimatedMessageBox.ShowAnimatedMessageBox("Error" + ex.Message);
             }
         }
 

@@ -207,9 +207,7 @@ namespace ExInspectionSurveyApp.UserControls
             }
             catch (Exception ex)
             {
-                // Exceptions are only written to the console, so the caller sees normal
-                // completion.
-                Console.WriteLine("Exception: " + ex.Message);
+                MyMessage.Show("Exception", ex.Message, "Error");
             }
         }
 
@@ -365,7 +363,7 @@ namespace ExInspectionSurveyApp.UserControls
             }
             catch (Exception ex)
             {
-                Console.WriteLine("Exception: " + ex.Message);
+                AnimatedMessageBox.ShowAnimatedMessageBox("Error" + ex.Message);
             }
         }
 
@@ -473,7 +471,7 @@ namespace ExInspectionSurveyApp.UserControls
             }
             catch (Exception ex)
             {
-                Console.WriteLine("Exception: " + ex.Message);
+                AnimatedMessageBox.ShowAnimatedMessageBox("Error" + ex.Message);
             }
         }
     }

@@ -24,11 +24,6 @@ namespace ExInspectionSurveyApp.UserControls
         /// </summary>
         private async Task ExItemTypeManufacturerAPI()
         {
-            // The table is emptied before the request is made, so a failed request, a non-success
-            // status or a response without ItemType_M_List leaves no item-type/manufacturer links
-            // until the next successful call.
-            ClearDataBase.DeleteTable("ItemTypeManufacturer");
-
             int Number = 0;
             string apiUrl = Properties.Settings.Default.IP + "/api/itemTypeManufacturer/getAllItemTypesManufacturer";
             using (var httpClient = new HttpClient())
@@ -40,6 +35,9 @@ namespace ExInspectionSurveyApp.UserControls
                     var itemTypeResponse = JsonConvert.DeserializeObject<ItemTypeManufactureResponse.Root>(responseContent);
                     if (itemTypeResponse != null && itemTypeResponse.ItemType_M_List != null)
                     {
+                        // The table is emptied only once the server's list has arrived, so a
+                        // failed request keeps the links already stored.
+                        ClearDataBase.DeleteTable("ItemTypeManufacturer");
 
                         // Rows are inserted one by one with no transaction here, so a failure
                         // partway leaves the entries before it in the table.
@@ -71,8 +69,7 @@ namespace ExInspectionSurveyApp.UserControls
                 }
                 else
                 {
-                    // Only the status and reason are shown. The table has already been cleared by
-                    // this point.
+                    // Only the status and reason are shown.
                     AnimatedMessageBox.ShowAnimatedMessageBox("Error" + response.StatusCode + " - " + response.ReasonPhrase);
                 }
             }
@@ -229,8 +226,7 @@ namespace ExInspectionSurveyApp.UserControls
             }
             catch (Exception ex)
             {
-                // Network, JSON and database errors all end here and are shown to the user. The
-                // other Send methods only write them to the console.
+                // Network, JSON and database errors all end here and are shown to the user.
                 AnimatedMessageBox.ShowAnimatedMessageBox("Error" + ex.Message);
             }
         }
@@ -331,9 +327,9 @@ namespace ExInspectionSurveyApp.UserControls
             }
             catch (Exception ex)
             {
-                // Errors are written to the console only, so the user sees nothing and the rows
-                // stay NOT SYNCED unless the marking step had already run.
-                Console.WriteLine("Exception: " + ex.Message);
+                // Errors are shown to the user, and the rows stay NOT SYNCED unless the marking
+                // step had already run.
+                AnimatedMessageBox.ShowAnimatedMessageBox("Error" + ex.Message);
             }
         }
 
@@ -427,7 +423,7 @@ namespace ExInspectionSurveyApp.UserControls
             }
             catch (Exception ex)
             {
-                Console.WriteLine("Exception: " + ex.Message);
+                AnimatedMessageBox.ShowAnimatedMessageBox("Error" + ex.Message);
             }
         }
 
@@ -522,7 +518,7 @@ namespace ExInspectionSurveyApp.UserControls
             }
             catch (Exception ex)
             {
-                Console.WriteLine("Exception: " + ex.Message);
+                AnimatedMessageBox.ShowAnimatedMessageBox("Error" + ex.Message);
             }
         }
 
@@ -614,7 +610,7 @@ namespace ExInspectionSurveyApp.UserControls
             }
             catch (Exception ex)
             {
-                Console.WriteLine("Exception: " + ex.Message);
+                AnimatedMessageBox.ShowAnimatedMessageBox("Error" + ex.Message);
             }
         }
 
@@ -707,7 +703,7 @@ namespace ExInspectionSurveyApp.UserControls
             }
             catch (Exception ex)
             {
-                Console.WriteLine("Exception: " + ex.Message);
+                AnimatedMessageBox.ShowAnimatedMessageBox("Error" + ex.Message);
             }
         }
 

@@ -129,9 +129,9 @@ namespace ExInspectionSurveyApp.UserControls
             }
             catch (Exception ex)
             {
-                // Failures here, including network errors, timeouts and bad row data, are only
-                // written to the console. No message reaches the user.
-                Console.WriteLine("Exception: " + ex.Message);
+                // Failures here, including network errors, timeouts and bad row data, are shown
+                // to the user.
+                AnimatedMessageBox.ShowAnimatedMessageBox("Error" + ex.Message);
             }
         }
 
@@ -216,7 +216,7 @@ namespace ExInspectionSurveyApp.UserControls
             }
             catch (Exception ex)
             {
-                Console.WriteLine("Exception: " + ex.Message);
+                AnimatedMessageBox.ShowAnimatedMessageBox("Error" + ex.Message);
             }
         }
 
@@ -302,7 +302,7 @@ namespace ExInspectionSurveyApp.UserControls
             }
             catch (Exception ex)
             {
-                Console.WriteLine("Exception: " + ex.Message);
+                AnimatedMessageBox.ShowAnimatedMessageBox("Error" + ex.Message);
             }
         }   
 
@@ -388,7 +388,7 @@ namespace ExInspectionSurveyApp.UserControls
             }
             catch (Exception ex)
             {
-                Console.WriteLine("Exception: " + ex.Message);
+                AnimatedMessageBox.ShowAnimatedMessageBox("Error" + ex.Message);
             }
         }
 
@@ -474,7 +474,7 @@ namespace ExInspectionSurveyApp.UserControls
             }
             catch (Exception ex)
             {
-                Console.WriteLine("Exception: " + ex.Message);
+                AnimatedMessageBox.ShowAnimatedMessageBox("Error" + ex.Message);
             }
         }
 
@@ -563,7 +563,7 @@ namespace ExInspectionSurveyApp.UserControls
             }
             catch (Exception ex)
             {
-                Console.WriteLine("Exception: " + ex.Message);
+                AnimatedMessageBox.ShowAnimatedMessageBox("Error" + ex.Message);
             }
         }
 
@@ -707,14 +707,23 @@ namespace ExInspectionSurveyApp.UserControls
             {
                 string filePath = openFileDialog.FileName;
 
-                // Import the Excel data into a DataTable
-                DataTable dataTable = ImportExcelToDataTable(filePath);
+                try
+                {
+                    // Import the Excel data into a DataTable
+                    DataTable dataTable = ImportExcelToDataTable(filePath);
 
-                // Map DataTable to ExItemInspections and add to dataGrid
-                var inspectionItems = await MapDataTableToExItemInspections(dataTable);
+                    // Map DataTable to ExItemInspections and add to dataGrid
+                    var inspectionItems = await MapDataTableToExItemInspections(dataTable);
 
-                // Set the dataGrid items source
-                ItemInspectionsdataGrid.ItemsSource = inspectionItems;
+                    // Set the dataGrid items source
+                    ItemInspectionsdataGrid.ItemsSource = inspectionItems;
+                }
+                catch (Exception ex)
+                {
+                    // A workbook open in another program, a repeated header or a missing column
+                    // ends the import here, and the grid keeps its current items.
+                    MyMessage.Show("Exception", ex.Message, "Error");
+                }
             }
         }
     }

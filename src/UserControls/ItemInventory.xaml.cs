@@ -527,9 +527,8 @@ namespace ExInspectionSurveyApp.UserControls
                     {
                         if (await reader.ReadAsync())
                         {
-                            // Only the item type lookup checks for NULL. The location, condition
-                            // and zone lookups call GetString directly, which throws on a NULL
-                            // column. That exception escapes through their async void callers.
+                            // A NULL name leaves the result null, here and in the location,
+                            // condition and zone lookups.
                             if (!reader.IsDBNull(0))
                             {
                                 itemTypeName = reader.GetString(0);
@@ -573,7 +572,7 @@ namespace ExInspectionSurveyApp.UserControls
 
                     using (var reader = await command.ExecuteReaderAsync())
                     {
-                        if (await reader.ReadAsync())
+                        if (await reader.ReadAsync() && !reader.IsDBNull(0))
                         {
                             locationName = reader.GetString(0);
                         }
@@ -614,7 +613,7 @@ namespace ExInspectionSurveyApp.UserControls
 
                     using (var reader = await command.ExecuteReaderAsync())
                     {
-                        if (await reader.ReadAsync())
+                        if (await reader.ReadAsync() && !reader.IsDBNull(0))
                         {
                             ExPassFailName = reader.GetString(0);
                         }
@@ -655,7 +654,7 @@ namespace ExInspectionSurveyApp.UserControls
 
                     using (var reader = await command.ExecuteReaderAsync())
                     {
-                        if (await reader.ReadAsync())
+                        if (await reader.ReadAsync() && !reader.IsDBNull(0))
                         {
                             ZoneName = reader.GetString(0);
                         }
@@ -755,7 +754,7 @@ namespace ExInspectionSurveyApp.UserControls
             return itemTypeName;
         }
 
-        private string GetExTagNumberByExItemInspectionId(int Id)
+        private string GetExTagNumberByExItemInspectionId(int Id, string syncId)
         {
             string ExTagNumber = string.Empty;
 
@@ -763,13 +762,13 @@ namespace ExInspectionSurveyApp.UserControls
             {
                 connection.Open();
 
-                // The parameter is compared with the SyncId column, not with ExItemInspectionId.
-                // An unmatched value returns an empty string.
-                string query = "SELECT ExTagNumber FROM ExItemInspections WHERE SyncId = @ExItemInspectionId";
+                // A non-zero inspection id is matched on ExItemInspectionId, zero on the SyncId
+                // column. An unmatched value returns an empty string.
+                string query = "SELECT ExTagNumber FROM ExItemInspections WHERE " + (Id != 0 ? "ExItemInspectionId" : "SyncId") + " = @ExItemInspectionId";
 
                 using (SQLiteCommand command = new SQLiteCommand(query, connection))
                 {
-                    command.Parameters.AddWithValue("@ExItemInspectionId", Id);
+                    command.Parameters.AddWithValue("@ExItemInspectionId", Id != 0 ? Id.ToString() : syncId);
 
                     using (SQLiteDataReader reader = command.ExecuteReader())
                     {
@@ -816,10 +815,9 @@ namespace ExInspectionSurveyApp.UserControls
 
                 object result = command.ExecuteScalar();
 
-                // ExecuteScalar gives null when no corrective action exists, which maps to 0. A
-                // NULL SyncId value comes back as DBNull, which Convert.ToInt32 rejects with
-                // InvalidCastException.
-                return result != null ? Convert.ToInt32(result) : 0;
+                // ExecuteScalar gives null when no corrective action exists, and DBNull when its
+                // SyncId is NULL (not yet synced); both map to 0.
+                return result != null && result != DBNull.Value ? Convert.ToInt32(result) : 0;
             }
         }
         private async void editMenuItem_Click(object sender, RoutedEventArgs e)
@@ -850,10 +848,7 @@ namespace ExInspectionSurveyApp.UserControls
                         {
                             itemInspectionEdit.LoadImagesForCorrective(carId);
                         }
-                        // SyncId is converted to int and matched against the SyncId column.
-                        // Convert.ToInt32 turns a null string into 0 and throws FormatException on
-                        // non-numeric text, which the outer catch reports.
-                        itemInspectionEdit.exTagNumberTxtBox.Text = GetExTagNumberByExItemInspectionId(Convert.ToInt32(selectedRow.SyncId));
+                        itemInspectionEdit.exTagNumberTxtBox.Text = GetExTagNumberByExItemInspectionId(selectedRow.ExItemInspectionId, selectedRow.SyncId);
 
                         itemInspectionEdit.CombItemTypesCorrective.Text = await GetItemTypeNameAsync(selectedRow.ItemtypeId);
 
@@ -885,7 +880,7 @@ namespace ExInspectionSurveyApp.UserControls
                         {
                             itemInspectionEdit.LoadImagesForCorrective(carId);
                         }
-                        itemInspectionEdit.exTagNumberTxtBox.Text = GetExTagNumberByExItemInspectionId(Convert.ToInt32(selectedRow.SyncId));
+                        itemInspectionEdit.exTagNumberTxtBox.Text = GetExTagNumberByExItemInspectionId(selectedRow.ExItemInspectionId, selectedRow.SyncId);
 
                         itemInspectionEdit.CombItemTypesCorrective.Text = await GetItemTypeNameAsync(selectedRow.ItemtypeId);
 
