@@ -194,7 +194,7 @@ namespace ExInspectionSurveyApp.Forms
         /// Both branches show a new ItemInventory and close the sidebar, so the outcome does not
         /// depend on the FetchData selections.
         /// </summary>
-        private void dasboardLink_Click(object sender, RoutedEventArgs e)
+        private void dashboardLink_Click(object sender, RoutedEventArgs e)
         {
             ItemInventory itemInventory = new ItemInventory();
             FetchData fd = new FetchData();
@@ -337,7 +337,7 @@ namespace ExInspectionSurveyApp.Forms
         /// Callers cannot await this method, so the inspector load may still be running after the
         /// call returns.
         /// </summary>
-        public async void GetInspectiorsAPI()
+        public async void GetInspectorsAPI()
         {
             try
             {
