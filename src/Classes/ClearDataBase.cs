@@ -19,7 +19,7 @@ namespace ExInspectionSurveyApp.Classes
         /// <summary>
         /// Will Delete All Data
         /// </summary>
-        public static void DeleteAllNew()
+        public static void DeleteAllData()
         {
             try
             {

@@ -529,7 +529,7 @@ namespace ExInspectionSurveyApp.Forms
                     {
                         LoginModel.Username = txtUser.Text;
                         LoginModel.Password = txtPass.Password;
-                        ClearDataBase.DeleteAllNew();
+                        ClearDataBase.DeleteAllData();
                         loadingGrid2.Visibility = System.Windows.Visibility.Visible;
                         if (rememberMeChk.IsChecked == true)
                         {

@@ -217,7 +217,7 @@ namespace ExInspectionSurveyApp.Forms
         #region Sign Out 
 
         /// <summary>
-        /// DeleteAllNew empties every table in the local database before the login window appears,
+        /// DeleteAllData empties every table in the local database before the login window appears,
         /// so the next session starts without the previous job's data. Saved credentials are
         /// cleared only when the remember-me setting is false.
         /// </summary>
@@ -226,7 +226,7 @@ namespace ExInspectionSurveyApp.Forms
             try
             {
                 Login loginWindow = new Login();
-                ClearDataBase.DeleteAllNew();
+                ClearDataBase.DeleteAllData();
                 isSigningOut = true;
                 Close();
                 if (Properties.Settings.Default.RemembermeChk == false)
