@@ -12,9 +12,7 @@ namespace ExInspectionSurveyApp.Classes
         /// </summary>
         public static void DeleteTable(string TableName)
         {
-            string Qry;
-            Qry = "Delete from " + TableName;
-            DataAccess.ExecuteSQL(Qry);
+            DataAccess.ExecuteSQL("Delete from " + TableName);
         }
         /// <summary>
         /// Will Delete All Data
@@ -23,18 +21,15 @@ namespace ExInspectionSurveyApp.Classes
         {
             try
             {
-                string TableNameVAr = null;
                 // Lists every table, including SQLite's own tables such as sqlite_sequence, and
                 // deletes their rows; the tables themselves stay. The first failure stops the
                 // loop, so tables after it keep their rows.
-                string GetTable = "SELECT name FROM sqlite_master WHERE type='table'";
-                DataTable dt = DataAccess.GetDataTable(GetTable);
+                DataTable dt = DataAccess.GetDataTable("SELECT name FROM sqlite_master WHERE type='table'");
                 if (dt.Rows.Count > 0)
                 {
                     for (int i = 0; i < dt.Rows.Count; i++)
                     {
-                        TableNameVAr = dt.Rows[i]["name"].ToString();
-                        DeleteTable(TableNameVAr);
+                        DeleteTable(dt.Rows[i]["name"].ToString());
                     }
                 }
             }
