@@ -101,7 +101,7 @@ namespace ExInspectionSurveyApp
             return output;
         }
 
-        public static int ExecuteSQLParameterizedV2(string sql, List<SQLiteParameter> paramlist)
+        public static int TryExecuteSQLParameterized(string sql, List<SQLiteParameter> paramlist)
         {
             try
             {
@@ -109,8 +109,7 @@ namespace ExInspectionSurveyApp
                 {
                     cmd.Parameters.AddRange(paramlist.ToArray());
 
-                    int output = cmd.ExecuteNonQuery();
-                    return output;
+                    return cmd.ExecuteNonQuery();
                 }
             }
             catch (Exception ex)
