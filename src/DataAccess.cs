@@ -157,7 +157,7 @@ namespace ExInspectionSurveyApp
 
 
 
-        public static DataTable ReadExcelThroughInterop(String FileName, String ExcelTab, String HDR)
+        public static DataTable ReadExcelThroughOleDb(String FileName, String ExcelTab, String HDR)
         {
             String strConnection = string.Empty;
             DataTable ds = new DataTable();
@@ -179,7 +179,7 @@ namespace ExInspectionSurveyApp
 
         }
 
-        public static DataTable ReadCSVThroughInterop(string fileName)
+        public static DataTable ReadCSVThroughOleDb(string fileName)
         {
             string connectionString = string.Empty;
             DataTable dataTable = new DataTable();
