@@ -330,9 +330,9 @@ namespace ExInspectionSurveyApp.Forms
                         AnimatedMessageBox.ShowAnimatedMessageBox(Number.ToString() + " Jobs Fetched Successfully");
                         if(checker == 0)
                         {
-                            MainMenu AdminPanel = new MainMenu();
+                            MainMenu mainMenu = new MainMenu();
                             this.Hide();
-                            AdminPanel.ShowDialog();
+                            mainMenu.ShowDialog();
                         }
                        
                     }
@@ -449,11 +449,11 @@ namespace ExInspectionSurveyApp.Forms
                             DataTable dt = DataAccess.GetDataTable(query);
                             if (dt.Rows.Count > 0)
                             {
-                                DataRow reader = dt.Rows[0];
-                                LoginModel.ID = reader["Id"].ToString();
-                                MainMenu AdminPanel = new MainMenu();
+                                DataRow row = dt.Rows[0];
+                                LoginModel.ID = row["Id"].ToString();
+                                MainMenu mainMenu = new MainMenu();
                                 this.Hide();
-                                AdminPanel.ShowDialog();
+                                mainMenu.ShowDialog();
                             }
                         }
                     }
@@ -465,11 +465,11 @@ namespace ExInspectionSurveyApp.Forms
                             DataTable dt = DataAccess.GetDataTable(query);
                             if (dt.Rows.Count > 0)
                             {
-                                DataRow reader = dt.Rows[0];
-                                LoginModel.ID = reader["Id"].ToString();
-                                MainMenu AdminPanel = new MainMenu();
+                                DataRow row = dt.Rows[0];
+                                LoginModel.ID = row["Id"].ToString();
+                                MainMenu mainMenu = new MainMenu();
                                 this.Hide();
-                                AdminPanel.ShowDialog();
+                                mainMenu.ShowDialog();
                             }
                         }
                         else
