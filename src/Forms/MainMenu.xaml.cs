@@ -410,27 +410,27 @@ namespace ExInspectionSurveyApp.Forms
                 {
                     lblmsg.Visibility = Visibility.Hidden;
                     DataTable dt = DataAccess.GetDataTable(Query);
-                    CorrectiveAction itemInventory = new CorrectiveAction();
+                    CorrectiveAction correctiveAction = new CorrectiveAction();
                     MainMenu menu = Window.GetWindow(this) as MainMenu;
                     if (menu != null)
                     {
-                        menu.contentControl.Content = itemInventory;
+                        menu.contentControl.Content = correctiveAction;
                     }
                 }
                 else if (Checker == "OnClick")
                 {
-                    CorrectiveAction itemInventory = new CorrectiveAction();
+                    CorrectiveAction correctiveAction = new CorrectiveAction();
                     MainMenu menu = Window.GetWindow(this) as MainMenu;
                     if (menu != null)
                     {
-                        menu.contentControl.Content = itemInventory;
+                        menu.contentControl.Content = correctiveAction;
                     }
                 }
                 else
                 {
-                    CorrectiveAction itemInventory = new CorrectiveAction();
+                    CorrectiveAction correctiveAction = new CorrectiveAction();
                     MainMenu menu = Window.GetWindow(this) as MainMenu;
-                    menu.contentControl.Content = itemInventory;
+                    menu.contentControl.Content = correctiveAction;
                 }
             }
             catch (Exception error)
