@@ -66,8 +66,7 @@ namespace ExInspectionSurveyApp
                 return "";
             }
 
-            string value = content.Substring(valueIndex, endIndex - valueIndex);
-            return WebUtility.HtmlDecode(value);
+            return WebUtility.HtmlDecode(content.Substring(valueIndex, endIndex - valueIndex));
         }
 
 

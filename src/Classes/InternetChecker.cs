@@ -14,10 +14,8 @@ namespace ExInspectionSurveyApp.Classes
 
             try
             {
-                PingReply Reply;
                 using Ping myPing = new Ping();
-                Reply = myPing.Send(Properties.Settings.Default.PingHost);
-                if (Reply.Status.ToString() == "Success")
+                if (myPing.Send(Properties.Settings.Default.PingHost).Status.ToString() == "Success")
                 {
                     return true;
                 }

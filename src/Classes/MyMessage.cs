@@ -15,9 +15,7 @@ namespace ExInspectionSurveyApp.Classes
             m.Title.Text = Title;
             m.Message.Text = Body;
 
-            System.Windows.Media.Imaging.BitmapImage img = new System.Windows.Media.Imaging.BitmapImage(new Uri(@"/ExInspectionSurvey;component/Images/" + Image + ".png", UriKind.Relative));
-
-            m.MyImage.Source = img;
+            m.MyImage.Source = new System.Windows.Media.Imaging.BitmapImage(new Uri(@"/ExInspectionSurvey;component/Images/" + Image + ".png", UriKind.Relative));
             m.ShowDialog();
         }
     }

@@ -38,8 +38,7 @@ namespace ExInspectionSurveyApp.Forms
                     // Check if content contains an IP address with a port
                     if (ContainsIPAddress(content))
                     {
-                        string ipAddressWithPort = ExtractIPAddress(content);
-                        txtIP.Text = ipAddressWithPort;
+                        txtIP.Text = ExtractIPAddress(content);
                     }
                     else
                     {
@@ -75,8 +74,7 @@ namespace ExInspectionSurveyApp.Forms
             // This takes the first value attribute anywhere in the file, so it relies on the
             // layout from SaveIPAddress, where the IP entry is the only value.
             int endIndex = content.IndexOf("\"", startIndex);
-            string ipAddressWithPort = content.Substring(startIndex, endIndex - startIndex);
-            return  ipAddressWithPort;
+            return content.Substring(startIndex, endIndex - startIndex);
         }
 
 

@@ -140,8 +140,7 @@ namespace ExInspectionSurveyApp.Forms
             }
 
             // Extract and return the value
-            string value = content.Substring(keyIndex, endIndex - keyIndex);
-            return WebUtility.HtmlDecode(value);
+            return WebUtility.HtmlDecode(content.Substring(keyIndex, endIndex - keyIndex));
 
         }
        

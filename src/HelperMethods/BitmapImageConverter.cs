@@ -23,8 +23,7 @@ namespace ExInspectionSurveyApp.HelperMethods
                 using (MemoryStream memoryStream = new MemoryStream())
                 {
                     encoder.Save(memoryStream);
-                    string base64String = Convert.ToBase64String(memoryStream.ToArray());
-                    writer.WriteValue(base64String);
+                    writer.WriteValue(Convert.ToBase64String(memoryStream.ToArray()));
                 }
             }
             else
