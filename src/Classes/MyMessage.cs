@@ -12,7 +12,7 @@ namespace ExInspectionSurveyApp.Classes
         public static void Show(string Title, string Body, string Image)
         {
             MyMessageBox m = new MyMessageBox();
-            m.Title.Text = Title;
+            m.TitleText.Text = Title;
             m.Message.Text = Body;
 
             m.MyImage.Source = new System.Windows.Media.Imaging.BitmapImage(new Uri(@"/ExInspectionSurvey;component/Images/" + Image + ".png", UriKind.Relative));
