@@ -31,7 +31,7 @@ namespace ExInspectionSurveyApp.Forms
         public String ID = null;
         private static readonly string SettingsFilePath = Path.Combine(
             Environment.GetFolderPath(Environment.SpecialFolder.Personal),
-            "ExSurveyInspection", "Settings.config");
+            "ExSurveyInspection", SettingsFileName);
         public Int32 Number = 0;
         public int checker = 0;
         public int inspectorId = 0;
