@@ -10,7 +10,7 @@ namespace ExInspectionSurveyApp.APIResponses
         /// One certification body as the server sends it. The reply key is ExCertAuthorityList, not
         /// this class name.
         /// </summary>
-        public class ExCertifificationAuthorityList
+        public class ExCertificationAuthorityList
         {
             /// <summary>
             /// Nullable, so a missing id reads as null rather than 0.
@@ -33,7 +33,7 @@ namespace ExInspectionSurveyApp.APIResponses
             /// <summary>
             /// Filled from the ExCertAuthorityList key, and null when that key is absent.
             /// </summary>
-            public ObservableCollection<ExCertifificationAuthorityList> ExCertAuthorityList { get; set; }
+            public ObservableCollection<ExCertificationAuthorityList> ExCertAuthorityList { get; set; }
             public bool IsAdminUser { get; set; }
             public int TotalRecords { get; set; }
             public int Id { get; set; }

@@ -24,7 +24,7 @@ namespace ExInspectionSurveyApp.Classes
         public List<ExInspectionSurveyApp.APIResponses.ExTypeResponse.ExtypeList> ExtypeList { get; set; }
         public List<ExInspectionSurveyApp.APIResponses.ExCatNumberResponse.ExCatNumberList> ExCatNumberList { get; set; }
         public List<ExInspectionSurveyApp.APIResponses.ExTRatingResponse.ExTRatingList> ExTRatingList { get; set; }
-        public List<ExInspectionSurveyApp.APIResponses.ExCertifyingAuthorityResponse.ExCertifificationAuthorityList> ExCertifificationAuthorityList { get; set; }
+        public List<ExInspectionSurveyApp.APIResponses.ExCertifyingAuthorityResponse.ExCertificationAuthorityList> ExCertifificationAuthorityList { get; set; }
         public List<ExInspectionSurveyApp.APIResponses.ExInspectTypeResponse.ExInspectTypeList> ExInspectTypeList { get; set; }
         public List<ExInspectionSurveyApp.APIResponses.ExIPNameResponse.IPNameList> IPNameList { get; set; }
         /// <summary>

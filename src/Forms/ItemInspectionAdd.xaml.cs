@@ -116,7 +116,7 @@ namespace ExInspectionSurveyApp.Forms
             // An empty certification number falls back to the stored one in both the payload and
             // the local update, as the other text fields do in the edit branch.
             string certificationNumber = txtCertificationNumber.Text;
-            var certiyingAuthority = cbCertifyingAuthority.SelectedItem as ExCertifyingAuthorityResponse.ExCertifificationAuthorityList;
+            var certiyingAuthority = cbCertifyingAuthority.SelectedItem as ExCertifyingAuthorityResponse.ExCertificationAuthorityList;
             int? certId = certiyingAuthority?.ExCertAuthorityId;
             string certSyncId = certiyingAuthority?.SyncId?.ToString() ?? selectedRow.ExCertSyncId;
 

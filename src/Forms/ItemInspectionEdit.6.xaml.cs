@@ -116,7 +116,7 @@ namespace ExInspectionSurveyApp.Forms
             string certificationNumber = txtCertificationNumber.Text;
 
             //Getting Certifying Authority Values from Control
-            var certiyingAuthority = cbCertifyingAuthority.SelectedItem != null ? cbCertifyingAuthority.SelectedItem as ExCertifyingAuthorityResponse.ExCertifificationAuthorityList : null;
+            var certiyingAuthority = cbCertifyingAuthority.SelectedItem != null ? cbCertifyingAuthority.SelectedItem as ExCertifyingAuthorityResponse.ExCertificationAuthorityList : null;
             int? certId = certiyingAuthority?.ExCertAuthorityId; // Safe access
             string certSyncId = certiyingAuthority?.SyncId?.ToString() ?? selectedRow.ExCertSyncId;
 

@@ -103,7 +103,7 @@ namespace ExInspectionSurveyApp.Forms
             var certificationNumber = txtCertificationNumber.Text;
 
             // Certifying Authority ID
-            var certiyingAuthority = cbCertifyingAuthority.SelectedItem as ExCertifyingAuthorityResponse.ExCertifificationAuthorityList;
+            var certiyingAuthority = cbCertifyingAuthority.SelectedItem as ExCertifyingAuthorityResponse.ExCertificationAuthorityList;
             // A null certifying authority keeps the stored ExCertAuthorityId. The certification
             // number is read from its text box and follows the empty-text rule.
             int? certId = certiyingAuthority?.ExCertAuthorityId;

@@ -922,9 +922,9 @@ namespace ExInspectionSurveyApp.Forms
                         // Requested only after the name check has passed.
                         int newSyncId = await helperClass.GetNextSyncIdAsyncForCertAuthority();
 
-                        List<APIResponses.ExCertifyingAuthorityResponse.ExCertifificationAuthorityList> exCertAuthLists = new List<APIResponses.ExCertifyingAuthorityResponse.ExCertifificationAuthorityList>();
+                        List<APIResponses.ExCertifyingAuthorityResponse.ExCertificationAuthorityList> exCertAuthLists = new List<APIResponses.ExCertifyingAuthorityResponse.ExCertificationAuthorityList>();
 
-                        exCertAuthLists.Add(new APIResponses.ExCertifyingAuthorityResponse.ExCertifificationAuthorityList
+                        exCertAuthLists.Add(new APIResponses.ExCertifyingAuthorityResponse.ExCertificationAuthorityList
                         {
                             ExCertAuthorityId = 0,
                             ExCertAuthorityName = getTextBox,

@@ -103,7 +103,7 @@ namespace ExInspectionSurveyApp.Forms
 
             string certificationNumber = txtCertificationNumber.Text;
 
-            ExCertifificationAuthorityList certiyingAuthority = cbCertifyingAuthority.SelectedItem as ExCertifificationAuthorityList;
+            ExCertificationAuthorityList certiyingAuthority = cbCertifyingAuthority.SelectedItem as ExCertificationAuthorityList;
             int? certId = certiyingAuthority?.ExCertAuthorityId;
             string certSyncId = certiyingAuthority?.SyncId?.ToString() ?? selectedRow.ExCertSyncId;
 

@@ -92,7 +92,7 @@ namespace ExInspectionSurveyApp.Forms
         public ObservableCollection<GroupClassList> GroupClasses { get; set; }
         public ObservableCollection<ExtypeList> ExTypes { get; set; }
         public ObservableCollection<ExCatNumberList> ExCatNumbers { get; set; }
-        public ObservableCollection<ExCertifificationAuthorityList> ExCertAuthority { get; set; }
+        public ObservableCollection<ExCertificationAuthorityList> ExCertAuthority { get; set; }
         public ObservableCollection<ExInspectTypeList> ExInspectType { get; set; }
         public ObservableCollection<IPNameList> ExIPName { get; set; }
         public ObservableCollection<LocationList> Locations { get; set; }
@@ -394,9 +394,9 @@ namespace ExInspectionSurveyApp.Forms
             return result;
         }
 
-        private ObservableCollection<ExCertifificationAuthorityList> ConvertDataTableToExCert(DataTable table)
+        private ObservableCollection<ExCertificationAuthorityList> ConvertDataTableToExCert(DataTable table)
         {
-            var result = new ObservableCollection<ExCertifificationAuthorityList>();
+            var result = new ObservableCollection<ExCertificationAuthorityList>();
 
             if (table == null)
             {
@@ -405,7 +405,7 @@ namespace ExInspectionSurveyApp.Forms
 
             foreach (DataRow row in table.Rows)
             {
-                var exCertificatioList = new ExCertifificationAuthorityList
+                var exCertificatioList = new ExCertificationAuthorityList
                 {
                     ExCertAuthorityId = row["ExCertAuthorityId"] != DBNull.Value ? Convert.ToInt32(row["ExCertAuthorityId"]) : 0,
                     ExCertAuthorityName = row["ExCertAuthorityName"] != DBNull.Value ? row["ExCertAuthorityName"].ToString() : string.Empty,

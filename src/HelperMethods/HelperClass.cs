@@ -1025,9 +1025,9 @@ namespace ExInspectionSurveyApp.HelperMethods
         /// <summary>
         /// Loads every ExCertAuthority row. SyncId is read as an integer and converted to a string.
         /// </summary>
-        public async Task<List<ExCertifificationAuthorityList>> LoadExCertAuthoritysync()
+        public async Task<List<ExCertificationAuthorityList>> LoadExCertAuthoritysync()
         {
-            var exCertList = new List<ExCertifificationAuthorityList>();
+            var exCertList = new List<ExCertificationAuthorityList>();
 
             using (var connection = new SQLiteConnection(DataAccess.Connection.ConnectionString))
             {
@@ -1044,7 +1044,7 @@ namespace ExInspectionSurveyApp.HelperMethods
                         string exCertAuthorityName = !reader.IsDBNull(1) ? reader.GetString(1) : null;
                         string syncId = !reader.IsDBNull(2) ? reader.GetInt32(2).ToString() : null;
 
-                        exCertList.Add(new ExCertifificationAuthorityList
+                        exCertList.Add(new ExCertificationAuthorityList
                         {
                             ExCertAuthorityId = exCertAuthorityId,
                             ExCertAuthorityName = exCertAuthorityName,

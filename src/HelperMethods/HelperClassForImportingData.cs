@@ -41,7 +41,7 @@ namespace ExInspectionSurveyApp.HelperMethods
         public ObservableCollection<ExtypeList> ExTypes { get; set; }
         public ObservableCollection<ExCatNumberList> ExCatNumbers { get; set; }
         public ObservableCollection<ExTRatingList> ExTRatingList { get; set; }
-        public ObservableCollection<ExCertifificationAuthorityList> ExCertAuthority { get; set; }
+        public ObservableCollection<ExCertificationAuthorityList> ExCertAuthority { get; set; }
         public ObservableCollection<ExInspectTypeList> ExInspectType { get; set; }
         public ObservableCollection<IPNameList> ExIPName { get; set; }
         public ObservableCollection<LocationList> Locations { get; set; }
@@ -354,16 +354,16 @@ namespace ExInspectionSurveyApp.HelperMethods
             }
             return TRatingList;
         }
-        private ObservableCollection<ExCertifificationAuthorityList> ConvertDataTableToExCert(DataTable table)
+        private ObservableCollection<ExCertificationAuthorityList> ConvertDataTableToExCert(DataTable table)
         {
-            ObservableCollection<ExCertifificationAuthorityList> CertAuthority = new ObservableCollection<ExCertifificationAuthorityList>();
+            ObservableCollection<ExCertificationAuthorityList> CertAuthority = new ObservableCollection<ExCertificationAuthorityList>();
             if (table == null)
             {
                 return CertAuthority;
             }
             foreach (DataRow row in table.Rows)
             {
-                ExCertifificationAuthorityList AddCertAuthority = new ExCertifificationAuthorityList
+                ExCertificationAuthorityList AddCertAuthority = new ExCertificationAuthorityList
                 {
                     ExCertAuthorityId = row["ExCertAuthorityId"] != DBNull.Value ? Convert.ToInt32(row["ExCertAuthorityId"]) : 0,
                     ExCertAuthorityName = row["ExCertAuthorityName"] != DBNull.Value ? row["ExCertAuthorityName"].ToString() : string.Empty,

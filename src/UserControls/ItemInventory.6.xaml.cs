@@ -150,11 +150,11 @@ namespace ExInspectionSurveyApp.UserControls
 
                 if (unsyncedDataTable.Rows.Count > 0)
                 {
-                    List<ExCertifyingAuthorityResponse.ExCertifificationAuthorityList> unsyncedCert = new List<ExCertifyingAuthorityResponse.ExCertifificationAuthorityList>();
+                    List<ExCertifyingAuthorityResponse.ExCertificationAuthorityList> unsyncedCert = new List<ExCertifyingAuthorityResponse.ExCertificationAuthorityList>();
 
                     foreach (DataRow row in unsyncedDataTable.Rows)
                     {
-                        ExCertifyingAuthorityResponse.ExCertifificationAuthorityList Gasgroups = new ExCertifyingAuthorityResponse.ExCertifificationAuthorityList
+                        ExCertifyingAuthorityResponse.ExCertificationAuthorityList Gasgroups = new ExCertifyingAuthorityResponse.ExCertificationAuthorityList
                         {
                             SyncId = row["SyncId"].ToString(),
                             ExCertAuthorityId = Convert.ToInt32(row["ExCertAuthorityId"]),
