@@ -10,7 +10,7 @@ namespace ExInspectionSurveyApp.APIResponses
         /// One equipment type option. The id is nullable, so a missing id stays null. The dates are
         /// not nullable and fall to DateTime.MinValue when absent from the reply.
         /// </summary>
-        public class ExtypeList
+        public class ExTypeList
         {
             public int? ExTypeId { get; set; }
             public string ExTypeName { get; set; }
@@ -28,7 +28,7 @@ namespace ExInspectionSurveyApp.APIResponses
         /// </summary>
         public class Root
         {
-            public ObservableCollection<ExtypeList> ExTypeList { get; set; }
+            public ObservableCollection<ExTypeList> ExTypeList { get; set; }
             public bool IsAdminUser { get; set; }
             public int TotalRecords { get; set; }
             public int Id { get; set; }

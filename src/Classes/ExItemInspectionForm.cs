@@ -21,7 +21,7 @@ namespace ExInspectionSurveyApp.Classes
         public List<ExInspectionSurveyApp.APIResponses.ExGroupClassResponse.GroupClassList> GroupClassList { get; set; }
         public List<ExInspectionSurveyApp.APIResponses.ExZones2Response.Zones2List> Zones2List { get; set; }
         public List<ExInspectionSurveyApp.APIResponses.ExGasClassResponse.ExGasGroupList> ExGasGroupList { get; set; }
-        public List<ExInspectionSurveyApp.APIResponses.ExTypeResponse.ExtypeList> ExtypeList { get; set; }
+        public List<ExInspectionSurveyApp.APIResponses.ExTypeResponse.ExTypeList> ExtypeList { get; set; }
         public List<ExInspectionSurveyApp.APIResponses.ExCatNumberResponse.ExCatNumberList> ExCatNumberList { get; set; }
         public List<ExInspectionSurveyApp.APIResponses.ExTRatingResponse.ExTRatingList> ExTRatingList { get; set; }
         public List<ExInspectionSurveyApp.APIResponses.ExCertifyingAuthorityResponse.ExCertificationAuthorityList> ExCertifificationAuthorityList { get; set; }

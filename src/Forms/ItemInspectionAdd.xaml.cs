@@ -79,7 +79,7 @@ namespace ExInspectionSurveyApp.Forms
             string exzone2SyncId = exzone2?.SyncId?.ToString() ?? selectedRow.ExZone2SyncId;
 
 
-            var exType = cbExType.SelectedItem as ExTypeResponse.ExtypeList;
+            var exType = cbExType.SelectedItem as ExTypeResponse.ExTypeList;
             int? exTypeId = exType?.ExTypeId;
             string exTypeSyncId = exType?.SyncId?.ToString() ?? selectedRow.ExTypeSyncId;
 

@@ -72,7 +72,7 @@ namespace ExInspectionSurveyApp.Forms
             string exzone2SyncId = exzone2?.SyncId?.ToString() ?? selectedRow.ExZone2SyncId;
 
             //Getting Ex Type Values from Control
-            var exType = cbExType.SelectedItem != null ? cbExType.SelectedItem as ExTypeResponse.ExtypeList : null;
+            var exType = cbExType.SelectedItem != null ? cbExType.SelectedItem as ExTypeResponse.ExTypeList : null;
             int? exTypeId = exType?.ExTypeId; // Safe access
             string exTypeSyncId = exType?.SyncId?.ToString() ?? selectedRow.ExTypeSyncId;
 

@@ -513,9 +513,9 @@ namespace ExInspectionSurveyApp.Forms
                         // Requested only after the name check has passed.
                         int newSyncId = await helperClass.GetNextSyncIdAsyncForExType();
 
-                        List<APIResponses.ExTypeResponse.ExtypeList> extype = new List<APIResponses.ExTypeResponse.ExtypeList>();
+                        List<APIResponses.ExTypeResponse.ExTypeList> extype = new List<APIResponses.ExTypeResponse.ExTypeList>();
 
-                        extype.Add(new APIResponses.ExTypeResponse.ExtypeList
+                        extype.Add(new APIResponses.ExTypeResponse.ExTypeList
                         {
                             ExTypeId = 0,
                             ExTypeName = getTextBox,

@@ -73,7 +73,7 @@ namespace ExInspectionSurveyApp.Forms
             int? exZone2Id = exzone2?.ExZone2Id;
             string exzone2SyncId = exzone2?.SyncId?.ToString() ?? selectedRow.ExZone2SyncId;
 
-            ExtypeList exType = cbExType.SelectedItem as ExtypeList;
+            ExTypeList exType = cbExType.SelectedItem as ExTypeList;
             int? exTypeId = exType?.ExTypeId;
             string exTypeSyncId = exType?.SyncId?.ToString() ?? selectedRow.ExTypeSyncId;
 

@@ -90,7 +90,7 @@ namespace ExInspectionSurveyApp.Forms
         public ObservableCollection<ExGasGroupList> ExGasGroups { get; set; }
         public ObservableCollection<ExInspectionZoneList> Zones { get; set; }
         public ObservableCollection<GroupClassList> GroupClasses { get; set; }
-        public ObservableCollection<ExtypeList> ExTypes { get; set; }
+        public ObservableCollection<ExTypeList> ExTypes { get; set; }
         public ObservableCollection<ExCatNumberList> ExCatNumbers { get; set; }
         public ObservableCollection<ExCertificationAuthorityList> ExCertAuthority { get; set; }
         public ObservableCollection<ExInspectTypeList> ExInspectType { get; set; }
@@ -326,9 +326,9 @@ namespace ExInspectionSurveyApp.Forms
         /// This converter and the ones below map a DBNull ID to 0. Convert.ToInt32 throws
         /// OverflowException if a stored integer is outside the Int32 range.
         /// </summary>
-        private ObservableCollection<ExtypeList> ConvertDataTableToExType(DataTable table)
+        private ObservableCollection<ExTypeList> ConvertDataTableToExType(DataTable table)
         {
-            var result = new ObservableCollection<ExtypeList>();
+            var result = new ObservableCollection<ExTypeList>();
 
             if (table == null)
             {
@@ -337,7 +337,7 @@ namespace ExInspectionSurveyApp.Forms
 
             foreach (DataRow row in table.Rows)
             {
-                var exType = new ExtypeList
+                var exType = new ExTypeList
                 {
                     ExTypeId = row["ExTypeId"] != DBNull.Value ? Convert.ToInt32(row["ExTypeId"]) : 0,
                     ExTypeName = row["ExTypeName"] != DBNull.Value ? row["ExTypeName"].ToString() : string.Empty,

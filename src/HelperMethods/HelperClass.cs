@@ -926,9 +926,9 @@ namespace ExInspectionSurveyApp.HelperMethods
         /// <summary>
         /// Loads every ExTypes row. SyncId is read as an integer and converted to a string.
         /// </summary>
-        public async Task<List<ExtypeList>> LoadExTypesAsync()
+        public async Task<List<ExTypeList>> LoadExTypesAsync()
         {
-            var exTypeList = new List<ExtypeList>();
+            var exTypeList = new List<ExTypeList>();
 
             using (var connection = new SQLiteConnection(DataAccess.Connection.ConnectionString))
             {
@@ -945,7 +945,7 @@ namespace ExInspectionSurveyApp.HelperMethods
                         string exTypeName = !reader.IsDBNull(1) ? reader.GetString(1) : null;
                         string syncId = !reader.IsDBNull(2) ? reader.GetInt32(2).ToString() : null;
 
-                        exTypeList.Add(new ExtypeList
+                        exTypeList.Add(new ExTypeList
                         {
                             ExTypeId = exTypeId,
                             ExTypeName = exTypeName,

@@ -38,7 +38,7 @@ namespace ExInspectionSurveyApp.HelperMethods
         public ObservableCollection<ExInspectionZoneList> Zones { get; set; }
         public ObservableCollection<GroupClassList> GroupClasses { get; set; }
         public ObservableCollection<Zones2List> Zones2List { get; set; }
-        public ObservableCollection<ExtypeList> ExTypes { get; set; }
+        public ObservableCollection<ExTypeList> ExTypes { get; set; }
         public ObservableCollection<ExCatNumberList> ExCatNumbers { get; set; }
         public ObservableCollection<ExTRatingList> ExTRatingList { get; set; }
         public ObservableCollection<ExCertificationAuthorityList> ExCertAuthority { get; set; }
@@ -293,16 +293,16 @@ namespace ExInspectionSurveyApp.HelperMethods
             return Zone2List;
         }
 
-        private ObservableCollection<ExtypeList> ConvertDataTableToExType(DataTable table)
+        private ObservableCollection<ExTypeList> ConvertDataTableToExType(DataTable table)
         {
-            ObservableCollection<ExtypeList> ExTypeList = new ObservableCollection<ExtypeList>();
+            ObservableCollection<ExTypeList> ExTypeList = new ObservableCollection<ExTypeList>();
             if (table == null)
             {
                 return ExTypeList;
             }
             foreach (DataRow row in table.Rows)
             {
-                ExtypeList addExType = new ExtypeList
+                ExTypeList addExType = new ExTypeList
                 {
                     ExTypeId = row["ExTypeId"] != DBNull.Value ? Convert.ToInt32(row["ExTypeId"]) : 0,
                     ExTypeName = row["ExTypeName"] != DBNull.Value ? row["ExTypeName"].ToString() : string.Empty,

@@ -445,10 +445,10 @@ namespace ExInspectionSurveyApp.UserControls
                     return;
                 }
 
-                List<ExTypeResponse.ExtypeList> unsyncedgroupClass = new List<ExTypeResponse.ExtypeList>();
+                List<ExTypeResponse.ExTypeList> unsyncedgroupClass = new List<ExTypeResponse.ExTypeList>();
                 foreach (DataRow row in unsyncedDataTable.Rows)
                 {
-                    ExTypeResponse.ExtypeList groupClasses = new ExTypeResponse.ExtypeList
+                    ExTypeResponse.ExTypeList groupClasses = new ExTypeResponse.ExTypeList
                     {
                         SyncId = row["SyncId"].ToString(),
                         ExTypeId = Convert.ToInt32(row["ExTypeId"]),
