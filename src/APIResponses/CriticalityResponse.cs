@@ -40,8 +40,7 @@ namespace ExInspectionSurveyApp.APIResponses
             using (var connection = new SQLiteConnection(DataAccess.Connection.ConnectionString))
             {
                 connection.Open();
-                string selectCommand = $"SELECT CriticalityId, CriticalityName, ColorCode, ColorHexCode FROM Criticality";
-                using var command = new SQLiteCommand(selectCommand, connection);
+                using var command = new SQLiteCommand("SELECT CriticalityId, CriticalityName, ColorCode, ColorHexCode FROM Criticality", connection);
                 using var reader = command.ExecuteReader();
                 while (reader.Read())
                 {

@@ -53,11 +53,10 @@ namespace ExInspectionSurveyApp.APIResponses
                     // Each picture is loaded into a BitmapImage while the reader is open. If
                     // building one throws, the exception leaves the method and no list is
                     // returned.
-                    BitmapImage bitmap = new BitmapImage(new Uri(path, UriKind.RelativeOrAbsolute));
                     ExInspection_Item_Pictures picture = new ExInspection_Item_Pictures
                     {
                         PicturePath = path,
-                        BitmapImage = bitmap
+                        BitmapImage = new BitmapImage(new Uri(path, UriKind.RelativeOrAbsolute))
                     };
                     list.Add(picture);
                 }
@@ -282,7 +281,7 @@ namespace ExInspectionSurveyApp.APIResponses
                     ExZoneSyncId = row["ExZoneSyncId"] != DBNull.Value ? row["ExZoneSyncId"].ToString() : null,
                     ExLocationSyncId = row["ExLocationSyncId"] != DBNull.Value ? row["ExLocationSyncId"].ToString() : null,
                     InspectionItemPictures = RetrievePicturesForInspection(
-                    Convert.ToInt32(row["ExItemInspectionId"] != DBNull.Value ? Convert.ToInt32(row["ExItemInspectionId"]) : 0),
+                    row["ExItemInspectionId"] != DBNull.Value ? Convert.ToInt32(row["ExItemInspectionId"]) : 0,
                     row["SyncId"].ToString())
                 };
 
