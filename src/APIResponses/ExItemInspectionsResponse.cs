@@ -17,7 +17,7 @@ namespace ExInspectionSurveyApp.APIResponses
     /// </summary>
     public class ExItemInspectionsResponse
     {
-        #region ItemInspectons LocalFunctions
+        #region ItemInspections LocalFunctions
         /// <summary>
         /// Reads the pictures stored for one inspection. A non-zero inspectionId is matched on
         /// ExItemInspectionId. Only when it is 0 is syncId used, matched on ExItemInspectionSyncId,

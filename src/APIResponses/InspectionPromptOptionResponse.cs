@@ -8,7 +8,7 @@ namespace ExInspectionSurveyApp.APIResponses
 {
     public class InspectionPromptOptionResponse
     {
-        #region Inspection Promt Option List
+        #region Inspection Prompt Option List
         /// <summary>
         /// One option value of an inspection prompt. All ids, PromptOrder and the dates are
         /// non-nullable. A field missing from the reply therefore reads 0 or DateTime.MinValue
