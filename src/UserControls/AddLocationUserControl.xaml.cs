@@ -50,7 +50,7 @@ namespace ExInspectionSurveyApp.UserControls
             cmbLocation.SelectedValuePath = "Id";
         }
 
-        private void SomeMethod()
+        private void PopulateInspectionLocations()
         {
             APIResponses.ExItemInspectionsResponse.ExItemInspectionsList EXP = new APIResponses.ExItemInspectionsResponse.ExItemInspectionsList();
             ItemInspectionEdit win = new ItemInspectionEdit(EXP);
@@ -262,7 +262,7 @@ namespace ExInspectionSurveyApp.UserControls
                         lastAddedLocationName = locationName;
                         await ExLocationsAPI();
                         RefreshLocationComboBox();
-                        SomeMethod();
+                        PopulateInspectionLocations();
                         return true;
                     }
                 }

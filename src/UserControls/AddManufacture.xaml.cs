@@ -35,7 +35,7 @@ namespace ExInspectionSurveyApp.UserControls
             // the binding.
             ItemTypes = GetItemTypes();
         }
-        private void SomeMethod()
+        private void PopulateInspectionManufacturers()
         {
             // Obtain the value of int ID from the combobox upon button click
             var selectedItemType = CombItemTypes.SelectedItem as ItemTypeList;
@@ -245,7 +245,7 @@ namespace ExInspectionSurveyApp.UserControls
                 // Perform the save operation asynchronously
                 if (await SaveManufacture())
                 {
-                    SomeMethod();
+                    PopulateInspectionManufacturers();
                     MyMessage.Show("Success", "New Manufacturer Added Successfully!", "Ok");
                     Window.GetWindow(this)?.Close();
                 }
