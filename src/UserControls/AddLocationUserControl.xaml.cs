@@ -347,7 +347,7 @@ namespace ExInspectionSurveyApp.UserControls
             }
         }
 
-        private void wellcancelBtn_Click(object sender, RoutedEventArgs e)
+        private void cancelBtn_Click(object sender, RoutedEventArgs e)
         {
             Window.GetWindow(this).Close();
 

@@ -175,7 +175,7 @@ namespace ExInspectionSurveyApp.UserControls
             return manufacturers;
         }
 
-        private void wellcancelBtn_Click(object sender, RoutedEventArgs e)
+        private void cancelBtn_Click(object sender, RoutedEventArgs e)
         {
             // GetWindow returns null when the control is not hosted in a window, and the
             // null-conditional then skips the close.
