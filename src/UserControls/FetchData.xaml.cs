@@ -1423,7 +1423,7 @@ namespace ExInspectionSurveyApp.UserControls
         /// Reloads Item_Inspection_Prompt and, through InsertInspectionPromptOptionsAsync, the
         /// options of each prompt. Only Item_Inspection_Prompt is cleared here.
         /// </summary>
-        public async Task ExCorrectiveActionsAPI()
+        public async Task ExInspectionPromptsAPI()
         {
             ClearDataBase.DeleteTable("Item_Inspection_Prompt");
             Number = 0;
@@ -1698,7 +1698,7 @@ namespace ExInspectionSurveyApp.UserControls
         /// <summary>
         /// Reloads InspectionResultOption with id, name and abbreviation only.
         /// </summary>
-        public async Task ExInpectionPromptResultAPI()
+        public async Task ExInspectionPromptResultAPI()
         {
             ClearDataBase.DeleteTable("InspectionResultOption");
             Number = 0;
@@ -1960,7 +1960,7 @@ namespace ExInspectionSurveyApp.UserControls
                         await ExZonesAPI();
                         await ExGetSectionsAPI();
                         ClearDataBase.DeleteTable("InspectionPromptOption");
-                        await ExCorrectiveActionsAPI();
+                        await ExInspectionPromptsAPI();
                         // Runs last, after every reference table above has been reloaded. Besides
                         // ExItemInspections it also empties and refills ExItemPictures,
                         // Corrective_Actions and Corrective_Actions_Pictures.
