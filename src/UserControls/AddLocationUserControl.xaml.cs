@@ -205,7 +205,7 @@ namespace ExInspectionSurveyApp.UserControls
                 return false;
             }
 
-            var exIpName = new
+            var locationData = new
             {
                 Data = new List<APIResponses.InternalRigLocationResponse.LocationList>
     {
@@ -224,7 +224,7 @@ namespace ExInspectionSurveyApp.UserControls
             };
             using (var httpClient = new System.Net.Http.HttpClient())
             {
-                var jsonData = JsonConvert.SerializeObject(exIpName);
+                var jsonData = JsonConvert.SerializeObject(locationData);
                 var apiUrl = Properties.Settings.Default.IP + "/api/locations/saveLocations";
                 var content = new System.Net.Http.StringContent(jsonData, System.Text.Encoding.UTF8, "application/json");
                 var response = await httpClient.PostAsync(apiUrl, content);
@@ -256,9 +256,8 @@ namespace ExInspectionSurveyApp.UserControls
                                 await command.ExecuteNonQueryAsync();
                             }
                         }
-                        var well = responseObject[0];
-                        var entityId = well.EntityId;
-                        helperClass.UpdateInternalRigLocationIdInDatabase(well.SyncId, entityId);
+                        var syncResponse = responseObject[0];
+                        helperClass.UpdateInternalRigLocationIdInDatabase(syncResponse.SyncId, syncResponse.EntityId);
                         lastAddedLocationName = locationName;
                         await ExLocationsAPI();
                         RefreshLocationComboBox();
@@ -291,12 +290,12 @@ namespace ExInspectionSurveyApp.UserControls
                 if (response.IsSuccessStatusCode)
                 {
                     var responseContent = await response.Content.ReadAsStringAsync();
-                    APIResponses.LocationResponse.Root zoneResponse = JsonConvert.DeserializeObject<APIResponses.LocationResponse.Root>(responseContent);
-                    if (zoneResponse != null && zoneResponse.LocationList != null)
+                    APIResponses.LocationResponse.Root locationResponse = JsonConvert.DeserializeObject<APIResponses.LocationResponse.Root>(responseContent);
+                    if (locationResponse != null && locationResponse.LocationList != null)
                     {
                         // Clear existing records in the database
                         ClearDataBase.DeleteTable("ExLocations");
-                        foreach (APIResponses.LocationResponse.LocationsList location in zoneResponse.LocationList)
+                        foreach (APIResponses.LocationResponse.LocationsList location in locationResponse.LocationList)
                         {
 
                             Number += 1;

@@ -313,12 +313,12 @@ namespace ExInspectionSurveyApp.UserControls
                 });
 
                 // Convert the manufacture list to a JSON string and send it to the API
-                var wellData = new { Manufacture = manufacturelist };
+                var manufactureData = new { Manufacture = manufacturelist };
 
                 // Convert the data to JSON
                 using (var httpClient = new HttpClient())
                 {
-                    string jsonData = JsonConvert.SerializeObject(wellData);
+                    string jsonData = JsonConvert.SerializeObject(manufactureData);
 
                     string apiUrl = Properties.Settings.Default.IP + "/api/manufacturer/saveManufacturer";
 
@@ -353,13 +353,13 @@ namespace ExInspectionSurveyApp.UserControls
 
                             // Only the first entry of the response is used, and its own SyncId
                             // picks the row to update.
-                            SyncResponse Well = responseObject[0];
+                            SyncResponse syncResponse = responseObject[0];
 
                             // Retrieve the entityId from the response
-                            int entityId = Well.EntityId;
+                            int entityId = syncResponse.EntityId;
                             // This gives the local row, found by SyncId, the id the server
                             // assigned.
-                            UpdateManufactureIdInDatabase(Well.SyncId, entityId);
+                            UpdateManufactureIdInDatabase(syncResponse.SyncId, entityId);
                         }
                         // This runs for every successful POST, whether or not the response held
                         // entries.
