@@ -277,7 +277,6 @@ namespace ExInspectionSurveyApp.UserControls
         {
             FetchData fetchData = new FetchData();
 
-            int Number = 0;
             // Construct the API URL with query parameters from filters
 
             var apiUrl = Properties.Settings.Default.IP + "/api/locations/getLocations?rigId=" +
@@ -298,7 +297,6 @@ namespace ExInspectionSurveyApp.UserControls
                         foreach (APIResponses.LocationResponse.LocationsList location in locationResponse.LocationList)
                         {
 
-                            Number += 1;
                             string query = @"
     INSERT INTO ExLocations (
         LocationId, LocationName, InternalRigLocationId, ClientId, ClientName, RigId, 

@@ -186,7 +186,6 @@ namespace ExInspectionSurveyApp.UserControls
         {
             // The table is emptied only once the reply holds the list. A failed status, an empty
             // response or a network exception leaves the stored rows as they were.
-            int Number = 0;
             string apiUrl = Properties.Settings.Default.IP + "/api/itemTypeManufacturer/getAllItemTypesManufacturer";
 
             using (var httpClient = new HttpClient())
@@ -205,7 +204,6 @@ namespace ExInspectionSurveyApp.UserControls
                         ClearDataBase.DeleteTable("ItemTypeManufacturer");
                         foreach (var manufacturer in itemTypeResponse.ItemType_M_List)
                         {
-                            Number++;
                             string insertQuery = "INSERT INTO ItemTypeManufacturer (ItemTypeManufactureId, ManufactureId, ManufactureName, ItemTypeId, ItemTypeName, SyncId) " +
                                                  "VALUES (@ItemTypeManufactureId, @ManufactureId, @ManufactureName, @ItemTypeId, @ItemTypeName, @SyncId)";
 
