@@ -624,11 +624,11 @@ namespace ExInspectionSurveyApp.UserControls
                 if (response.IsSuccessStatusCode)
                 {
                     string responseContent = await response.Content.ReadAsStringAsync();
-                    ManufactureResponse.Root zoneResponse = JsonConvert.DeserializeObject<ManufactureResponse.Root>(responseContent);
-                    if (zoneResponse != null && zoneResponse.ManufactureList != null)
+                    ManufactureResponse.Root manufactureResponse = JsonConvert.DeserializeObject<ManufactureResponse.Root>(responseContent);
+                    if (manufactureResponse != null && manufactureResponse.ManufactureList != null)
                     {
                         
-                        foreach (var manufacture in zoneResponse.ManufactureList)
+                        foreach (var manufacture in manufactureResponse.ManufactureList)
                         {
                             Number++;
                             string query = @"
@@ -678,11 +678,11 @@ namespace ExInspectionSurveyApp.UserControls
                 if (response.IsSuccessStatusCode)
                 {
                     string responseContent = await response.Content.ReadAsStringAsync();
-                    InternalRigLocationResponse.Root zoneResponse = JsonConvert.DeserializeObject<InternalRigLocationResponse.Root>(responseContent);
-                    if (zoneResponse != null && zoneResponse.InternalRigLocationList != null)
+                    InternalRigLocationResponse.Root locationResponse = JsonConvert.DeserializeObject<InternalRigLocationResponse.Root>(responseContent);
+                    if (locationResponse != null && locationResponse.InternalRigLocationList != null)
                     {
 
-                        foreach (var location in zoneResponse.InternalRigLocationList)
+                        foreach (var location in locationResponse.InternalRigLocationList)
                         {
                             Number++;
                             string query = @"
@@ -812,13 +812,13 @@ namespace ExInspectionSurveyApp.UserControls
                     string responseContent = await response.Content.ReadAsStringAsync();
 
                     // Deserialize JSON response
-                    var itemTypes = JsonConvert.DeserializeObject<List<ItemTypeCategory.ItemTypeCategoryList>>(responseContent);
+                    var itemTypeCategories = JsonConvert.DeserializeObject<List<ItemTypeCategory.ItemTypeCategoryList>>(responseContent);
 
                     // Unlike the loaders that read a wrapper list, an empty array is reported here
                     // as No Data Found.
-                    if (itemTypes != null && itemTypes.Count > 0)
+                    if (itemTypeCategories != null && itemTypeCategories.Count > 0)
                     {
-                        foreach (var item in itemTypes)
+                        foreach (var item in itemTypeCategories)
                         {
                             Number++;
                             string query = @"
@@ -1339,11 +1339,11 @@ namespace ExInspectionSurveyApp.UserControls
                 if (response.IsSuccessStatusCode)
                 {
                     string responseContent = await response.Content.ReadAsStringAsync();
-                    LocationResponse.Root zoneResponse = JsonConvert.DeserializeObject<LocationResponse.Root>(responseContent);
-                    if (zoneResponse != null && zoneResponse.LocationList != null)
+                    LocationResponse.Root locationResponse = JsonConvert.DeserializeObject<LocationResponse.Root>(responseContent);
+                    if (locationResponse != null && locationResponse.LocationList != null)
                     {
 
-                        foreach (var location in zoneResponse.LocationList)
+                        foreach (var location in locationResponse.LocationList)
                         {
                             Number++;
                             string query = @"
@@ -1564,11 +1564,11 @@ namespace ExInspectionSurveyApp.UserControls
                 if (response.IsSuccessStatusCode)
                 {
                     string responseContent = await response.Content.ReadAsStringAsync();
-                    CorrectiveActionStatusResponse.Root itemTypes = JsonConvert.DeserializeObject<CorrectiveActionStatusResponse.Root>(responseContent);
+                    CorrectiveActionStatusResponse.Root statusResponse = JsonConvert.DeserializeObject<CorrectiveActionStatusResponse.Root>(responseContent);
 
-                    if (itemTypes != null && itemTypes.CorrectiveActionStatuses != null)
+                    if (statusResponse != null && statusResponse.CorrectiveActionStatuses != null)
                     {
-                        foreach (var item in itemTypes.CorrectiveActionStatuses)
+                        foreach (var item in statusResponse.CorrectiveActionStatuses)
                         {
                             // Unlike the other loaders, each row gets its own SQLiteConnection
                             // built from DataAccess.Connection's connection string. That
