@@ -860,12 +860,12 @@ namespace ExInspectionSurveyApp.UserControls
                 if (response.IsSuccessStatusCode)
                 {
                     string responseContent = await response.Content.ReadAsStringAsync();
-                    ExGroupClassResponse.Root InspectionData = JsonConvert.DeserializeObject<ExGroupClassResponse.Root>(responseContent);
+                    ExGroupClassResponse.Root groupClassData = JsonConvert.DeserializeObject<ExGroupClassResponse.Root>(responseContent);
 
-                    if (InspectionData != null && InspectionData.ExGroupClassList != null)
+                    if (groupClassData != null && groupClassData.ExGroupClassList != null)
                     {
                         
-                        foreach (var Inspection in InspectionData.ExGroupClassList)
+                        foreach (var Inspection in groupClassData.ExGroupClassList)
                         {
                             Number++;
                             string query = @"
@@ -914,13 +914,13 @@ namespace ExInspectionSurveyApp.UserControls
                 if (response.IsSuccessStatusCode)
                 {
                     string responseContent = await response.Content.ReadAsStringAsync();
-                    ExZones2Response.Root InspectionData = JsonConvert.DeserializeObject<ExZones2Response.Root>(responseContent);
+                    ExZones2Response.Root zone2Data = JsonConvert.DeserializeObject<ExZones2Response.Root>(responseContent);
 
-                    if (InspectionData != null && InspectionData.ExZone2List != null)
+                    if (zone2Data != null && zone2Data.ExZone2List != null)
                     {
                         // This loader and the similar ones that follow keep a count but show no
                         // success message, so success is silent.
-                        foreach (var Inspection in InspectionData.ExZone2List)
+                        foreach (var Inspection in zone2Data.ExZone2List)
                         {
                             Number++;
                             string query = @"
@@ -968,11 +968,11 @@ namespace ExInspectionSurveyApp.UserControls
                 if (response.IsSuccessStatusCode)
                 {
                     string responseContent = await response.Content.ReadAsStringAsync();
-                    ExTypeResponse.Root InspectionData = JsonConvert.DeserializeObject<ExTypeResponse.Root>(responseContent);
+                    ExTypeResponse.Root typeData = JsonConvert.DeserializeObject<ExTypeResponse.Root>(responseContent);
 
-                    if (InspectionData != null && InspectionData.ExTypeList != null)
+                    if (typeData != null && typeData.ExTypeList != null)
                     {
-                        foreach (var Inspection in InspectionData.ExTypeList)
+                        foreach (var Inspection in typeData.ExTypeList)
                         {
                             Number++;
                             string query = @"
@@ -1020,12 +1020,12 @@ namespace ExInspectionSurveyApp.UserControls
                 if (response.IsSuccessStatusCode)
                 {
                     string responseContent = await response.Content.ReadAsStringAsync();
-                    ExGasClassResponse.Root InspectionData = JsonConvert.DeserializeObject<ExGasClassResponse.Root>(responseContent);
+                    ExGasClassResponse.Root gasGroupData = JsonConvert.DeserializeObject<ExGasClassResponse.Root>(responseContent);
 
-                    if (InspectionData != null && InspectionData.ExGasGroupList != null)
+                    if (gasGroupData != null && gasGroupData.ExGasGroupList != null)
                     {
 
-                        foreach (var exGasGroup in InspectionData.ExGasGroupList)
+                        foreach (var exGasGroup in gasGroupData.ExGasGroupList)
                         {
                             Number++;
                             string query = @"
@@ -1073,12 +1073,12 @@ namespace ExInspectionSurveyApp.UserControls
                 if (response.IsSuccessStatusCode)
                 {
                     string responseContent = await response.Content.ReadAsStringAsync();
-                    ExCatNumberResponse.Root InspectionData = JsonConvert.DeserializeObject<ExCatNumberResponse.Root>(responseContent);
+                    ExCatNumberResponse.Root catNumberData = JsonConvert.DeserializeObject<ExCatNumberResponse.Root>(responseContent);
 
-                    if (InspectionData != null && InspectionData.ExCatNumberList != null)
+                    if (catNumberData != null && catNumberData.ExCatNumberList != null)
                     {
                        
-                        foreach (var exCatNumber in InspectionData.ExCatNumberList)
+                        foreach (var exCatNumber in catNumberData.ExCatNumberList)
                         {
                             Number++;
                             string query = @"
@@ -1126,12 +1126,12 @@ namespace ExInspectionSurveyApp.UserControls
                 if (response.IsSuccessStatusCode)
                 {
                     string responseContent = await response.Content.ReadAsStringAsync();
-                    ExTRatingResponse.Root InspectionData = JsonConvert.DeserializeObject<ExTRatingResponse.Root>(responseContent);
+                    ExTRatingResponse.Root tRatingData = JsonConvert.DeserializeObject<ExTRatingResponse.Root>(responseContent);
 
-                    if (InspectionData != null && InspectionData.ExTRatingList != null)
+                    if (tRatingData != null && tRatingData.ExTRatingList != null)
                     {
                         
-                        foreach (var exTRating in InspectionData.ExTRatingList)
+                        foreach (var exTRating in tRatingData.ExTRatingList)
                         {
                             Number++;
                             string query = @"
@@ -1179,12 +1179,12 @@ namespace ExInspectionSurveyApp.UserControls
                 if (response.IsSuccessStatusCode)
                 {
                     string responseContent = await response.Content.ReadAsStringAsync();
-                    ExCertifyingAuthorityResponse.Root InspectionData = JsonConvert.DeserializeObject<ExCertifyingAuthorityResponse.Root>(responseContent);
+                    ExCertifyingAuthorityResponse.Root certAuthorityData = JsonConvert.DeserializeObject<ExCertifyingAuthorityResponse.Root>(responseContent);
 
-                    if (InspectionData != null && InspectionData.ExCertAuthorityList != null)
+                    if (certAuthorityData != null && certAuthorityData.ExCertAuthorityList != null)
                     {
                        
-                        foreach (var exCertAuthority in InspectionData.ExCertAuthorityList)
+                        foreach (var exCertAuthority in certAuthorityData.ExCertAuthorityList)
                         {
                             Number++;
                             string query = @"
@@ -1232,12 +1232,12 @@ namespace ExInspectionSurveyApp.UserControls
                 if (response.IsSuccessStatusCode)
                 {
                     string responseContent = await response.Content.ReadAsStringAsync();
-                    ExInspectTypeResponse.Root InspectionData = JsonConvert.DeserializeObject<ExInspectTypeResponse.Root>(responseContent);
+                    ExInspectTypeResponse.Root inspectTypeData = JsonConvert.DeserializeObject<ExInspectTypeResponse.Root>(responseContent);
 
-                    if (InspectionData != null && InspectionData.ExInspectTypeList != null)
+                    if (inspectTypeData != null && inspectTypeData.ExInspectTypeList != null)
                     {
                         
-                        foreach (var exInspectType in InspectionData.ExInspectTypeList)
+                        foreach (var exInspectType in inspectTypeData.ExInspectTypeList)
                         {
                             Number++;
                             string query = @"
@@ -1285,12 +1285,12 @@ namespace ExInspectionSurveyApp.UserControls
                 if (response.IsSuccessStatusCode)
                 {
                     string responseContent = await response.Content.ReadAsStringAsync();
-                    ExIPNameResponse.Root InspectionData = JsonConvert.DeserializeObject<ExIPNameResponse.Root>(responseContent);
+                    ExIPNameResponse.Root ipNameData = JsonConvert.DeserializeObject<ExIPNameResponse.Root>(responseContent);
 
-                    if (InspectionData != null && InspectionData.ExIPNameList != null)
+                    if (ipNameData != null && ipNameData.ExIPNameList != null)
                     {
                        
-                        foreach (var ipName in InspectionData.ExIPNameList)
+                        foreach (var ipName in ipNameData.ExIPNameList)
                         {
                             Number++;
                             string query = @"
