@@ -472,7 +472,7 @@ namespace ExInspectionSurveyApp.UserControls
                     if (zoneResponse != null && zoneResponse.ExInspectionZones != null)
                     {
                         
-                        foreach (var Inspection in zoneResponse.ExInspectionZones)
+                        foreach (var zone in zoneResponse.ExInspectionZones)
                         {
                             Number++;
                             string query = @"
@@ -481,15 +481,15 @@ namespace ExInspectionSurveyApp.UserControls
 
                             List<SQLiteParameter> paramList = new List<SQLiteParameter>
                     {
-                        new SQLiteParameter("@ZoneID", Inspection.ZoneID),
-                        new SQLiteParameter("@ZoneName", Inspection.ZoneName),
-                        new SQLiteParameter("@RigID", Inspection.RigID),
-                        new SQLiteParameter("@ZoneOrder", Inspection.ZoneOrder),
-                        new SQLiteParameter("@CreatedOn", Inspection.CreatedOn),
-                        new SQLiteParameter("@ModifiedOn", Inspection.ModifiedOn),
-                        new SQLiteParameter("@SyncId", Inspection.SyncId),
-                        new SQLiteParameter("@CreatedById", Inspection.CreatedById),
-                        new SQLiteParameter("@ModifiedById", Inspection.ModifiedById)
+                        new SQLiteParameter("@ZoneID", zone.ZoneID),
+                        new SQLiteParameter("@ZoneName", zone.ZoneName),
+                        new SQLiteParameter("@RigID", zone.RigID),
+                        new SQLiteParameter("@ZoneOrder", zone.ZoneOrder),
+                        new SQLiteParameter("@CreatedOn", zone.CreatedOn),
+                        new SQLiteParameter("@ModifiedOn", zone.ModifiedOn),
+                        new SQLiteParameter("@SyncId", zone.SyncId),
+                        new SQLiteParameter("@CreatedById", zone.CreatedById),
+                        new SQLiteParameter("@ModifiedById", zone.ModifiedById)
                     };
                        DataAccess.ExecuteSQLParameterized(query, paramList);
 
@@ -530,7 +530,7 @@ namespace ExInspectionSurveyApp.UserControls
                     if (PassFailData != null && PassFailData.ExPassFailList != null)
                     {
                        
-                        foreach (var Inspection in PassFailData.ExPassFailList)
+                        foreach (var passFail in PassFailData.ExPassFailList)
                         {
                             Number++;
                             string query = @"
@@ -542,13 +542,13 @@ namespace ExInspectionSurveyApp.UserControls
 
                             List<SQLiteParameter> paramList = new List<SQLiteParameter>
                             {
-                                new SQLiteParameter("@ExPassFailId", Inspection.ExPassFailId),
-                                new SQLiteParameter("@ExPassFailName", Inspection.ExPassFailName ?? (object)DBNull.Value),
-                                new SQLiteParameter("@SyncId", Inspection.SyncId ?? (object)DBNull.Value),
-                                new SQLiteParameter("@CreatedBy", Inspection.CreatedBy),
-                                new SQLiteParameter("@CreatedOn", Inspection.CreatedOn.ToString()),
-                                new SQLiteParameter("@ModifiedBy", Inspection.ModifiedBy),
-                                new SQLiteParameter("@ModifiedOn", Inspection.ModifiedOn.ToString())
+                                new SQLiteParameter("@ExPassFailId", passFail.ExPassFailId),
+                                new SQLiteParameter("@ExPassFailName", passFail.ExPassFailName ?? (object)DBNull.Value),
+                                new SQLiteParameter("@SyncId", passFail.SyncId ?? (object)DBNull.Value),
+                                new SQLiteParameter("@CreatedBy", passFail.CreatedBy),
+                                new SQLiteParameter("@CreatedOn", passFail.CreatedOn.ToString()),
+                                new SQLiteParameter("@ModifiedBy", passFail.ModifiedBy),
+                                new SQLiteParameter("@ModifiedOn", passFail.ModifiedOn.ToString())
                             };
                             DataAccess.ExecuteSQLParameterized(query, paramList);
 
@@ -865,7 +865,7 @@ namespace ExInspectionSurveyApp.UserControls
                     if (groupClassData != null && groupClassData.ExGroupClassList != null)
                     {
                         
-                        foreach (var Inspection in groupClassData.ExGroupClassList)
+                        foreach (var exGroupClass in groupClassData.ExGroupClassList)
                         {
                             Number++;
                             string query = @"
@@ -879,13 +879,13 @@ namespace ExInspectionSurveyApp.UserControls
 
                             List<SQLiteParameter> paramList = new List<SQLiteParameter>
     {
-        new SQLiteParameter("@ExGroupClassId", Inspection.ExGroupClassId),
-        new SQLiteParameter("@ExGroupClassName", Inspection.ExGroupClassName),
-        new SQLiteParameter("@SyncId", Inspection.SyncId ?? (object)DBNull.Value),
-        new SQLiteParameter("@CreatedBy", Inspection.CreatedBy ?? (object)DBNull.Value),
-        new SQLiteParameter("@CreatedOn", Inspection.CreatedOn),
-        new SQLiteParameter("@ModifiedBy", Inspection.ModifiedBy ?? (object)DBNull.Value),
-        new SQLiteParameter("@ModifiedOn", Inspection.ModifiedOn)
+        new SQLiteParameter("@ExGroupClassId", exGroupClass.ExGroupClassId),
+        new SQLiteParameter("@ExGroupClassName", exGroupClass.ExGroupClassName),
+        new SQLiteParameter("@SyncId", exGroupClass.SyncId ?? (object)DBNull.Value),
+        new SQLiteParameter("@CreatedBy", exGroupClass.CreatedBy ?? (object)DBNull.Value),
+        new SQLiteParameter("@CreatedOn", exGroupClass.CreatedOn),
+        new SQLiteParameter("@ModifiedBy", exGroupClass.ModifiedBy ?? (object)DBNull.Value),
+        new SQLiteParameter("@ModifiedOn", exGroupClass.ModifiedOn)
     };
                             DataAccess.ExecuteSQLParameterized(query, paramList);
                         }
@@ -920,7 +920,7 @@ namespace ExInspectionSurveyApp.UserControls
                     {
                         // This loader and the similar ones that follow keep a count but show no
                         // success message, so success is silent.
-                        foreach (var Inspection in zone2Data.ExZone2List)
+                        foreach (var exZone2 in zone2Data.ExZone2List)
                         {
                             Number++;
                             string query = @"
@@ -934,13 +934,13 @@ namespace ExInspectionSurveyApp.UserControls
 
                             List<SQLiteParameter> paramList = new List<SQLiteParameter>
     {
-        new SQLiteParameter("@ExZone2Id", Inspection.ExZone2Id),
-        new SQLiteParameter("@ExZone2Name", Inspection.ExZone2Name),
-        new SQLiteParameter("@SyncId", Inspection.SyncId ?? (object)DBNull.Value),
-        new SQLiteParameter("@CreatedBy", Inspection.CreatedBy ?? (object)DBNull.Value),
-        new SQLiteParameter("@CreatedOn", Inspection.CreatedOn),
-        new SQLiteParameter("@ModifiedBy", Inspection.ModifiedBy ?? (object)DBNull.Value),
-        new SQLiteParameter("@ModifiedOn", Inspection.ModifiedOn)
+        new SQLiteParameter("@ExZone2Id", exZone2.ExZone2Id),
+        new SQLiteParameter("@ExZone2Name", exZone2.ExZone2Name),
+        new SQLiteParameter("@SyncId", exZone2.SyncId ?? (object)DBNull.Value),
+        new SQLiteParameter("@CreatedBy", exZone2.CreatedBy ?? (object)DBNull.Value),
+        new SQLiteParameter("@CreatedOn", exZone2.CreatedOn),
+        new SQLiteParameter("@ModifiedBy", exZone2.ModifiedBy ?? (object)DBNull.Value),
+        new SQLiteParameter("@ModifiedOn", exZone2.ModifiedOn)
     };
                             DataAccess.ExecuteSQLParameterized(query, paramList);
                         }
@@ -972,7 +972,7 @@ namespace ExInspectionSurveyApp.UserControls
 
                     if (typeData != null && typeData.ExTypeList != null)
                     {
-                        foreach (var Inspection in typeData.ExTypeList)
+                        foreach (var exType in typeData.ExTypeList)
                         {
                             Number++;
                             string query = @"
@@ -986,13 +986,13 @@ namespace ExInspectionSurveyApp.UserControls
 
                             List<SQLiteParameter> paramList = new List<SQLiteParameter>
     {
-        new SQLiteParameter("@ExTypeId", Inspection.ExTypeId),
-        new SQLiteParameter("@ExTypeName", Inspection.ExTypeName),
-        new SQLiteParameter("@SyncId", Inspection.SyncId ?? (object)DBNull.Value),
-        new SQLiteParameter("@CreatedBy", Inspection.CreatedBy ?? (object)DBNull.Value),
-        new SQLiteParameter("@CreatedOn", Inspection.CreatedOn),
-        new SQLiteParameter("@ModifiedBy", Inspection.ModifiedBy ?? (object)DBNull.Value),
-        new SQLiteParameter("@ModifiedOn", Inspection.ModifiedOn)
+        new SQLiteParameter("@ExTypeId", exType.ExTypeId),
+        new SQLiteParameter("@ExTypeName", exType.ExTypeName),
+        new SQLiteParameter("@SyncId", exType.SyncId ?? (object)DBNull.Value),
+        new SQLiteParameter("@CreatedBy", exType.CreatedBy ?? (object)DBNull.Value),
+        new SQLiteParameter("@CreatedOn", exType.CreatedOn),
+        new SQLiteParameter("@ModifiedBy", exType.ModifiedBy ?? (object)DBNull.Value),
+        new SQLiteParameter("@ModifiedOn", exType.ModifiedOn)
     };
                             DataAccess.ExecuteSQLParameterized(query, paramList);
                         }
