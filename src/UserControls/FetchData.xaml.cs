@@ -1659,29 +1659,29 @@ namespace ExInspectionSurveyApp.UserControls
                     string responseContent = await response.Content.ReadAsStringAsync();
 
                     // Deserialize JSON response
-                    CriticalityResponse.Root sectionData = JsonConvert.DeserializeObject<CriticalityResponse.Root>(responseContent);
+                    CriticalityResponse.Root criticalityData = JsonConvert.DeserializeObject<CriticalityResponse.Root>(responseContent);
 
-                    if (sectionData != null && sectionData.CriticalityList != null)
+                    if (criticalityData != null && criticalityData.CriticalityList != null)
                     {
 
-                        foreach (var section in sectionData.CriticalityList)
+                        foreach (var criticality in criticalityData.CriticalityList)
                         {
-                            string insertSectionQuery = @"
+                            string insertCriticalityQuery = @"
                     INSERT INTO Criticality (
                         CriticalityId, CriticalityName, ColorCode,ColorHexCode
                     ) VALUES (
                         @CriticalityId, @CriticalityName, @ColorCode, @ColorHexCode
                     )";
 
-                            List<SQLiteParameter> sectionParams = new List<SQLiteParameter>
+                            List<SQLiteParameter> criticalityParams = new List<SQLiteParameter>
     {
-        new SQLiteParameter("@CriticalityId", section.CriticalityId),
-        new SQLiteParameter("@CriticalityName", section.CriticalityName),
-        new SQLiteParameter("@ColorCode",section.ColorCode),
-        new SQLiteParameter("@ColorHexCode",section.ColorHexCode),
+        new SQLiteParameter("@CriticalityId", criticality.CriticalityId),
+        new SQLiteParameter("@CriticalityName", criticality.CriticalityName),
+        new SQLiteParameter("@ColorCode",criticality.ColorCode),
+        new SQLiteParameter("@ColorHexCode",criticality.ColorHexCode),
     };
 
-                            DataAccess.ExecuteSQLParameterized(insertSectionQuery, sectionParams);
+                            DataAccess.ExecuteSQLParameterized(insertCriticalityQuery, criticalityParams);
                         }
                     }
                     else
@@ -1711,28 +1711,28 @@ namespace ExInspectionSurveyApp.UserControls
                     string responseContent = await response.Content.ReadAsStringAsync();
 
                     // Deserialize JSON response
-                    InspectionResultPromptResponse.Root sectionData = JsonConvert.DeserializeObject<InspectionResultPromptResponse.Root>(responseContent);
+                    InspectionResultPromptResponse.Root resultOptionData = JsonConvert.DeserializeObject<InspectionResultPromptResponse.Root>(responseContent);
 
-                    if (sectionData != null && sectionData.InspectionPromptResultOptForMobileList != null)
+                    if (resultOptionData != null && resultOptionData.InspectionPromptResultOptForMobileList != null)
                     {
 
-                        foreach (var section in sectionData.InspectionPromptResultOptForMobileList)
+                        foreach (var resultOption in resultOptionData.InspectionPromptResultOptForMobileList)
                         {
-                            string insertSectionQuery = @"
+                            string insertResultOptionQuery = @"
                     INSERT INTO InspectionResultOption (
                          InspecPromptResultOptionId, Name, Abbreviation
                     ) VALUES (
                          @InspecPromptResultOptionId, @Name, @Abbreviation
                     )";
 
-                            List<SQLiteParameter> sectionParams = new List<SQLiteParameter>
+                            List<SQLiteParameter> resultOptionParams = new List<SQLiteParameter>
     {
-        new SQLiteParameter("@InspecPromptResultOptionId", section.InspecPromptResultOptionId),
-        new SQLiteParameter("@Name",section.Name),
-        new SQLiteParameter("@Abbreviation",section.Abbreviation),
+        new SQLiteParameter("@InspecPromptResultOptionId", resultOption.InspecPromptResultOptionId),
+        new SQLiteParameter("@Name",resultOption.Name),
+        new SQLiteParameter("@Abbreviation",resultOption.Abbreviation),
     };
 
-                            DataAccess.ExecuteSQLParameterized(insertSectionQuery, sectionParams);
+                            DataAccess.ExecuteSQLParameterized(insertResultOptionQuery, resultOptionParams);
                         }
                     }
                     else
