@@ -1818,8 +1818,8 @@ namespace ExInspectionSurveyApp.UserControls
                             string query = "Insert into Rigs (RigID,ClientID,ClientName,RigName,RigLocation,RigType,RigTypeName) Values (@RigID,@ClientID,@ClientName,@RigName,@RigLocation,@RigType,@RigTypeName)";
                             List<SQLiteParameter> paramList = new List<SQLiteParameter>
                             {
-                                new SQLiteParameter("@RigID", (object)Rig.RigID),
-                                new SQLiteParameter("@ClientID", (object)Rig.ClientID),
+                                new SQLiteParameter("@RigID", Rig.RigID),
+                                new SQLiteParameter("@ClientID", Rig.ClientID),
                                 new SQLiteParameter("@ClientName", TextValue(Rig.ClientName)),
                                 new SQLiteParameter("@RigName", TextValue(Rig.RigName)),
                                 new SQLiteParameter("@RigLocation", TextValue(Rig.RigLocation)),
@@ -1869,15 +1869,15 @@ namespace ExInspectionSurveyApp.UserControls
                                 + "@JobNo,@JobNumber,@JobDescription,@JobStatus,@RigID,@Rig,@InspectionDate,@NextInspection,@CurrentStage,@CreatedOn,@ModifiedOn,@CreatedBy,@ModifiedBy,@Client)";
                             List<SQLiteParameter> paramList = new List<SQLiteParameter>
                             {
-                                new SQLiteParameter("@JobNo", (object)Job.JobNo),
+                                new SQLiteParameter("@JobNo", Job.JobNo),
                                 new SQLiteParameter("@JobNumber", TextValue(Job.JobNumber)),
                                 new SQLiteParameter("@JobDescription", TextValue(Job.JobDescription)),
-                                new SQLiteParameter("@JobStatus", (object)Job.JobStatus),
-                                new SQLiteParameter("@RigID", (object)Job.RigID),
+                                new SQLiteParameter("@JobStatus", Job.JobStatus),
+                                new SQLiteParameter("@RigID", Job.RigID),
                                 new SQLiteParameter("@Rig", TextValue(Job.Rig)),
                                 new SQLiteParameter("@InspectionDate", TextValue(Job.InspectionDate)),
                                 new SQLiteParameter("@NextInspection", TextValue(Job.NextInspection)),
-                                new SQLiteParameter("@CurrentStage", (object)Job.CurrentStage),
+                                new SQLiteParameter("@CurrentStage", Job.CurrentStage),
                                 new SQLiteParameter("@CreatedOn", TextValue(Job.CreatedOn)),
                                 new SQLiteParameter("@ModifiedOn", TextValue(Job.ModifiedOn)),
                                 new SQLiteParameter("@CreatedBy", TextValue(Job.CreatedBy)),
