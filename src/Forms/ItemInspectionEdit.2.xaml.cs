@@ -92,7 +92,7 @@ namespace ExInspectionSurveyApp.Forms
         private async Task BindExCatNumbersToComboBox()
         {
 
-            var exTypes = await helperClass.LoadExCatNumberssync();
+            var exTypes = await helperClass.LoadExCatNumbersAsync();
 
             cbCatNumber.ItemsSource = exTypes;
             cbCatNumber.DisplayMemberPath = "ExCatNumberName";
@@ -102,7 +102,7 @@ namespace ExInspectionSurveyApp.Forms
         private async Task BindExTRatingToComboBox()
         {
 
-            var exTypes = await helperClass.LoadExTRatingsync();
+            var exTypes = await helperClass.LoadExTRatingAsync();
 
             cbTRating.ItemsSource = exTypes;
             cbTRating.DisplayMemberPath = "ExTRatingName";
@@ -112,7 +112,7 @@ namespace ExInspectionSurveyApp.Forms
         private async Task BindExCertToComboBox()
         {
 
-            var exTypes = await helperClass.LoadExCertAuthoritysync();
+            var exTypes = await helperClass.LoadExCertAuthorityAsync();
 
             cbCertifyingAuthority.ItemsSource = exTypes;
             cbCertifyingAuthority.DisplayMemberPath = "ExCertAuthorityName";
@@ -122,7 +122,7 @@ namespace ExInspectionSurveyApp.Forms
         private async Task BindExInspectTypeToComboBox()
         {
 
-            var exTypes = await helperClass.LoadExInspectTypesync();
+            var exTypes = await helperClass.LoadExInspectTypeAsync();
 
             cbInspectType.ItemsSource = exTypes;
             cbInspectType.DisplayMemberPath = "ExInspectTypeName";
@@ -132,7 +132,7 @@ namespace ExInspectionSurveyApp.Forms
         private async Task BindExIPNameToComboBox()
         {
 
-            var exTypes = await helperClass.LoadExIPNamesync();
+            var exTypes = await helperClass.LoadExIPNameAsync();
 
             cbIPName.ItemsSource = exTypes;
             cbIPName.DisplayMemberPath = "ExName";
@@ -142,7 +142,7 @@ namespace ExInspectionSurveyApp.Forms
         private async Task BindExConditionToComboBox()
         {
 
-            var exTypes = await helperClass.LoadExConditionsync();
+            var exTypes = await helperClass.LoadExConditionAsync();
 
             cbCondition.ItemsSource = exTypes;
             cbCondition.DisplayMemberPath = "ExPassFailName";

@@ -583,7 +583,7 @@ namespace ExInspectionSurveyApp.HelperMethods
         }
         /// <summary>
         /// Writes the server id into ExTratingId on the ExTRating row with this sync number. SQLite
-        /// column names ignore case, so this is the same column that LoadExTRatingsync reads as
+        /// column names ignore case, so this is the same column that LoadExTRatingAsync reads as
         /// ExTRatingId.
         /// </summary>
         public async void UpdateExTRatingIdInDatabase(int syncid, int entityId)
@@ -959,7 +959,7 @@ namespace ExInspectionSurveyApp.HelperMethods
         /// <summary>
         /// Loads every ExCatNumbers row. SyncId is read as an integer and converted to a string.
         /// </summary>
-        public async Task<List<ExCatNumberList>> LoadExCatNumberssync()
+        public async Task<List<ExCatNumberList>> LoadExCatNumbersAsync()
         {
             var exCatNumberList= new List<ExCatNumberList>();
 
@@ -992,7 +992,7 @@ namespace ExInspectionSurveyApp.HelperMethods
         /// <summary>
         /// Loads every ExTRating row. SyncId is read as an integer and converted to a string.
         /// </summary>
-        public async Task<List<ExTRatingList>> LoadExTRatingsync()
+        public async Task<List<ExTRatingList>> LoadExTRatingAsync()
         {
             var exTRatingList = new List<ExTRatingList>();
 
@@ -1025,7 +1025,7 @@ namespace ExInspectionSurveyApp.HelperMethods
         /// <summary>
         /// Loads every ExCertAuthority row. SyncId is read as an integer and converted to a string.
         /// </summary>
-        public async Task<List<ExCertificationAuthorityList>> LoadExCertAuthoritysync()
+        public async Task<List<ExCertificationAuthorityList>> LoadExCertAuthorityAsync()
         {
             var exCertList = new List<ExCertificationAuthorityList>();
 
@@ -1058,7 +1058,7 @@ namespace ExInspectionSurveyApp.HelperMethods
         /// <summary>
         /// Loads every ExInspectType row. SyncId is read as an integer and converted to a string.
         /// </summary>
-        public async Task<List<ExInspectTypeList>> LoadExInspectTypesync()
+        public async Task<List<ExInspectTypeList>> LoadExInspectTypeAsync()
         {
             var exInspectTypeList = new List<ExInspectTypeList>();
 
@@ -1092,7 +1092,7 @@ namespace ExInspectionSurveyApp.HelperMethods
         /// Loads every ExIPName row. In this table the name column is ExName, and it maps to
         /// IPNameList.ExName.
         /// </summary>
-        public async Task<List<IPNameList>> LoadExIPNamesync()
+        public async Task<List<IPNameList>> LoadExIPNameAsync()
         {
             var exIPNameList = new List<IPNameList>();
 
@@ -1126,7 +1126,7 @@ namespace ExInspectionSurveyApp.HelperMethods
         /// The condition dropdown is filled from ExPassFail. SyncId is read as an integer and
         /// converted to a string.
         /// </summary>
-        public async Task<List<ExPassFailList>> LoadExConditionsync()
+        public async Task<List<ExPassFailList>> LoadExConditionAsync()
         {
             var exPassFailList = new List<ExPassFailList>();
 

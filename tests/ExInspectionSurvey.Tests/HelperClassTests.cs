@@ -71,12 +71,12 @@ namespace ExInspectionSurvey.Tests
                 Check(await h.LoadGroupClassAsync(), x => (x.ExGroupClassId, x.ExGroupClassName, x.SyncId));
                 Check(await h.LoadZone2Async(), x => (x.ExZone2Id, x.ExZone2Name, x.SyncId));
                 Check(await h.LoadExTypesAsync(), x => (x.ExTypeId, x.ExTypeName, x.SyncId));
-                Check(await h.LoadExCatNumberssync(), x => (x.ExCatNumberId, x.ExCatNumberName, x.SyncId));
-                Check(await h.LoadExTRatingsync(), x => (x.ExTRatingId, x.ExTRatingName, x.SyncId));
-                Check(await h.LoadExCertAuthoritysync(), x => (x.ExCertAuthorityId, x.ExCertAuthorityName, x.SyncId));
-                Check(await h.LoadExInspectTypesync(), x => (x.ExInspectTypeId, x.ExInspectTypeName, x.SyncId));
-                Check(await h.LoadExIPNamesync(), x => (x.ExIPNameId, x.ExName, x.SyncId));
-                Check(await h.LoadExConditionsync(), x => (x.ExPassFailId, x.ExPassFailName, x.SyncId));
+                Check(await h.LoadExCatNumbersAsync(), x => (x.ExCatNumberId, x.ExCatNumberName, x.SyncId));
+                Check(await h.LoadExTRatingAsync(), x => (x.ExTRatingId, x.ExTRatingName, x.SyncId));
+                Check(await h.LoadExCertAuthorityAsync(), x => (x.ExCertAuthorityId, x.ExCertAuthorityName, x.SyncId));
+                Check(await h.LoadExInspectTypeAsync(), x => (x.ExInspectTypeId, x.ExInspectTypeName, x.SyncId));
+                Check(await h.LoadExIPNameAsync(), x => (x.ExIPNameId, x.ExName, x.SyncId));
+                Check(await h.LoadExConditionAsync(), x => (x.ExPassFailId, x.ExPassFailName, x.SyncId));
                 Check(await h.LoadItemTypesAsync(), x => (x.ItemTypeID, x.Name, x.syncId));
             }
         }
