@@ -420,7 +420,7 @@ namespace ExInspectionSurveyApp.HelperMethods
         /// The lookup table is ExCertAuthority. Inspections hold its local key in ExCertSyncId, not
         /// in a column named after the table.
         /// </summary>
-        public async Task UpdateExCerIdInDatabaseAsync(int syncid,int entityId)
+        public async Task UpdateExCertIdInDatabaseAsync(int syncid,int entityId)
         {
             try
             {

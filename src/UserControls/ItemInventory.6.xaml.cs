@@ -190,7 +190,7 @@ namespace ExInspectionSurveyApp.UserControls
                                 SyncResponse syncResponse = responseObject[i];
                                 // Ids are written back first; only then are all posted rows marked
                                 // 'SYNCED'.
-                                await HelperClassForUnsynced.UpdateExCerIdInDatabaseAsync(syncResponse.SyncId, syncResponse.EntityId);
+                                await HelperClassForUnsynced.UpdateExCertIdInDatabaseAsync(syncResponse.SyncId, syncResponse.EntityId);
                             }
 
                             foreach (var groupClasses in unsyncedCert)
