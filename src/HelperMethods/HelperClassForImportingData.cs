@@ -79,7 +79,7 @@ namespace ExInspectionSurveyApp.HelperMethods
             DataTable ExIPNameL = RetrieveValuesForCombo("Select * from ExIPName");
             ExIPName = ConvertDataTableToExIPName(ExIPNameL);
             DataTable ExPassFailL = RetrieveValuesForCombo("Select * from ExPassFail");
-            ExPassFail = ConvertDataTableToExpassFail(ExPassFailL);
+            ExPassFail = ConvertDataTableToExPassFail(ExPassFailL);
             DataTable ExLocations = RetrieveValuesForCombo("Select * from ExInternalRigLocations");
             Locations = ConvertDataTableToInternalRigLoactions(ExLocations);
         }
@@ -416,7 +416,7 @@ namespace ExInspectionSurveyApp.HelperMethods
             return IPNameColl;
         }
 
-        private ObservableCollection<ExPassFailList> ConvertDataTableToExpassFail(DataTable table)
+        private ObservableCollection<ExPassFailList> ConvertDataTableToExPassFail(DataTable table)
         {
             ObservableCollection<ExPassFailList> list = new ObservableCollection<ExPassFailList>();
             if (table == null)
