@@ -52,36 +52,23 @@ namespace ExInspectionSurveyApp.HelperMethods
             // Each table is queried on its own, so a missing or empty table only leaves its own
             // list empty. A row that fails conversion throws out of the constructor instead, and
             // then no lists are available.
-            DataTable ExZonesDt = RetrieveValuesForCombo("Select * from ExInspectionZone");
-            Zones = ConvertDataTableToExZones(ExZonesDt);
-            DataTable ExGasGroupDt = RetrieveValuesForCombo("Select * from ExGasGroup");
-            ExGasGroups = ConvertDataTableToExGasGroupList(ExGasGroupDt);
+            Zones = ConvertDataTableToExZones(RetrieveValuesForCombo("Select * from ExInspectionZone"));
+            ExGasGroups = ConvertDataTableToExGasGroupList(RetrieveValuesForCombo("Select * from ExGasGroup"));
 
             ItemTypes = GetItemTypes();
-            DataTable ItemTypeManufacturerDt = RetrieveValuesForCombo("Select * from ItemTypeManufacturer");
-            Manufactures = ConvertDataTableToItemTypeManufacturer(ItemTypeManufacturerDt);
+            Manufactures = ConvertDataTableToItemTypeManufacturer(RetrieveValuesForCombo("Select * from ItemTypeManufacturer"));
 
             Inspectors = RetrieveValuesForCombo("Select * from Inspector");
-            DataTable ExGroupClassDt = RetrieveValuesForCombo("Select * from ExGroupClass");
-            GroupClasses = ConvertDataTableToExGroupClass(ExGroupClassDt);
-            DataTable ExZones2 = RetrieveValuesForCombo("Select * from ExZones2");
-            Zones2List = ConvertDataTableToExZone2(ExZones2);
-            DataTable ExTypeList = RetrieveValuesForCombo("Select * from ExTypes");
-            ExTypes = ConvertDataTableToExType(ExTypeList);
-            DataTable ExCatNumberList = RetrieveValuesForCombo("Select * from ExCatNumbers");
-            ExCatNumbers = ConvertDataTableToExCatNumber(ExCatNumberList);
-            DataTable ExTRatingL = RetrieveValuesForCombo("Select * from ExTRating");
-            ExTRatingList = ConvertDataTableToExTRating(ExTRatingL);
-            DataTable ExCertAuthorityL = RetrieveValuesForCombo("Select * from ExCertAuthority");
-            ExCertAuthority = ConvertDataTableToExCert(ExCertAuthorityL);
-            DataTable ExInspectTypeL = RetrieveValuesForCombo("Select * from ExInspectType");
-            ExInspectType = ConvertDataTableToExInspectType(ExInspectTypeL);
-            DataTable ExIPNameL = RetrieveValuesForCombo("Select * from ExIPName");
-            ExIPName = ConvertDataTableToExIPName(ExIPNameL);
-            DataTable ExPassFailL = RetrieveValuesForCombo("Select * from ExPassFail");
-            ExPassFail = ConvertDataTableToExPassFail(ExPassFailL);
-            DataTable ExLocations = RetrieveValuesForCombo("Select * from ExInternalRigLocations");
-            Locations = ConvertDataTableToInternalRigLoactions(ExLocations);
+            GroupClasses = ConvertDataTableToExGroupClass(RetrieveValuesForCombo("Select * from ExGroupClass"));
+            Zones2List = ConvertDataTableToExZone2(RetrieveValuesForCombo("Select * from ExZones2"));
+            ExTypes = ConvertDataTableToExType(RetrieveValuesForCombo("Select * from ExTypes"));
+            ExCatNumbers = ConvertDataTableToExCatNumber(RetrieveValuesForCombo("Select * from ExCatNumbers"));
+            ExTRatingList = ConvertDataTableToExTRating(RetrieveValuesForCombo("Select * from ExTRating"));
+            ExCertAuthority = ConvertDataTableToExCert(RetrieveValuesForCombo("Select * from ExCertAuthority"));
+            ExInspectType = ConvertDataTableToExInspectType(RetrieveValuesForCombo("Select * from ExInspectType"));
+            ExIPName = ConvertDataTableToExIPName(RetrieveValuesForCombo("Select * from ExIPName"));
+            ExPassFail = ConvertDataTableToExPassFail(RetrieveValuesForCombo("Select * from ExPassFail"));
+            Locations = ConvertDataTableToInternalRigLoactions(RetrieveValuesForCombo("Select * from ExInternalRigLocations"));
         }
 
         /// <summary>
