@@ -79,12 +79,12 @@ namespace ExInspectionSurveyApp.HelperMethods
         {
             ObservableCollection<ItemTypeList> itemTypes = new ObservableCollection<ItemTypeList>();
 
-            DataTable ITypesDt = RetrieveValuesForCombo("Select * from ExItemTypes");
-            if (ITypesDt == null)
+            DataTable itemTypesTable = RetrieveValuesForCombo("Select * from ExItemTypes");
+            if (itemTypesTable == null)
             {
                 return itemTypes;
             }
-            foreach (DataRow row in ITypesDt.Rows)
+            foreach (DataRow row in itemTypesTable.Rows)
             {
                 itemTypes.Add(new ItemTypeList
                 {
@@ -132,10 +132,10 @@ namespace ExInspectionSurveyApp.HelperMethods
         /// </summary>
         private ObservableCollection<ExGasGroupList> ConvertDataTableToExGasGroupList(DataTable table)
         {
-            ObservableCollection<ExGasGroupList> ExGasGroupList = new ObservableCollection<ExGasGroupList>();
+            ObservableCollection<ExGasGroupList> gasGroups = new ObservableCollection<ExGasGroupList>();
             if (table == null)
             {
-                return ExGasGroupList;
+                return gasGroups;
             }
             foreach (DataRow row in table.Rows)
             {
@@ -147,9 +147,9 @@ namespace ExInspectionSurveyApp.HelperMethods
                     SyncId = row["SyncId"] != DBNull.Value ? row["SyncId"].ToString() : string.Empty,
                 };
 
-                ExGasGroupList.Add(group);
+                gasGroups.Add(group);
             }
-            return ExGasGroupList;
+            return gasGroups;
         }
         /// <summary>
         /// One entry per item type and manufacturer link. A NULL ItemTypeId stays null, as in the
@@ -184,11 +184,11 @@ namespace ExInspectionSurveyApp.HelperMethods
         /// </summary>
         private ObservableCollection<LocationList> ConvertDataTableToInternalRigLoactions(DataTable table)
         {
-            ObservableCollection<LocationList> Location = new ObservableCollection<LocationList>();
+            ObservableCollection<LocationList> locations = new ObservableCollection<LocationList>();
 
             if (table == null)
             {
-                return Location;
+                return locations;
             }
 
             foreach (DataRow row in table.Rows)
@@ -200,10 +200,10 @@ namespace ExInspectionSurveyApp.HelperMethods
                     syncId = row["SyncId"] != DBNull.Value ? row["SyncId"].ToString() : string.Empty,
                 };
 
-                Location.Add(addLocation);
+                locations.Add(addLocation);
             }
 
-            return Location;
+            return locations;
         }
         /// <summary>
         /// A NULL ZoneID becomes 0, so a stored 0 and a missing id look the same once loaded. The
@@ -234,11 +234,11 @@ namespace ExInspectionSurveyApp.HelperMethods
 
         private ObservableCollection<GroupClassList> ConvertDataTableToExGroupClass(DataTable table)
         {
-            ObservableCollection<GroupClassList> listExGroupClassList = new ObservableCollection<GroupClassList>();
+            ObservableCollection<GroupClassList> groupClasses = new ObservableCollection<GroupClassList>();
 
             if (table == null)
             {
-                return listExGroupClassList;
+                return groupClasses;
             }
 
             foreach (DataRow row in table.Rows)
@@ -250,9 +250,9 @@ namespace ExInspectionSurveyApp.HelperMethods
                     SyncId = row["SyncId"] != DBNull.Value ? row["SyncId"].ToString() : string.Empty,
                 };
 
-                listExGroupClassList.Add(addNew);
+                groupClasses.Add(addNew);
             }
-            return listExGroupClassList;
+            return groupClasses;
         }
 
         /// <summary>
@@ -267,14 +267,14 @@ namespace ExInspectionSurveyApp.HelperMethods
             }
             foreach (DataRow row in table.Rows)
             {
-                Zones2List list = new Zones2List
+                Zones2List addZone2 = new Zones2List
                 {
                     ExZone2Id = row["ExZone2Id"] == DBNull.Value ? null : (int?)Convert.ToInt32(row["ExZone2Id"]),
                     ExZone2Name = row["ExZone2Name"] != DBNull.Value ? row["ExZone2Name"].ToString() : string.Empty,
                     SyncId = row["SyncId"] != DBNull.Value ? row["SyncId"].ToString() : string.Empty,
                 };
 
-                Zone2List.Add(list);
+                Zone2List.Add(addZone2);
             }
 
             return Zone2List;
@@ -282,10 +282,10 @@ namespace ExInspectionSurveyApp.HelperMethods
 
         private ObservableCollection<ExTypeList> ConvertDataTableToExType(DataTable table)
         {
-            ObservableCollection<ExTypeList> ExTypeList = new ObservableCollection<ExTypeList>();
+            ObservableCollection<ExTypeList> exTypes = new ObservableCollection<ExTypeList>();
             if (table == null)
             {
-                return ExTypeList;
+                return exTypes;
             }
             foreach (DataRow row in table.Rows)
             {
@@ -296,9 +296,9 @@ namespace ExInspectionSurveyApp.HelperMethods
                     SyncId = row["SyncId"] != DBNull.Value ? row["SyncId"].ToString() : string.Empty,
                 };
 
-                ExTypeList.Add(addExType);
+                exTypes.Add(addExType);
             }
-            return ExTypeList;
+            return exTypes;
         }
 
         private ObservableCollection<ExCatNumberList> ConvertDataTableToExCatNumber(DataTable table)
@@ -370,14 +370,14 @@ namespace ExInspectionSurveyApp.HelperMethods
             }
             foreach (DataRow row in table.Rows)
             {
-                ExInspectTypeList addExType = new ExInspectTypeList
+                ExInspectTypeList addInspectType = new ExInspectTypeList
                 {
                     ExInspectTypeId = row["ExInspectTypeId"] != DBNull.Value ? Convert.ToInt32(row["ExInspectTypeId"]) : 0,
                     ExInspectTypeName = row["ExInspectTypeName"] != DBNull.Value ? row["ExInspectTypeName"].ToString() : string.Empty,
                     SyncId = row["SyncId"] != DBNull.Value ? row["SyncId"].ToString() : string.Empty,
                 };
 
-                inspectTypeColl.Add(addExType);
+                inspectTypeColl.Add(addInspectType);
             }
             return inspectTypeColl;
         }
@@ -391,14 +391,14 @@ namespace ExInspectionSurveyApp.HelperMethods
             }
             foreach (DataRow row in table.Rows)
             {
-                IPNameList iPNameList = new IPNameList
+                IPNameList addIPName = new IPNameList
                 {
                     ExIPNameId = row["ExIPNameId"] != DBNull.Value ? Convert.ToInt32(row["ExIPNameId"]) : 0,
                     ExName = row["ExName"] != DBNull.Value ? row["ExName"].ToString() : string.Empty,
                     SyncId = row["SyncId"] != DBNull.Value ? row["SyncId"].ToString() : string.Empty,
                 };
 
-                IPNameColl.Add(iPNameList);
+                IPNameColl.Add(addIPName);
             }
             return IPNameColl;
         }
