@@ -544,7 +544,7 @@ namespace ExInspectionSurveyApp.Forms
             {
                 string query = "SELECT * FROM Item_Inspection_Prompt WHERE SectionId = @SectionId ORDER BY InspectionPromptOrder";
                 SQLiteParameter param = new SQLiteParameter("@SectionId", sectionId);
-                DataTable prompts = await ExecuteSQLQueryAsync2(query, param);
+                DataTable prompts = await GetDataTableAsync(query, param);
 
                 List<ItemInspectionPromptResponse.ItemInspectionPromptList> promptList = new List<ItemInspectionPromptResponse.ItemInspectionPromptList>();
 

@@ -134,7 +134,7 @@ namespace ExInspectionSurveyApp.Forms
                     // with CarID 0 and a new SyncId. The server's id for the record comes back as
                     // EntityId. ExItemInspectionSyncId falls back to NewItemSyncId when the
                     // selected row has no SyncId yet.
-                    System.Data.DataTable existingAction = await ExecuteSQLQueryAsync2("SELECT CarID FROM Corrective_Actions WHERE SyncId = @SyncId", new SQLiteParameter("@SyncId", existingSyncId));
+                    System.Data.DataTable existingAction = await GetDataTableAsync("SELECT CarID FROM Corrective_Actions WHERE SyncId = @SyncId", new SQLiteParameter("@SyncId", existingSyncId));
                     int existingActionCarId = existingAction.Rows.Count > 0 && existingAction.Rows[0]["CarID"] != DBNull.Value ? Convert.ToInt32(existingAction.Rows[0]["CarID"]) : 0;
                     var payload = new
                     {

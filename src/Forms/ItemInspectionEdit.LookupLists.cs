@@ -540,7 +540,7 @@ namespace ExInspectionSurveyApp.Forms
         private async Task BindSectionsToVerticalTabsAsync(int itemTypeId)
         {
             string query = "SELECT SectionId, SectionName FROM Section WHERE ItemTypeId = @ItemTypeId AND IsShowSection = 1 ORDER BY CAST(SectionOrder AS INT)";
-            DataTable sections = await ExecuteSQLQueryAsync2(query, new SQLiteParameter("@ItemTypeId", itemTypeId));
+            DataTable sections = await GetDataTableAsync(query, new SQLiteParameter("@ItemTypeId", itemTypeId));
 
             VerticalTabs.Items.Clear();
             foreach (DataRow row in sections.Rows)
@@ -571,7 +571,7 @@ namespace ExInspectionSurveyApp.Forms
         /// Any error is shown to the user and an empty table is returned, the same result a query
         /// with no rows gives.
         /// </summary>
-        public static async Task<DataTable> ExecuteSQLQueryAsync2(string query, params SQLiteParameter[] parameters)
+        public static async Task<DataTable> GetDataTableAsync(string query, params SQLiteParameter[] parameters)
         {
             DataTable dataTable = new DataTable();
             try

@@ -572,7 +572,7 @@ WHERE
         /// </summary>
         private async Task EditAddedRecordAsync(string syncId)
         {
-            selectedRow = ExItemInspectionsResponse.MapDataTableToRoot(await ExecuteSQLQueryAsync2("SELECT * FROM ExItemInspections WHERE SyncId = @SyncId", new SQLiteParameter("@SyncId", syncId))).InspectionItems[0];
+            selectedRow = ExItemInspectionsResponse.MapDataTableToRoot(await GetDataTableAsync("SELECT * FROM ExItemInspections WHERE SyncId = @SyncId", new SQLiteParameter("@SyncId", syncId))).InspectionItems[0];
             isAdding = false;
             isEditing = true;
             Checker = 0;
