@@ -773,7 +773,7 @@ namespace ExInspectionSurveyApp.Forms
         /// Copies the fields of selectedRow into the form controls, so selectedRow must be set
         /// before this is called.
         /// </summary>
-        public void FetchData1()
+        public void FillFormFromSelectedRow()
         {
             try
             {
