@@ -198,7 +198,7 @@ namespace ExInspectionSurveyApp.Forms
         /// <summary>
         /// Saves the inspection, then decides whether the window closes. When online, the data is
         /// sent to the server, and the window is left as it is when the update was not saved. When
-        /// offline, a new record goes to SaveLocally222 and an edited one goes to SaveLocally. Once
+        /// offline, a new record goes to SaveLocallyBySyncId and an edited one goes to SaveLocally. Once
         /// saved, a "Fail" condition keeps the window open on the corrective-action tab; any other
         /// condition closes the window.
         /// </summary>
@@ -273,7 +273,7 @@ namespace ExInspectionSurveyApp.Forms
                     {
                         // Show the loading screen
                         loadingGrid2.Visibility = Visibility.Visible;
-                        SaveLocally222();
+                        SaveLocallyBySyncId();
 
                         // Hide the loading screen
                         loadingGrid2.Visibility = Visibility.Collapsed;

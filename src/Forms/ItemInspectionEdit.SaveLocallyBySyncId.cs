@@ -25,7 +25,7 @@ namespace ExInspectionSurveyApp.Forms
         /// images are uploaded. Otherwise the row with the shown sync id is updated in place. Being
         /// async void, callers cannot await it or see when the write has finished.
         /// </summary>
-        public async void SaveLocally222()
+        public async void SaveLocallyBySyncId()
         {
             // Retrieve the job number from CmboJob field
             UserControls.FetchData fetchData = new UserControls.FetchData();
