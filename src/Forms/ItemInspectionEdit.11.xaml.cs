@@ -139,9 +139,9 @@ namespace ExInspectionSurveyApp.Forms
                     if (isAdding)
                     {
                         // The picture row is inserted inside this loop, so the next file's call to
-                        // GetNextSyncIdAsyncPicture already sees this row and gets the following
+                        // GetNextSyncIdForPictureAsync already sees this row and gets the following
                         // number.
-                        int newSyncId = await GetNextSyncIdAsyncPicture();
+                        int newSyncId = await GetNextSyncIdForPictureAsync();
                         int ItemInspectionSyncId = await GetNextSyncIdAsync();
 
                         string imgByteArray = await ConvertImageToBase64(fileName);
@@ -202,7 +202,7 @@ namespace ExInspectionSurveyApp.Forms
                     }
                     else if (isEditing)
                     {
-                        int newSyncId = await GetNextSyncIdAsyncPicture();
+                        int newSyncId = await GetNextSyncIdForPictureAsync();
                         string imgByteArray = await ConvertImageToBase64(fileName);
                         base64img = imgByteArray;
 

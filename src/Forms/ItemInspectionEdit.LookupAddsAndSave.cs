@@ -425,7 +425,7 @@ namespace ExInspectionSurveyApp.Forms
         /// Next SyncId for picture rows, following the same max-plus-one rule as the item type
         /// version.
         /// </summary>
-        private async Task<int> GetNextSyncIdAsyncPicture()
+        private async Task<int> GetNextSyncIdForPictureAsync()
         {
             int maxSyncId = 0;
             using (var connection = new SQLiteConnection(DataAccess.Connection.ConnectionString))
