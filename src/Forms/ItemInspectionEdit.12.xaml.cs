@@ -338,7 +338,7 @@ namespace ExInspectionSurveyApp.Forms
                             // uses the local SyncId when there is one.
                             if (isAdding)
                             {
-                                UpdateCarIDDatabase(res.SyncId, CarIdforImage);
+                                UpdateCarIdInDatabase(res.SyncId, CarIdforImage);
                             }
                             else if (isEditing)
                             {
@@ -346,11 +346,11 @@ namespace ExInspectionSurveyApp.Forms
                                 {
                                     // existingSyncId must be numeric text here, or Convert.ToInt32
                                     // throws.
-                                    UpdateCarIDDatabase(Convert.ToInt32(existingSyncId), CarIdforImage);
+                                    UpdateCarIdInDatabase(Convert.ToInt32(existingSyncId), CarIdforImage);
                                 }
                                 else
                                 {
-                                    UpdateCarIDDatabase(res.SyncId, CarIdforImage);
+                                    UpdateCarIdInDatabase(res.SyncId, CarIdforImage);
                                 }
                             }
 

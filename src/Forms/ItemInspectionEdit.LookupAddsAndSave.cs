@@ -560,7 +560,7 @@ namespace ExInspectionSurveyApp.Forms
         /// <summary>
         /// Same SyncId-to-server-id mapping as above, but for Corrective_Actions and their carID.
         /// </summary>
-        private async void UpdateCarIDDatabase(int syncid, int entityId)
+        private async void UpdateCarIdInDatabase(int syncid, int entityId)
         {
             try
             {
