@@ -499,7 +499,7 @@ namespace ExInspectionSurveyApp.Forms
             isZone = true;
             editLabel.Content = "Zone Name: ";
             headingTextblock.Text = "Add New Zone: ";
-            txtBoxSaveWell.Text = "";
+            txtBoxNewName.Text = "";
         }
         /// <summary>
         /// The popup is initialised before it opens so it shows fresh values each time.

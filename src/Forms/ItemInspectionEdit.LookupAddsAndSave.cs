@@ -36,12 +36,12 @@ namespace ExInspectionSurveyApp.Forms
                 string userId = LoginModel.ID;
                 // This holds either the new item type name or the new zone name. Which one depends on
                 // isItemType or isZone.
-                string newWellNumber = txtBoxSaveWell.Text;
+                string newName = txtBoxNewName.Text;
                 if (isItemType)
                 {
                     if (InternetChecker.CheckForInternetConnection())
                     {
-                        if (await ItemTypeExistsAsync(newWellNumber))
+                        if (await ItemTypeExistsAsync(newName))
                         {
                             AnimatedMessageBox.ShowAnimatedMessageBox("This Item Type number already exists!");
                             saveItemTypeBtn.IsEnabled = true;
@@ -50,7 +50,7 @@ namespace ExInspectionSurveyApp.Forms
 
                         // Both the online and offline paths reject a blank name, including
                         // whitespace-only text.
-                        if (string.IsNullOrWhiteSpace(newWellNumber))
+                        if (string.IsNullOrWhiteSpace(newName))
                         {
                             AnimatedMessageBox.ShowAnimatedMessageBox("Validations, Please enter a Item Type Name.");
                             saveItemTypeBtn.IsEnabled = true;
@@ -63,7 +63,7 @@ namespace ExInspectionSurveyApp.Forms
                                 new ItemTypeList
                                 {
                                     ItemTypeID = 0,// Item Type ID=0 k ketay or syncs da foran multiple records bytch Insert ho jatay hain.
-                                    itemTypeName = newWellNumber, // Yahan naye Item Type ka naam bhejte hain
+                                    itemTypeName = newName, // Yahan naye Item Type ka naam bhejte hain
                                     categoryID = new int[] { 23 }, // Itemtype for well Exdetailservey
                                     categoryTypeId = 17, // Inspection category
                                     categoryTypeName = "Ex Inspection Survey", // Inspection type name
@@ -111,7 +111,7 @@ namespace ExInspectionSurveyApp.Forms
                                             using (var command = new SQLiteCommand(insertQuery, connection))
                                             {
 
-                                                command.Parameters.AddWithValue("@ItemTypeName", newWellNumber); // Assuming newWellNumber is your new Item Type
+                                                command.Parameters.AddWithValue("@ItemTypeName", newName); // Assuming newName is your new Item Type
                                                 command.Parameters.AddWithValue("@CategoryID", 23); // Keep Same
                                                 command.Parameters.AddWithValue("@CategoryTypeId", 17); // Keep Same
                                                 command.Parameters.AddWithValue("@ModifiedBy", userId); // Assuming userId is the user who modified the record
@@ -157,13 +157,13 @@ namespace ExInspectionSurveyApp.Forms
                         // Offline, the SyncId comes only from local rows. The record is marked NOT
                         // SYNCED and keeps ItemTypeID 0 until it is matched to a server id.
                         int newSyncId = await GetNextSyncIdForItemTypeAsync();
-                        if (await ItemTypeExistsAsync(newWellNumber))
+                        if (await ItemTypeExistsAsync(newName))
                         {
                             AnimatedMessageBox.ShowAnimatedMessageBox("This Item Type number already exists!");
                             saveItemTypeBtn.IsEnabled = true;
                             return;
                         }
-                        if (string.IsNullOrWhiteSpace(newWellNumber))
+                        if (string.IsNullOrWhiteSpace(newName))
                         {
                             AnimatedMessageBox.ShowAnimatedMessageBox("Validations, Please enter a Item Type Name.");
                             saveItemTypeBtn.IsEnabled = true;
@@ -182,7 +182,7 @@ namespace ExInspectionSurveyApp.Forms
                             using (var command = new SQLiteCommand(insertQuery, connection))
                             {
                                 command.Parameters.AddWithValue("@ItemTypeID", 0); // Item Type ID=0 k ketay or syncs da foran multiple records bytch Insert ho jatay hain.
-                                command.Parameters.AddWithValue("@ItemTypeName", newWellNumber); // Assuming newWellNumberin (Item Type Name) your new Item Type
+                                command.Parameters.AddWithValue("@ItemTypeName", newName); // Assuming newName (Item Type Name) your new Item Type
                                 command.Parameters.AddWithValue("@CategoryID", 23); // Keep Same
                                 command.Parameters.AddWithValue("@CategoryTypeId", 17); // Keep Same
                                 command.Parameters.AddWithValue("@ModifiedBy", userId); // Assuming userId is the user who modified the record
@@ -210,7 +210,7 @@ namespace ExInspectionSurveyApp.Forms
                 {
                     if (InternetChecker.CheckForInternetConnection())
                     {
-                        if (string.IsNullOrWhiteSpace(newWellNumber))
+                        if (string.IsNullOrWhiteSpace(newName))
                         {
                             AnimatedMessageBox.ShowAnimatedMessageBox("Validations, Please Enter a Zone Name.");
                             saveItemTypeBtn.IsEnabled = true;
@@ -226,7 +226,7 @@ namespace ExInspectionSurveyApp.Forms
                                 new ExInspectionZoneList
                                 {
                                     ZoneID = 0,// Zone ID=0 k ketay or syncs da foran multiple records bytch Insert ho jatay hain.
-                                    ZoneName = newWellNumber, // Yahan naye Zone ka naam bhejte hain
+                                    ZoneName = newName, // Yahan naye Zone ka naam bhejte hain
                                     SyncId = newSyncId.ToString(),
                                     RigID =rigId,
                                     ZoneOrder = 1,
@@ -272,7 +272,7 @@ namespace ExInspectionSurveyApp.Forms
                                         // Execute the insert query
                                         using (var command = new SQLiteCommand(insertQuery, connection))
                                         {
-                                            command.Parameters.AddWithValue("@ZoneName", newWellNumber);
+                                            command.Parameters.AddWithValue("@ZoneName", newName);
                                             command.Parameters.AddWithValue("@RigID", rigId);
                                             command.Parameters.AddWithValue("@ZoneOrder", 1);
                                             command.Parameters.AddWithValue("@CreatedBy", userId); // Assuming userId is the user who created the record
@@ -307,7 +307,7 @@ namespace ExInspectionSurveyApp.Forms
                         FetchData data = new FetchData();
                         int rigId = Convert.ToInt32(data.CmboRig.SelectedValue);
                         int newSyncId = await helperClass.GetNextSyncIdAsyncForExZones();
-                        if (string.IsNullOrWhiteSpace(newWellNumber))
+                        if (string.IsNullOrWhiteSpace(newName))
                         {
                             AnimatedMessageBox.ShowAnimatedMessageBox("Validations, Please Enter a Zone Name.");
                             saveItemTypeBtn.IsEnabled = true;
@@ -327,7 +327,7 @@ namespace ExInspectionSurveyApp.Forms
                             using (var command = new SQLiteCommand(insertQuery, connection))
                             {
                                 command.Parameters.AddWithValue("@ZoneID", 0); // Zone ID=0 k ketay or syncs da foran multiple records bytch Insert ho jatay hain.
-                                command.Parameters.AddWithValue("@ZoneName",newWellNumber);
+                                command.Parameters.AddWithValue("@ZoneName",newName);
                                 command.Parameters.AddWithValue("@RigID", rigId);
                                 command.Parameters.AddWithValue("@ZoneOrder", 1);
                                 command.Parameters.AddWithValue("@CreatedBy", userId); // Assuming userId is the user who created the record

@@ -699,8 +699,8 @@ namespace ExInspectionSurveyApp.Forms
 
             // The text box is cleared and focused so each open starts with empty input, ready to
             // type.
-            txtBoxSaveWell.Text = "";
-            txtBoxSaveWell.Focus();
+            txtBoxNewName.Text = "";
+            txtBoxNewName.Focus();
 
             editLabel.Content = "Item Type: ";
             headingTextblock.Text = "Add New Item Type: ";
