@@ -481,7 +481,7 @@ namespace ExInspectionSurveyApp.Forms
         /// </summary>
         private async Task<bool> ConditionExistsAsync(string condition)
         {
-            string trimmedItemType = condition.Replace(" ", "").ToLower();
+            string trimmedCondition = condition.Replace(" ", "").ToLower();
 
             using (var connection = new SQLiteConnection(DataAccess.Connection.ConnectionString))
             {
@@ -491,7 +491,7 @@ namespace ExInspectionSurveyApp.Forms
 
                 using (var command = new SQLiteCommand(query, connection))
                 {
-                    command.Parameters.AddWithValue("@ExPassFailName", trimmedItemType);
+                    command.Parameters.AddWithValue("@ExPassFailName", trimmedCondition);
 
                     long count = (long)await command.ExecuteScalarAsync(); // ExecuteScalarAsync se count return karein
                     return count > 0; // Agar count 0 se zyada hai, toh Condition already exist karti hai
@@ -597,7 +597,7 @@ namespace ExInspectionSurveyApp.Forms
         /// </summary>
         private async Task<bool> ExTagNumberExistsAsync(string tagNumber)
         {
-            string trimmedItemType = tagNumber.Replace(" ", "");
+            string trimmedTagNumber = tagNumber.Replace(" ", "");
 
             using (var connection = new SQLiteConnection(DataAccess.Connection.ConnectionString))
             {
@@ -607,7 +607,7 @@ namespace ExInspectionSurveyApp.Forms
 
                 using (var command = new SQLiteCommand(query, connection))
                 {
-                    command.Parameters.AddWithValue("@ExTagNumber", trimmedItemType);
+                    command.Parameters.AddWithValue("@ExTagNumber", trimmedTagNumber);
 
                     long count = (long)await command.ExecuteScalarAsync(); // ExecuteScalarAsync se count return karein
                     return count > 0; // Agar count 0 se zyada hai, toh Tag Number already exist karta hai
@@ -621,7 +621,7 @@ namespace ExInspectionSurveyApp.Forms
         /// </summary>
         private async Task<bool> SerialNumberExistsAsync(string serialNumber)
         {
-            string trimmedItemType = serialNumber.Replace(" ", "");
+            string trimmedSerialNumber = serialNumber.Replace(" ", "");
 
             using (var connection = new SQLiteConnection(DataAccess.Connection.ConnectionString))
             {
@@ -631,7 +631,7 @@ namespace ExInspectionSurveyApp.Forms
 
                 using (var command = new SQLiteCommand(query, connection))
                 {
-                    command.Parameters.AddWithValue("@SerialNumber", trimmedItemType);
+                    command.Parameters.AddWithValue("@SerialNumber", trimmedSerialNumber);
 
                     long count = (long)await command.ExecuteScalarAsync(); // ExecuteScalarAsync se count return karein
                     return count > 0; // Agar count 0 se zyada hai, toh Serial Number already exist karta hai
