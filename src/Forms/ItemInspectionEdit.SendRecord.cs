@@ -66,9 +66,9 @@ namespace ExInspectionSurveyApp.Forms
             // name when no item type is selected.
             string selectedItemTypeName = CombItemTypes.Text;
 
-            ItemTypeManufacturer selectedmanected = CombManufactures.SelectedItem as ItemTypeManufacturer;
-            int? ManufactureId = selectedmanected?.ManufactureId;
-            string ManufactureSyncId = selectedmanected?.SyncId?.ToString() ?? selectedRow.ExManufactureSyncId;
+            ItemTypeManufacturer selectedManufacturer = CombManufactures.SelectedItem as ItemTypeManufacturer;
+            int? ManufactureId = selectedManufacturer?.ManufactureId;
+            string ManufactureSyncId = selectedManufacturer?.SyncId?.ToString() ?? selectedRow.ExManufactureSyncId;
             Zones2List exzone2 = cbZone2.SelectedItem as Zones2List;
             int? exZone2Id = exzone2?.ExZone2Id;
             string exzone2SyncId = exzone2?.SyncId?.ToString() ?? selectedRow.ExZone2SyncId;
