@@ -43,11 +43,11 @@ namespace ExInspectionSurveyApp.Forms
         /// </summary>
         public async Task SendJsonDataAsync()
         {
-            FetchData NewitemFetch = new FetchData();
+            FetchData fetchData = new FetchData();
             // Convert.ToInt32 turns a null SelectedValue into 0, so no job selection gives job
             // number 0. A non-numeric value throws here, outside the try below, so it reaches the
             // caller.
-            int selectedJobNumber = Convert.ToInt32(NewitemFetch.CmboJob.SelectedValue);
+            int selectedJobNumber = Convert.ToInt32(fetchData.CmboJob.SelectedValue);
             // Captured once so CreatedOn and ModifiedOn get the same timestamp on insert.
             DateTime now = DateTime.Now;
             string UserCreateId = LoginModel.ID;
