@@ -208,13 +208,13 @@ namespace ExInspectionSurveyApp.Forms
 
             foreach (DataRow row in table.Rows)
             {
-                var exGasGroupId_Id = new ExGasGroupList()
+                var gasGroup = new ExGasGroupList()
                 {
                     ExGasGroupId = row["ExGasGroupId"] != DBNull.Value ? Convert.ToInt32(row["ExGasGroupId"]) : (int?)null,
                     ExGasGroupName = row["ExGasGroupName"] != DBNull.Value ? row["ExGasGroupName"].ToString() : string.Empty,
                     SyncId = row["SyncId"] != DBNull.Value ? row["SyncId"].ToString() : string.Empty
                 };
-                result.Add(exGasGroupId_Id);
+                result.Add(gasGroup);
             }
 
             return result;
@@ -235,13 +235,13 @@ namespace ExInspectionSurveyApp.Forms
 
             foreach (DataRow row in table.Rows)
             {
-                var exGasGroupId_Id = new LocationList()
+                var location = new LocationList()
                 {
                     id = row["Id"] != DBNull.Value ? Convert.ToInt32(row["Id"]) : (int?)null,
                     name = row["Name"] != DBNull.Value ? row["Name"].ToString() : string.Empty,
                     syncId = row["SyncId"] != DBNull.Value ? row["SyncId"].ToString() : string.Empty
                 };
-                result.Add(exGasGroupId_Id);
+                result.Add(location);
             }
 
             return result;
