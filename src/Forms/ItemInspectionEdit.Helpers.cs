@@ -35,7 +35,7 @@ namespace ExInspectionSurveyApp.Forms
                 connection.Open();
 
                 string query;
-                string incpId;
+                string paramValue;
 
                 // A positive inspectionId means the server id is known, so rows are matched on
                 // ExItemInspectionId. Zero or a negative value falls back to the local sync id.
@@ -44,17 +44,17 @@ namespace ExInspectionSurveyApp.Forms
                 if (inspectionId > 0)
                 {
                     query = "SELECT * FROM Corrective_Actions WHERE ExItemInspectionId = @ExItemInspectionId";
-                    incpId = inspectionId.ToString();
+                    paramValue = inspectionId.ToString();
                 }
                 else
                 {
                     query = "SELECT * FROM Corrective_Actions WHERE ExItemInspectionSyncId = @ExItemInspectionId";
-                    incpId = syncId.ToString();
+                    paramValue = syncId.ToString();
                 }
                 using var command = new SQLiteCommand(query, connection);
                 // Both queries use the same parameter name, so this one binding serves either
                 // branch. The id is bound as text, not as an integer.
-                command.Parameters.AddWithValue("@ExItemInspectionId", incpId);
+                command.Parameters.AddWithValue("@ExItemInspectionId", paramValue);
 
                 using var reader = command.ExecuteReader();
                 while (reader.Read())
