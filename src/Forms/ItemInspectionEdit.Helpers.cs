@@ -159,12 +159,12 @@ namespace ExInspectionSurveyApp.Forms
             try
             {
                 var query = "Select * from FetchDataParam";
-                var dataConversion = DataAccess.GetDataTable(query);
-                if (dataConversion.Rows.Count > 0)
+                var fetchParams = DataAccess.GetDataTable(query);
+                if (fetchParams.Rows.Count > 0)
                 {
-                    Validations.ComboJobID = Convert.ToInt32(dataConversion.Rows[0]["jobNo"]);
-                    Validations.ComboRigID = Convert.ToInt32(dataConversion.Rows[0]["rigId"]);
-                    Validations.ClientID = Convert.ToInt32(dataConversion.Rows[0]["clientId"]);
+                    Validations.ComboJobID = Convert.ToInt32(fetchParams.Rows[0]["jobNo"]);
+                    Validations.ComboRigID = Convert.ToInt32(fetchParams.Rows[0]["rigId"]);
+                    Validations.ClientID = Convert.ToInt32(fetchParams.Rows[0]["clientId"]);
                 }
             }
             catch (Exception ex)
