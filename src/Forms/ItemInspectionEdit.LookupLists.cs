@@ -92,9 +92,9 @@ namespace ExInspectionSurveyApp.Forms
         private async Task BindExCatNumbersToComboBox()
         {
 
-            var exTypes = await helperClass.LoadExCatNumbersAsync();
+            var catNumbers = await helperClass.LoadExCatNumbersAsync();
 
-            cbCatNumber.ItemsSource = exTypes;
+            cbCatNumber.ItemsSource = catNumbers;
             cbCatNumber.DisplayMemberPath = "ExCatNumberName";
             cbCatNumber.SelectedValuePath = "ExCatNumberId";
         }
@@ -102,9 +102,9 @@ namespace ExInspectionSurveyApp.Forms
         private async Task BindExTRatingToComboBox()
         {
 
-            var exTypes = await helperClass.LoadExTRatingAsync();
+            var tRatings = await helperClass.LoadExTRatingAsync();
 
-            cbTRating.ItemsSource = exTypes;
+            cbTRating.ItemsSource = tRatings;
             cbTRating.DisplayMemberPath = "ExTRatingName";
             cbTRating.SelectedValuePath = "ExTRatingId";
         }
@@ -112,9 +112,9 @@ namespace ExInspectionSurveyApp.Forms
         private async Task BindExCertToComboBox()
         {
 
-            var exTypes = await helperClass.LoadExCertAuthorityAsync();
+            var certAuthorities = await helperClass.LoadExCertAuthorityAsync();
 
-            cbCertifyingAuthority.ItemsSource = exTypes;
+            cbCertifyingAuthority.ItemsSource = certAuthorities;
             cbCertifyingAuthority.DisplayMemberPath = "ExCertAuthorityName";
             cbCertifyingAuthority.SelectedValuePath = "ExCertAuthorityId";
         }
@@ -122,9 +122,9 @@ namespace ExInspectionSurveyApp.Forms
         private async Task BindExInspectTypeToComboBox()
         {
 
-            var exTypes = await helperClass.LoadExInspectTypeAsync();
+            var inspectTypes = await helperClass.LoadExInspectTypeAsync();
 
-            cbInspectType.ItemsSource = exTypes;
+            cbInspectType.ItemsSource = inspectTypes;
             cbInspectType.DisplayMemberPath = "ExInspectTypeName";
             cbInspectType.SelectedValuePath = "ExInspectTypeId";
         }
@@ -132,9 +132,9 @@ namespace ExInspectionSurveyApp.Forms
         private async Task BindExIPNameToComboBox()
         {
 
-            var exTypes = await helperClass.LoadExIPNameAsync();
+            var ipNames = await helperClass.LoadExIPNameAsync();
 
-            cbIPName.ItemsSource = exTypes;
+            cbIPName.ItemsSource = ipNames;
             cbIPName.DisplayMemberPath = "ExName";
             cbIPName.SelectedValuePath = "ExIPNameId";
         }
@@ -142,22 +142,22 @@ namespace ExInspectionSurveyApp.Forms
         private async Task BindExConditionToComboBox()
         {
 
-            var exTypes = await helperClass.LoadExConditionAsync();
+            var conditions = await helperClass.LoadExConditionAsync();
 
-            cbCondition.ItemsSource = exTypes;
+            cbCondition.ItemsSource = conditions;
             cbCondition.DisplayMemberPath = "ExPassFailName";
             cbCondition.SelectedValuePath = "ExPassFailId";
         }
 
         private async Task BindExItemTypesToComboBox()
         {
-            var exTypes = await helperClass.LoadItemTypesAsync();
+            var itemTypes = await helperClass.LoadItemTypesAsync();
             // ItemTypes is kept in step so the item-type filter also finds a newly added type, and
             // the chosen item type is selected again in the new list.
-            ItemTypes = new ObservableCollection<ItemTypeResponse.ItemTypeList>(exTypes);
+            ItemTypes = new ObservableCollection<ItemTypeResponse.ItemTypeList>(itemTypes);
             object selectedItemTypeId = CombItemTypes.SelectedValue;
 
-            CombItemTypes.ItemsSource = exTypes;
+            CombItemTypes.ItemsSource = itemTypes;
             CombItemTypes.DisplayMemberPath = "Name";
             // SelectedValue yields ItemTypeID, the same id the selection handler reads from the
             // selected item itself.
