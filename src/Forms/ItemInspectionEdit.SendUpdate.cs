@@ -406,7 +406,6 @@ WHERE
 
                 else if (isAdding == true)  // Inventory Add
                                             {
-                    var ExItemId = selectedRow.ExItemInspectionId;
 
 
                     // A zero ItemIdforImage routes the save through SendJsonDataAsync. A nonzero
