@@ -201,30 +201,30 @@ namespace ExInspectionSurveyApp.Forms
         HADrawingNumber2 = !string.IsNullOrEmpty(haDrawingNumber2) ? haDrawingNumber2 : selectedRow.HADrawingNumber2,
         ModelPartNumber = !string.IsNullOrEmpty(modelPartNumber) ? modelPartNumber : selectedRow.ModelPartNumber,
         SerialNumber = !string.IsNullOrEmpty(serialNumber) ? serialNumber : selectedRow.SerialNumber,
-        ZoneID = exZoneId.HasValue ? (int?)Convert.ToInt32(exZoneId) : selectedRow.ZoneID,
-        ItemtypeId = selectedItem != null ? (int?)Convert.ToInt32(selectedItemTypeID) : selectedRow.ItemtypeId,
-        LocationId = locationID.HasValue ? (int?)Convert.ToInt32(locationID) : selectedRow.LocationId,
+        ZoneID = exZoneId.HasValue ? Convert.ToInt32(exZoneId) : selectedRow.ZoneID,
+        ItemtypeId = selectedItem != null ? Convert.ToInt32(selectedItemTypeID) : selectedRow.ItemtypeId,
+        LocationId = locationID.HasValue ? Convert.ToInt32(locationID) : selectedRow.LocationId,
         SyncId = selectedRow.SyncId,  
-        ManufactureId = ManufactureId.HasValue ? (int?)Convert.ToInt32(ManufactureId) : selectedRow.ManufactureId,
+        ManufactureId = ManufactureId.HasValue ? Convert.ToInt32(ManufactureId) : selectedRow.ManufactureId,
 
         CreatedBy = userId,
         ModifiedBy = userId,
         SubcategoryId = 30, // Inspection
         JobNo = selectedRow.JobNo,
-        ExGroupClassId = groupClassId.HasValue ? (int?)Convert.ToInt32(groupClassId) : selectedRow.ExGroupClassId,
-        ExZone2Id = exZone2Id.HasValue ? (int?)Convert.ToInt32(exZone2Id) : selectedRow.ExZone2Id,
-        ExTypeId = exTypeId.HasValue ? (int?)Convert.ToInt32(exTypeId) : selectedRow.ExTypeId,
-        ExGasGroupId = exGasGroupId.HasValue ? (int?)Convert.ToInt32(exGasGroupId) : selectedRow.ExGasGroupId,
-        ExCatNumberId = CatNumberId.HasValue ? (int?)Convert.ToInt32(CatNumberId) : selectedRow.ExCatNumberId,
-        ExTRatingId = tRatingId.HasValue ? (int?)Convert.ToInt32(tRatingId) : selectedRow.ExTRatingId,
+        ExGroupClassId = groupClassId.HasValue ? Convert.ToInt32(groupClassId) : selectedRow.ExGroupClassId,
+        ExZone2Id = exZone2Id.HasValue ? Convert.ToInt32(exZone2Id) : selectedRow.ExZone2Id,
+        ExTypeId = exTypeId.HasValue ? Convert.ToInt32(exTypeId) : selectedRow.ExTypeId,
+        ExGasGroupId = exGasGroupId.HasValue ? Convert.ToInt32(exGasGroupId) : selectedRow.ExGasGroupId,
+        ExCatNumberId = CatNumberId.HasValue ? Convert.ToInt32(CatNumberId) : selectedRow.ExCatNumberId,
+        ExTRatingId = tRatingId.HasValue ? Convert.ToInt32(tRatingId) : selectedRow.ExTRatingId,
         CertificationNumber =! string.IsNullOrEmpty(certificationNumber)? certificationNumber : selectedRow.CertificationNumber,
-        ExCertAuthorityId = certId.HasValue ? (int?)Convert.ToInt32(certId) : selectedRow.ExCertAuthorityId,
-        ExInspectTypeId = inspectTypeID.HasValue ? (int?)Convert.ToInt32(inspectTypeID) : selectedRow.ExInspectTypeId,
-        ExIPNameId = IPNameId.HasValue ? (int?)Convert.ToInt32(IPNameId) : selectedRow.ExIPNameId,
+        ExCertAuthorityId = certId.HasValue ? Convert.ToInt32(certId) : selectedRow.ExCertAuthorityId,
+        ExInspectTypeId = inspectTypeID.HasValue ? Convert.ToInt32(inspectTypeID) : selectedRow.ExInspectTypeId,
+        ExIPNameId = IPNameId.HasValue ? Convert.ToInt32(IPNameId) : selectedRow.ExIPNameId,
         InitialInspectionDate = initialInspectionDate.HasValue ? initialInspectionDate : selectedRow.InitialInspectionDate,
         RemedialInspectionDate = remedialDate.HasValue ? remedialDate : selectedRow.RemedialInspectionDate,
-        InspectorId = inspectiors != null ? (int?)Convert.ToInt32(inspectiors) : selectedRow.InspectorId,
-        ExPassFailId = exPassFailId.HasValue ? (int?)Convert.ToInt32(exPassFailId) : selectedRow.ExPassFailId
+        InspectorId = inspectiors != null ? Convert.ToInt32(inspectiors) : selectedRow.InspectorId,
+        ExPassFailId = exPassFailId.HasValue ? Convert.ToInt32(exPassFailId) : selectedRow.ExPassFailId
     }
 }
 
@@ -332,7 +332,7 @@ WHERE
                                     command.Parameters.AddWithValue("@HADrawingNumber2", !string.IsNullOrEmpty(haDrawingNumber2) ? haDrawingNumber2 : selectedRow.HADrawingNumber2);
                                     command.Parameters.AddWithValue("@ModelPartNumber", !string.IsNullOrEmpty(modelPartNumber) ? modelPartNumber : selectedRow.ModelPartNumber);
                                     command.Parameters.AddWithValue("@SerialNumber", !string.IsNullOrEmpty(serialNumber) ? serialNumber : selectedRow.SerialNumber);
-                                    command.Parameters.AddWithValue("@ZoneID", exZoneId.HasValue ? (int?)Convert.ToInt32(exZoneId) : selectedRow.ZoneID);
+                                    command.Parameters.AddWithValue("@ZoneID", exZoneId.HasValue ? Convert.ToInt32(exZoneId) : selectedRow.ZoneID);
                                     // With no selection, the sync id keeps the record's value, as
                                     // the matching id above does. The same holds for every sync id
                                     // parameter below.
@@ -340,10 +340,10 @@ WHERE
                                     command.Parameters.AddWithValue("@ItemtypeId", selectedItem != null ? selectedItemTypeID : selectedRow.ItemtypeId);
                                     command.Parameters.AddWithValue("@ExItemTypeSyncId", ItemTypeSyncId ?? selectedRow.ExItemTypeSyncId);
                                     command.Parameters.AddWithValue("@ItemtypeName", selectedItem != null ? selectedItemTypeName : selectedRow.ItemtypeName);
-                                    command.Parameters.AddWithValue("@LocationId", locationID.HasValue ? (int?)Convert.ToInt32(locationID) : selectedRow.LocationId);
+                                    command.Parameters.AddWithValue("@LocationId", locationID.HasValue ? Convert.ToInt32(locationID) : selectedRow.LocationId);
                                     command.Parameters.AddWithValue("@ExLocationSyncId", locationSyncId);
                                     command.Parameters.AddWithValue("@SyncId", selectedRow.SyncId);
-                                    command.Parameters.AddWithValue("@ManufactureId", ManufactureId.HasValue ? (int?)Convert.ToInt32(ManufactureId) : selectedRow.ManufactureId);
+                                    command.Parameters.AddWithValue("@ManufactureId", ManufactureId.HasValue ? Convert.ToInt32(ManufactureId) : selectedRow.ManufactureId);
                                     command.Parameters.AddWithValue("@ExManufactureSyncId", ManufactureSyncId);
                                     // Locally CreatedBy keeps the record's creator, while the
                                     // payload sends the current user as CreatedBy.
@@ -353,29 +353,29 @@ WHERE
                                     // marks the record as an inspection.
                                     command.Parameters.AddWithValue("@SubcategoryId", 30);
                                     command.Parameters.AddWithValue("@JobNo", selectedRow.JobNo);
-                                    command.Parameters.AddWithValue("@ExGroupClassId", groupClassId.HasValue ? (int?)Convert.ToInt32(groupClassId) : selectedRow.ExGroupClassId);
+                                    command.Parameters.AddWithValue("@ExGroupClassId", groupClassId.HasValue ? Convert.ToInt32(groupClassId) : selectedRow.ExGroupClassId);
                                     command.Parameters.AddWithValue("@ExGroupClassSyncId", groupClassSyncId);
-                                    command.Parameters.AddWithValue("@ExZone2Id", exZone2Id.HasValue ? (int?)Convert.ToInt32(exZone2Id) : selectedRow.ExZone2Id);
+                                    command.Parameters.AddWithValue("@ExZone2Id", exZone2Id.HasValue ? Convert.ToInt32(exZone2Id) : selectedRow.ExZone2Id);
                                     command.Parameters.AddWithValue("@ExZone2SyncId", exzone2SyncId);
-                                    command.Parameters.AddWithValue("@ExTypeId", exTypeId.HasValue ? (int?)Convert.ToInt32(exTypeId) : selectedRow.ExTypeId);
+                                    command.Parameters.AddWithValue("@ExTypeId", exTypeId.HasValue ? Convert.ToInt32(exTypeId) : selectedRow.ExTypeId);
                                     command.Parameters.AddWithValue("@ExTypeSyncId", exTypeSyncId);
-                                    command.Parameters.AddWithValue("@ExGasGroupId", exGasGroupId.HasValue ? (int?)Convert.ToInt32(exGasGroupId) : selectedRow.ExGasGroupId);
+                                    command.Parameters.AddWithValue("@ExGasGroupId", exGasGroupId.HasValue ? Convert.ToInt32(exGasGroupId) : selectedRow.ExGasGroupId);
                                     command.Parameters.AddWithValue("@ExGasGroupSyncId", GasGroupsyncID);
-                                    command.Parameters.AddWithValue("@ExCatNumberId", CatNumberId.HasValue ? (int?)Convert.ToInt32(CatNumberId) : selectedRow.ExCatNumberId);
+                                    command.Parameters.AddWithValue("@ExCatNumberId", CatNumberId.HasValue ? Convert.ToInt32(CatNumberId) : selectedRow.ExCatNumberId);
                                     command.Parameters.AddWithValue("@ExCatNumberSyncId", CatNumberSyncId);
-                                    command.Parameters.AddWithValue("@ExTRatingId", tRatingId.HasValue ? (int?)Convert.ToInt32(tRatingId) : selectedRow.ExTRatingId);
+                                    command.Parameters.AddWithValue("@ExTRatingId", tRatingId.HasValue ? Convert.ToInt32(tRatingId) : selectedRow.ExTRatingId);
                                     command.Parameters.AddWithValue("@ExTRatingSyncId", tRatingSyncId);
                                     command.Parameters.AddWithValue("@CertificationNumber", !string.IsNullOrEmpty(certificationNumber) ? certificationNumber : selectedRow.CertificationNumber);
-                                    command.Parameters.AddWithValue("@ExCertAuthorityId", certId.HasValue ? (int?)Convert.ToInt32(certId) : selectedRow.ExCertAuthorityId);
+                                    command.Parameters.AddWithValue("@ExCertAuthorityId", certId.HasValue ? Convert.ToInt32(certId) : selectedRow.ExCertAuthorityId);
                                     command.Parameters.AddWithValue("@ExCertSyncId", certSyncId);
-                                    command.Parameters.AddWithValue("@ExInspectTypeId", inspectTypeID.HasValue ? (int?)Convert.ToInt32(inspectTypeID) : selectedRow.ExInspectTypeId);
+                                    command.Parameters.AddWithValue("@ExInspectTypeId", inspectTypeID.HasValue ? Convert.ToInt32(inspectTypeID) : selectedRow.ExInspectTypeId);
                                     command.Parameters.AddWithValue("@ExInspectTypeSyncId", inspectTypeSyncID);
-                                    command.Parameters.AddWithValue("@ExIPNameId", IPNameId.HasValue ? (int?)Convert.ToInt32(IPNameId) : selectedRow.ExIPNameId);
+                                    command.Parameters.AddWithValue("@ExIPNameId", IPNameId.HasValue ? Convert.ToInt32(IPNameId) : selectedRow.ExIPNameId);
                                     command.Parameters.AddWithValue("@ExIPNameSyncId", IPNameSyncId);
                                     command.Parameters.AddWithValue("@InitialInspectionDate", initialInspectionDate.HasValue ? initialInspectionDate : selectedRow.InitialInspectionDate);
                                     command.Parameters.AddWithValue("@RemedialInspectionDate", remedialDate.HasValue ? remedialDate : selectedRow.RemedialInspectionDate);
-                                    command.Parameters.AddWithValue("@InspectorId", inspectiors != null ? (int?)Convert.ToInt32(inspectiors) : selectedRow.InspectorId);
-                                    command.Parameters.AddWithValue("@ExPassFailId", exPassFailId.HasValue ? (int?)Convert.ToInt32(exPassFailId) : selectedRow.ExPassFailId);
+                                    command.Parameters.AddWithValue("@InspectorId", inspectiors != null ? Convert.ToInt32(inspectiors) : selectedRow.InspectorId);
+                                    command.Parameters.AddWithValue("@ExPassFailId", exPassFailId.HasValue ? Convert.ToInt32(exPassFailId) : selectedRow.ExPassFailId);
                                     command.Parameters.AddWithValue("@ExPassFailSyncId", exPassFailSyncId);
                                     // This is the only place in the edit branch that sets
                                     // SyncStatus; a failed post leaves the stored status
@@ -445,30 +445,30 @@ WHERE
         HADrawingNumber2 = haDrawingNumber2,
         ModelPartNumber = modelPartNumber,
         SerialNumber = serialNumber,
-        ZoneID = exZoneId.HasValue ? (int?)Convert.ToInt32(exZoneId) : selectedRow.ZoneID,
-        ItemtypeId = (int?)Convert.ToInt32(selectedItemTypeID),
-        LocationId = locationID.HasValue ? (int?)Convert.ToInt32(locationID) : selectedRow.LocationId,
+        ZoneID = exZoneId.HasValue ? Convert.ToInt32(exZoneId) : selectedRow.ZoneID,
+        ItemtypeId = Convert.ToInt32(selectedItemTypeID),
+        LocationId = locationID.HasValue ? Convert.ToInt32(locationID) : selectedRow.LocationId,
         SyncId = syncId,
-        ManufactureId = ManufactureId.HasValue ? (int?)Convert.ToInt32(ManufactureId) : selectedRow.ManufactureId,
+        ManufactureId = ManufactureId.HasValue ? Convert.ToInt32(ManufactureId) : selectedRow.ManufactureId,
 
         CreatedBy = userId,
         ModifiedBy = userId,
         SubcategoryId = 30, // Inspection
         JobNo = selectedRow.JobNo,
-        ExGroupClassId = groupClassId.HasValue ? (int?)Convert.ToInt32(groupClassId) : selectedRow.ExGroupClassId,
-        ExZone2Id = exZone2Id.HasValue ? (int?)Convert.ToInt32(exZone2Id) : selectedRow.ExZone2Id,
-        ExTypeId = exTypeId.HasValue ? (int?)Convert.ToInt32(exTypeId) : selectedRow.ExTypeId,
-        ExGasGroupId = exGasGroupId.HasValue ? (int?)Convert.ToInt32(exGasGroupId) : selectedRow.ExGasGroupId,
-        ExCatNumberId = CatNumberId.HasValue ? (int?)Convert.ToInt32(CatNumberId) : selectedRow.ExCatNumberId,
-        ExTRatingId = tRatingId.HasValue ? (int?)Convert.ToInt32(tRatingId) : selectedRow.ExTRatingId,
+        ExGroupClassId = groupClassId.HasValue ? Convert.ToInt32(groupClassId) : selectedRow.ExGroupClassId,
+        ExZone2Id = exZone2Id.HasValue ? Convert.ToInt32(exZone2Id) : selectedRow.ExZone2Id,
+        ExTypeId = exTypeId.HasValue ? Convert.ToInt32(exTypeId) : selectedRow.ExTypeId,
+        ExGasGroupId = exGasGroupId.HasValue ? Convert.ToInt32(exGasGroupId) : selectedRow.ExGasGroupId,
+        ExCatNumberId = CatNumberId.HasValue ? Convert.ToInt32(CatNumberId) : selectedRow.ExCatNumberId,
+        ExTRatingId = tRatingId.HasValue ? Convert.ToInt32(tRatingId) : selectedRow.ExTRatingId,
         CertificationNumber =! string.IsNullOrEmpty(certificationNumber)? certificationNumber : selectedRow.CertificationNumber,
-        ExCertAuthorityId = certId.HasValue ? (int?)Convert.ToInt32(certId) : selectedRow.ExCertAuthorityId,
-        ExInspectTypeId = inspectTypeID.HasValue ? (int?)Convert.ToInt32(inspectTypeID) : selectedRow.ExInspectTypeId,
-        ExIPNameId = IPNameId.HasValue ? (int?)Convert.ToInt32(IPNameId) : selectedRow.ExIPNameId,
+        ExCertAuthorityId = certId.HasValue ? Convert.ToInt32(certId) : selectedRow.ExCertAuthorityId,
+        ExInspectTypeId = inspectTypeID.HasValue ? Convert.ToInt32(inspectTypeID) : selectedRow.ExInspectTypeId,
+        ExIPNameId = IPNameId.HasValue ? Convert.ToInt32(IPNameId) : selectedRow.ExIPNameId,
         InitialInspectionDate = initialInspectionDate.HasValue ? initialInspectionDate : selectedRow.InitialInspectionDate,
         RemedialInspectionDate = remedialDate.HasValue ? remedialDate : selectedRow.RemedialInspectionDate,
-        InspectorId = inspectiors != null ? (int?)Convert.ToInt32(inspectiors): selectedRow.InspectorId,
-        ExPassFailId = exPassFailId.HasValue ? (int?)Convert.ToInt32(exPassFailId) : selectedRow.ExPassFailId
+        InspectorId = inspectiors != null ? Convert.ToInt32(inspectiors): selectedRow.InspectorId,
+        ExPassFailId = exPassFailId.HasValue ? Convert.ToInt32(exPassFailId) : selectedRow.ExPassFailId
     }
 }
                         };
@@ -558,43 +558,43 @@ WHERE
                                         command.Parameters.AddWithValue("@HADrawingNumber2", !string.IsNullOrEmpty(haDrawingNumber2) ? haDrawingNumber2 : selectedRow.HADrawingNumber2);
                                         command.Parameters.AddWithValue("@ModelPartNumber", !string.IsNullOrEmpty(modelPartNumber) ? modelPartNumber : selectedRow.ModelPartNumber);
                                         command.Parameters.AddWithValue("@SerialNumber", !string.IsNullOrEmpty(serialNumber) ? serialNumber : selectedRow.SerialNumber);
-                                        command.Parameters.AddWithValue("@ZoneID", exZoneId.HasValue ? (int?)Convert.ToInt32(exZoneId) : selectedRow.ZoneID);
+                                        command.Parameters.AddWithValue("@ZoneID", exZoneId.HasValue ? Convert.ToInt32(exZoneId) : selectedRow.ZoneID);
                                         command.Parameters.AddWithValue("@ExZoneSyncId", exZoneSyncId);
                                         command.Parameters.AddWithValue("@ItemtypeId", selectedItemTypeID);
                                         command.Parameters.AddWithValue("@ExItemTypeSyncId", ItemTypeSyncId);
                                         command.Parameters.AddWithValue("@ItemtypeName", selectedItemTypeName);
-                                        command.Parameters.AddWithValue("@LocationId", locationID.HasValue ? (int?)Convert.ToInt32(locationID) : selectedRow.LocationId);
+                                        command.Parameters.AddWithValue("@LocationId", locationID.HasValue ? Convert.ToInt32(locationID) : selectedRow.LocationId);
                                         command.Parameters.AddWithValue("@ExLocationSyncId", locationSyncId);
                                         command.Parameters.AddWithValue("@SyncId", syncId);
-                                        command.Parameters.AddWithValue("@ManufactureId", ManufactureId.HasValue ? (int?)Convert.ToInt32(ManufactureId) : selectedRow.ManufactureId);
+                                        command.Parameters.AddWithValue("@ManufactureId", ManufactureId.HasValue ? Convert.ToInt32(ManufactureId) : selectedRow.ManufactureId);
                                         command.Parameters.AddWithValue("@ExManufactureSyncId", ManufactureSyncId);
                                         command.Parameters.AddWithValue("@CreatedBy", selectedRow.CreatedBy);
                                         command.Parameters.AddWithValue("@ModifiedBy", userId);
                                         command.Parameters.AddWithValue("@SubcategoryId", 30);
                                         command.Parameters.AddWithValue("@JobNo", selectedRow.JobNo);
-                                        command.Parameters.AddWithValue("@ExGroupClassId", groupClassId.HasValue ? (int?)Convert.ToInt32(groupClassId) : selectedRow.ExGroupClassId);
+                                        command.Parameters.AddWithValue("@ExGroupClassId", groupClassId.HasValue ? Convert.ToInt32(groupClassId) : selectedRow.ExGroupClassId);
                                         command.Parameters.AddWithValue("@ExGroupClassSyncId", groupClassSyncId);
-                                        command.Parameters.AddWithValue("@ExZone2Id", exZone2Id.HasValue ? (int?)Convert.ToInt32(exZone2Id) : selectedRow.ExZone2Id);
+                                        command.Parameters.AddWithValue("@ExZone2Id", exZone2Id.HasValue ? Convert.ToInt32(exZone2Id) : selectedRow.ExZone2Id);
                                         command.Parameters.AddWithValue("@ExZone2SyncId", exzone2SyncId);
-                                        command.Parameters.AddWithValue("@ExTypeId", exTypeId.HasValue ? (int?)Convert.ToInt32(exTypeId) : selectedRow.ExTypeId);
+                                        command.Parameters.AddWithValue("@ExTypeId", exTypeId.HasValue ? Convert.ToInt32(exTypeId) : selectedRow.ExTypeId);
                                         command.Parameters.AddWithValue("@ExTypeSyncId", exTypeSyncId);
-                                        command.Parameters.AddWithValue("@ExGasGroupId", exGasGroupId.HasValue ? (int?)Convert.ToInt32(exGasGroupId) : selectedRow.ExGasGroupId);
+                                        command.Parameters.AddWithValue("@ExGasGroupId", exGasGroupId.HasValue ? Convert.ToInt32(exGasGroupId) : selectedRow.ExGasGroupId);
                                         command.Parameters.AddWithValue("@ExGasGroupSyncId", GasGroupsyncID);
-                                        command.Parameters.AddWithValue("@ExCatNumberId", CatNumberId.HasValue ? (int?)Convert.ToInt32(CatNumberId) : selectedRow.ExCatNumberId);
+                                        command.Parameters.AddWithValue("@ExCatNumberId", CatNumberId.HasValue ? Convert.ToInt32(CatNumberId) : selectedRow.ExCatNumberId);
                                         command.Parameters.AddWithValue("@ExCatNumberSyncId", CatNumberSyncId);
-                                        command.Parameters.AddWithValue("@ExTRatingId", tRatingId.HasValue ? (int?)Convert.ToInt32(tRatingId) : selectedRow.ExTRatingId);
+                                        command.Parameters.AddWithValue("@ExTRatingId", tRatingId.HasValue ? Convert.ToInt32(tRatingId) : selectedRow.ExTRatingId);
                                         command.Parameters.AddWithValue("@ExTRatingSyncId", tRatingSyncId);
                                         command.Parameters.AddWithValue("@CertificationNumber", !string.IsNullOrEmpty(certificationNumber) ? certificationNumber : selectedRow.CertificationNumber);
-                                        command.Parameters.AddWithValue("@ExCertAuthorityId", certId.HasValue ? (int?)Convert.ToInt32(certId) : selectedRow.ExCertAuthorityId);
+                                        command.Parameters.AddWithValue("@ExCertAuthorityId", certId.HasValue ? Convert.ToInt32(certId) : selectedRow.ExCertAuthorityId);
                                         command.Parameters.AddWithValue("@ExCertSyncId", certSyncId);
-                                        command.Parameters.AddWithValue("@ExInspectTypeId", inspectTypeID.HasValue ? (int?)Convert.ToInt32(inspectTypeID) : selectedRow.ExInspectTypeId);
+                                        command.Parameters.AddWithValue("@ExInspectTypeId", inspectTypeID.HasValue ? Convert.ToInt32(inspectTypeID) : selectedRow.ExInspectTypeId);
                                         command.Parameters.AddWithValue("@ExInspectTypeSyncId", inspectTypeSyncID);
-                                        command.Parameters.AddWithValue("@ExIPNameId", IPNameId.HasValue ? (int?)Convert.ToInt32(IPNameId) : selectedRow.ExIPNameId);
+                                        command.Parameters.AddWithValue("@ExIPNameId", IPNameId.HasValue ? Convert.ToInt32(IPNameId) : selectedRow.ExIPNameId);
                                         command.Parameters.AddWithValue("@ExIPNameSyncId", IPNameSyncId);
                                         command.Parameters.AddWithValue("@InitialInspectionDate", initialInspectionDate.HasValue ? initialInspectionDate : selectedRow.InitialInspectionDate);
                                         command.Parameters.AddWithValue("@RemedialInspectionDate", remedialDate.HasValue ? remedialDate : selectedRow.RemedialInspectionDate);
-                                        command.Parameters.AddWithValue("@InspectorId", inspectiors != null ? (int?)Convert.ToInt32(inspectiors) : selectedRow.InspectorId);
-                                        command.Parameters.AddWithValue("@ExPassFailId", exPassFailId.HasValue ? (int?)Convert.ToInt32(exPassFailId) : selectedRow.ExPassFailId);
+                                        command.Parameters.AddWithValue("@InspectorId", inspectiors != null ? Convert.ToInt32(inspectiors) : selectedRow.InspectorId);
+                                        command.Parameters.AddWithValue("@ExPassFailId", exPassFailId.HasValue ? Convert.ToInt32(exPassFailId) : selectedRow.ExPassFailId);
                                         command.Parameters.AddWithValue("@ExPassFailSyncId", exPassFailSyncId);
                                         command.Parameters.AddWithValue("@SyncStatus", "SYNCED");
 
