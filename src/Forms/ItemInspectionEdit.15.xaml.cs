@@ -1,8 +1,0 @@
-using System.Windows;
-
-namespace ExInspectionSurveyApp.Forms
-{
-    public partial class ItemInspectionEdit : Window
-    {
-    }
-}
