@@ -202,7 +202,7 @@ namespace ExInspectionSurveyApp.Forms
         /// saved, a "Fail" condition keeps the window open on the corrective-action tab; any other
         /// condition closes the window.
         /// </summary>
-        private async void InpsectionUpdateBtn_Click(object sender, RoutedEventArgs e)
+        private async void InspectionUpdateBtn_Click(object sender, RoutedEventArgs e)
         {
             // The tag number is read before saving so the same value is copied into the corrective
             // tab afterwards.

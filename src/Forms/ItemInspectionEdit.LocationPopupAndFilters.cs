@@ -108,7 +108,7 @@ namespace ExInspectionSurveyApp.Forms
             }
             loadingGrid3.Visibility = System.Windows.Visibility.Hidden;
         }
-        private void canclLocationPopup_Click(object sender, RoutedEventArgs e)
+        private void cancelLocationPopup_Click(object sender, RoutedEventArgs e)
         {
             LocationPopup.IsOpen = false;
         }
