@@ -32,7 +32,7 @@ namespace ExInspectionSurveyApp.Forms
         /// Closes the shared add-lookup popup without saving. The is* flags stay as they are and
         /// are reset the next time an Add button is pressed.
         /// </summary>
-        private void GasGroupCancelBtn_Click(object sender, RoutedEventArgs e)
+        private void CancelInspectionDetailPopup_Click(object sender, RoutedEventArgs e)
         {
             // Hide the popup when the Cancel button is clicked
             AddInspectionDetailPopup.IsOpen = false;

@@ -27,7 +27,7 @@ namespace ExInspectionSurveyApp.Forms
         /// as SYNCED only after the server answers. Offline, it is stored at once as NOT SYNCED for
         /// a later sync.
         /// </summary>
-        private async void saveGasGroupBtn_Click(object sender, RoutedEventArgs e)
+        private async void saveInspectionDetailBtn_Click(object sender, RoutedEventArgs e)
         {
             // Disabled for the whole save because every await below lets the dispatcher handle
             // another click. Each early return re-enables it, and so does the last line of the
