@@ -538,7 +538,7 @@ namespace ExInspectionSurveyApp.Forms
             // This lookup is keyed by CarIdforImage when it is non-zero, otherwise by
             // existingCorrectiveSyncId parsed as an int. The online branch links pictures with
             // this value. Both lookups run even when there are no pictures.
-            string CorrectiveSyncId = await GetSyncIdForCorrectiveActionsAsync((CarIdforImage != 0) ? CarIdforImage : Convert.ToInt32(existingCorrectiveSyncId));
+            string CorrectiveSyncId = await GetSyncIdForCorrectiveActionByCarIdAsync((CarIdforImage != 0) ? CarIdforImage : Convert.ToInt32(existingCorrectiveSyncId));
 
 
             // Pictures get consecutive SyncIds from this starting value. With a next value of 40

@@ -701,7 +701,7 @@ namespace ExInspectionSurveyApp.Forms
         /// Looks up a corrective action by its carID instead of its inspection. Returns an empty
         /// string when none exists.
         /// </summary>
-        private async Task<string> GetSyncIdForCorrectiveActionsAsync(int CarId)
+        private async Task<string> GetSyncIdForCorrectiveActionByCarIdAsync(int CarId)
         {
             string syncId = string.Empty;
             using (SQLiteConnection connection = new SQLiteConnection(DataAccess.Connection.ConnectionString))
