@@ -464,7 +464,7 @@ namespace ExInspectionSurveyApp.Forms
             // Both sync ids are taken before the online check so either branch can use them.
             // Online, only newSyncId is used.
             int newSyncId = await GetNextSyncIdForManufactureAsync();
-            int newSyncId_itmTypemanufacture = await GetNextSyncIdForItemTypeManufactureAsync();
+            int newItemTypeManufactureSyncId = await GetNextSyncIdForItemTypeManufactureAsync();
             if (InternetChecker.CheckForInternetConnection())
             {
 
@@ -616,7 +616,7 @@ namespace ExInspectionSurveyApp.Forms
                         command.Parameters.AddWithValue("@ManufactureName", newManufacturerName);
                         command.Parameters.AddWithValue("@ItemTypeId", selectedItem.ItemTypeID);
                         command.Parameters.AddWithValue("@ItemTypeName", selectedItem.Name);
-                        command.Parameters.AddWithValue("@SyncId", newSyncId_itmTypemanufacture);
+                        command.Parameters.AddWithValue("@SyncId", newItemTypeManufactureSyncId);
                         command.Parameters.AddWithValue("@ExItemTypeSyncId", ItemTypeSyncId);
                         command.Parameters.AddWithValue("@SyncStatus", "NOT SYNCED");
 

@@ -256,13 +256,13 @@ namespace ExInspectionSurveyApp.Forms
                 // Filter out the newly added location based on its name
                 string escapedName = lastAddedLocationName.Replace("'", "''");
                 // Select returns the rows whose Name differs from the last added name, so these
-                // are the rows kept, not removed. For example, with "Deck A", "Pump Room" and a
+                // are the rows kept. For example, with "Deck A", "Pump Room" and a
                 // last added "Pump Room", only "Deck A" remains.
-                DataRow[] rowsToRemove = locations.Select($"Name <> '{escapedName}'");
+                DataRow[] rowsToKeep = locations.Select($"Name <> '{escapedName}'");
 
-                if (rowsToRemove.Length > 0)
+                if (rowsToKeep.Length > 0)
                 {
-                    locations = rowsToRemove.CopyToDataTable();
+                    locations = rowsToKeep.CopyToDataTable();
                 }
                 else
                 {
@@ -363,11 +363,11 @@ namespace ExInspectionSurveyApp.Forms
 
                             // Only the first entry is read. Its SyncId selects the local row, and
                             // its EntityId is the server-side id written onto that row.
-                            SyncResponse wellList = responseObject[0];
-                            int entityId = wellList.EntityId;
+                            SyncResponse syncResponse = responseObject[0];
+                            int entityId = syncResponse.EntityId;
 
                             // Update the InternalRigLocationID in the database with the obtained ID
-                            helperClass.UpdateInternalRigLocationIdInDatabase((wellList.SyncId), entityId);
+                            helperClass.UpdateInternalRigLocationIdInDatabase(syncResponse.SyncId, entityId);
                             // This must be set before RefreshLocationComboBox, which uses it to
                             // hide the new name from the picker.
                             lastAddedLocationName = locationName;

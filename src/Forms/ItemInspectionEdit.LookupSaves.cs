@@ -231,7 +231,7 @@ namespace ExInspectionSurveyApp.Forms
                         // Requested only after the name check has passed.
                         int newSyncId = await helperClass.GetNextSyncIdAsyncForGroupClass();
 
-                        List<APIResponses.ExGroupClassResponse.GroupClassList> gasGroupLists = new List<APIResponses.ExGroupClassResponse.GroupClassList>
+                        List<APIResponses.ExGroupClassResponse.GroupClassList> groupClassLists = new List<APIResponses.ExGroupClassResponse.GroupClassList>
                         {
                             new APIResponses.ExGroupClassResponse.GroupClassList
                             {
@@ -250,7 +250,7 @@ namespace ExInspectionSurveyApp.Forms
                         // method.
                         var GroupClassData = new
                         {
-                            DATA = gasGroupLists
+                            DATA = groupClassLists
                         };
 
                         using (HttpClient httpClient = new HttpClient())
@@ -800,7 +800,7 @@ namespace ExInspectionSurveyApp.Forms
                             ModifiedOn = modifiedon,
                         });
 
-                        var exCatNumbers = new
+                        var exTRatings = new
                         {
                             DATA = extRating
                         };
@@ -809,7 +809,7 @@ namespace ExInspectionSurveyApp.Forms
                         {
                             // Only the DATA property reaches the JSON; the local variable name does
                             // not, so the body is {"DATA":[...]}.
-                            string jsonData = JsonConvert.SerializeObject(exCatNumbers);
+                            string jsonData = JsonConvert.SerializeObject(exTRatings);
 
                             string apiUrl = ExInspectionSurveyApp.Properties.Settings.Default.IP + "/api/ExSurvey/SaveExTRating";
 
