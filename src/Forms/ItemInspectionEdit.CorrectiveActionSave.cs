@@ -209,7 +209,7 @@ namespace ExInspectionSurveyApp.Forms
                                     else
                                     {
                                         query = "SELECT Id FROM Corrective_Actions WHERE SyncId = @ExItemInspectionId";
-                                        sendParameter = existingSyncId.ToString();
+                                        sendParameter = existingSyncId;
                                     }
 
                                     command.CommandText = query;
@@ -278,7 +278,7 @@ namespace ExInspectionSurveyApp.Forms
                                         command.Parameters.AddWithValue("@ExItemInspectionId", sendParameter);
                                         // An updated row keeps its existing SyncId. Only inserts
                                         // take the newly reserved one.
-                                        command.Parameters.AddWithValue("@SyncId", existingSyncId.ToString());
+                                        command.Parameters.AddWithValue("@SyncId", existingSyncId);
                                     }
                                     else
                                     {
@@ -400,7 +400,7 @@ namespace ExInspectionSurveyApp.Forms
                             else
                             {
                                 query = "SELECT Id FROM Corrective_Actions WHERE SyncId = @ExItemInspectionId";
-                                sendParameter = (existingSyncId).ToString();
+                                sendParameter = existingSyncId;
                             }
 
                             command.CommandText = query;
@@ -457,7 +457,7 @@ namespace ExInspectionSurveyApp.Forms
                             WHERE ExItemInspectionSyncId = @ExItemInspectionSyncId";
                                 }
                                 command.Parameters.AddWithValue("@ExItemInspectionId", sendParameter);
-                                command.Parameters.AddWithValue("@SyncId", existingSyncId.ToString());
+                                command.Parameters.AddWithValue("@SyncId", existingSyncId);
                             }
                             else
                             {

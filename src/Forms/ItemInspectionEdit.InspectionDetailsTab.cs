@@ -516,9 +516,8 @@ namespace ExInspectionSurveyApp.Forms
         /// </summary>
         private async void VerticalTabs_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
-            object s = VerticalTabs.SelectedItem;
             // Check if the selected item is a ListBoxItem
-            if (s is ListBoxItem selectedItem)
+            if (VerticalTabs.SelectedItem is ListBoxItem selectedItem)
             {
                 // Retrieve the associated data from the Tag property
                 if (int.TryParse(selectedItem.Tag.ToString(), out int sectionId))

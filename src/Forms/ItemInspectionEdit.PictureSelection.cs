@@ -432,9 +432,7 @@ namespace ExInspectionSurveyApp.Forms
 
             try
             {
-                byte[] imageBytes = File.ReadAllBytes(imagePath);
-
-                return imageBytes;
+                return File.ReadAllBytes(imagePath);
             }
             catch (Exception ex)
             {
