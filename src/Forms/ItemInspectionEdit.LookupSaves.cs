@@ -45,7 +45,7 @@ namespace ExInspectionSurveyApp.Forms
                 var modifiedon = TodayDate;
                 // Read once, so the posted name and the stored name are the same string even if the
                 // box changes during an await.
-                string getTextBox = txtCommonTextbox.Text;
+                string newName = txtCommonTextbox.Text;
 
                 if (isGasGroup)
                 {
@@ -55,7 +55,7 @@ namespace ExInspectionSurveyApp.Forms
                     {
                         // Whitespace-only names are rejected as well as empty ones. A name that passes
                         // is sent and stored exactly as typed, untrimmed.
-                        if (string.IsNullOrWhiteSpace(getTextBox))
+                        if (string.IsNullOrWhiteSpace(newName))
                         {
                             AnimatedMessageBox.ShowAnimatedMessageBox("Please Enter a Gas Group Name.");
                             saveGasGroupBtn.IsEnabled = true;
@@ -74,7 +74,7 @@ namespace ExInspectionSurveyApp.Forms
                         exGasGroupLists.Add(new APIResponses.ExGasClassResponse.ExGasGroupList
                         {
                             ExGasGroupId = 0,
-                            ExGasGroupName = getTextBox,
+                            ExGasGroupName = newName,
                             SyncId = newSyncId.ToString(),
                             CreatedBy = createdby,
                             CreatedOn = createdon,
@@ -128,7 +128,7 @@ namespace ExInspectionSurveyApp.Forms
 
                                         using (SQLiteCommand command = new SQLiteCommand(insertQuery, connection))
                                         {
-                                            command.Parameters.AddWithValue("@ExGasGroupName", getTextBox);
+                                            command.Parameters.AddWithValue("@ExGasGroupName", newName);
                                             command.Parameters.AddWithValue("@CreatedBy", createdby);
                                             command.Parameters.AddWithValue("@CreatedOn", createdon);
                                             command.Parameters.AddWithValue("@ModifiedBy", modifiedby);
@@ -175,7 +175,7 @@ namespace ExInspectionSurveyApp.Forms
                         // returns before any row is written.
                         int newSyncId = await helperClass.GetNextSyncIdAsyncForGasGroup();
 
-                        if (string.IsNullOrWhiteSpace(getTextBox))
+                        if (string.IsNullOrWhiteSpace(newName))
                         {
                             AnimatedMessageBox.ShowAnimatedMessageBox("Please Enter a Gas Group Name.");
                             saveGasGroupBtn.IsEnabled = true;
@@ -195,7 +195,7 @@ namespace ExInspectionSurveyApp.Forms
                             using (SQLiteCommand command = new SQLiteCommand(insertQuery, connection))
                             {
                                 command.Parameters.AddWithValue("@ExGasGroupId", 0);
-                                command.Parameters.AddWithValue("@ExGasGroupName", getTextBox);
+                                command.Parameters.AddWithValue("@ExGasGroupName", newName);
                                 command.Parameters.AddWithValue("@CreatedBy", createdby);
                                 command.Parameters.AddWithValue("@CreatedOn", createdon);
                                 command.Parameters.AddWithValue("@ModifiedBy", modifiedby);
@@ -221,7 +221,7 @@ namespace ExInspectionSurveyApp.Forms
                     // BindGroupClassToComboBox.
                     if (InternetChecker.CheckForInternetConnection())
                     {
-                        if (string.IsNullOrWhiteSpace(getTextBox))
+                        if (string.IsNullOrWhiteSpace(newName))
                         {
                             AnimatedMessageBox.ShowAnimatedMessageBox("Please Enter Group Class");
                             saveGasGroupBtn.IsEnabled = true;
@@ -237,7 +237,7 @@ namespace ExInspectionSurveyApp.Forms
                             {
                                 // Id 0; the server's id comes back as EntityId.
                                 ExGroupClassId = 0,
-                                ExGroupClassName = getTextBox,
+                                ExGroupClassName = newName,
                                 SyncId = newSyncId.ToString(),
                                 CreatedBy = createdby,
                                 CreatedOn = createdon,
@@ -285,7 +285,7 @@ namespace ExInspectionSurveyApp.Forms
 
                                         using (SQLiteCommand command = new SQLiteCommand(insertQuery, connection))
                                         {
-                                            command.Parameters.AddWithValue("@ExGroupClassName", getTextBox);
+                                            command.Parameters.AddWithValue("@ExGroupClassName", newName);
                                             // Passed as an int here, while the payload carries it as
                                             // text. SQLite stores it according to the SyncId column's
                                             // type affinity.
@@ -324,7 +324,7 @@ namespace ExInspectionSurveyApp.Forms
                         // insert.
                         int newSyncId = await helperClass.GetNextSyncIdAsyncForGroupClass();
 
-                        if (string.IsNullOrWhiteSpace(getTextBox))
+                        if (string.IsNullOrWhiteSpace(newName))
                         {
                             AnimatedMessageBox.ShowAnimatedMessageBox("Please Enter Group Class");
                             saveGasGroupBtn.IsEnabled = true;
@@ -343,7 +343,7 @@ namespace ExInspectionSurveyApp.Forms
                             {
                                 // Explicit 0 until the server id is known.
                                 command.Parameters.AddWithValue("@ExGroupClassId", 0);
-                                command.Parameters.AddWithValue("@ExGroupClassName", getTextBox);
+                                command.Parameters.AddWithValue("@ExGroupClassName", newName);
                                 command.Parameters.AddWithValue("@SyncId", newSyncId);
                                 command.Parameters.AddWithValue("@CreatedBy", createdby);
                                 command.Parameters.AddWithValue("@CreatedOn", createdon);
@@ -368,7 +368,7 @@ namespace ExInspectionSurveyApp.Forms
                     if (InternetChecker.CheckForInternetConnection())
                     {
 
-                        if (string.IsNullOrWhiteSpace(getTextBox))
+                        if (string.IsNullOrWhiteSpace(newName))
                         {
                             AnimatedMessageBox.ShowAnimatedMessageBox("Please Enter a Zone2 Name");
                             saveGasGroupBtn.IsEnabled = true;
@@ -384,7 +384,7 @@ namespace ExInspectionSurveyApp.Forms
                         zone2Lists.Add(new APIResponses.ExZones2Response.Zones2List
                         {
                             ExZone2Id = 0,
-                            ExZone2Name = getTextBox,
+                            ExZone2Name = newName,
                             SyncId = newSyncId.ToString(),
                             CreatedBy = createdby,
                             CreatedOn = createdon,
@@ -428,7 +428,7 @@ namespace ExInspectionSurveyApp.Forms
 
                                         using (SQLiteCommand command = new SQLiteCommand(insertQuery, connection))
                                         {
-                                            command.Parameters.AddWithValue("@ExZone2Name", getTextBox);
+                                            command.Parameters.AddWithValue("@ExZone2Name", newName);
                                             command.Parameters.AddWithValue("@CreatedBy", createdby);
                                             command.Parameters.AddWithValue("@CreatedOn", createdon);
                                             command.Parameters.AddWithValue("@ModifiedBy", modifiedby);
@@ -460,7 +460,7 @@ namespace ExInspectionSurveyApp.Forms
                         // Requested before the name check.
                         int newSyncId = await helperClass.GetNextSyncIdAsyncForZone2();
 
-                        if (string.IsNullOrWhiteSpace(getTextBox))
+                        if (string.IsNullOrWhiteSpace(newName))
                         {
                             AnimatedMessageBox.ShowAnimatedMessageBox("Please Enter a Zone2 Name");
                             saveGasGroupBtn.IsEnabled = true;
@@ -479,7 +479,7 @@ namespace ExInspectionSurveyApp.Forms
                             {
                                 // Explicit 0 marks a row with no server id yet.
                                 command.Parameters.AddWithValue("@ExZone2Id", 0);
-                                command.Parameters.AddWithValue("@ExZone2Name", getTextBox);
+                                command.Parameters.AddWithValue("@ExZone2Name", newName);
                                 command.Parameters.AddWithValue("@CreatedBy", createdby);
                                 command.Parameters.AddWithValue("@CreatedOn", createdon);
                                 command.Parameters.AddWithValue("@ModifiedBy", modifiedby);
@@ -502,7 +502,7 @@ namespace ExInspectionSurveyApp.Forms
                     if (InternetChecker.CheckForInternetConnection())
                     {
 
-                        if (string.IsNullOrWhiteSpace(getTextBox))
+                        if (string.IsNullOrWhiteSpace(newName))
                         {
                             AnimatedMessageBox.ShowAnimatedMessageBox("Please Enter a ExType Name.");
                             saveGasGroupBtn.IsEnabled = true;
@@ -518,7 +518,7 @@ namespace ExInspectionSurveyApp.Forms
                         extype.Add(new APIResponses.ExTypeResponse.ExTypeList
                         {
                             ExTypeId = 0,
-                            ExTypeName = getTextBox,
+                            ExTypeName = newName,
                             SyncId = newSyncId.ToString(),
                             CreatedBy = createdby,
                             CreatedOn = createdon,
@@ -561,7 +561,7 @@ namespace ExInspectionSurveyApp.Forms
 
                                         using (SQLiteCommand command = new SQLiteCommand(insertQuery, connection))
                                         {
-                                            command.Parameters.AddWithValue("@ExTypeName", getTextBox);
+                                            command.Parameters.AddWithValue("@ExTypeName", newName);
                                             command.Parameters.AddWithValue("@CreatedBy", createdby);
                                             command.Parameters.AddWithValue("@CreatedOn", createdon);
                                             command.Parameters.AddWithValue("@ModifiedBy", modifiedby);
@@ -593,7 +593,7 @@ namespace ExInspectionSurveyApp.Forms
                         // Requested before the name check.
                         int newSyncId = await helperClass.GetNextSyncIdAsyncForExType();
 
-                        if (string.IsNullOrWhiteSpace(getTextBox))
+                        if (string.IsNullOrWhiteSpace(newName))
                         {
                             AnimatedMessageBox.ShowAnimatedMessageBox("Please Enter a ExType Name.");
                             saveGasGroupBtn.IsEnabled = true;
@@ -612,7 +612,7 @@ namespace ExInspectionSurveyApp.Forms
                             {
                                 // Explicit 0 until the server id is known.
                                 command.Parameters.AddWithValue("@ExTypeId", 0);
-                                command.Parameters.AddWithValue("@ExTypeName", getTextBox);
+                                command.Parameters.AddWithValue("@ExTypeName", newName);
                                 command.Parameters.AddWithValue("@CreatedBy", createdby);
                                 command.Parameters.AddWithValue("@CreatedOn", createdon);
                                 command.Parameters.AddWithValue("@ModifiedBy", modifiedby);
@@ -638,7 +638,7 @@ namespace ExInspectionSurveyApp.Forms
                     if (InternetChecker.CheckForInternetConnection())
                     {
 
-                        if (string.IsNullOrWhiteSpace(getTextBox))
+                        if (string.IsNullOrWhiteSpace(newName))
                         {
                             AnimatedMessageBox.ShowAnimatedMessageBox("Please Enter a CatNumber Name.");
                             saveGasGroupBtn.IsEnabled = true;
@@ -654,7 +654,7 @@ namespace ExInspectionSurveyApp.Forms
                         exCatNumberLists.Add(new APIResponses.ExCatNumberResponse.ExCatNumberList
                         {
                             ExCatNumberId = 0,
-                            ExCatNumberName = getTextBox,
+                            ExCatNumberName = newName,
                             SyncId = newSyncId.ToString(),
                             CreatedBy = createdby,
                             CreatedOn = createdon,
@@ -701,7 +701,7 @@ namespace ExInspectionSurveyApp.Forms
                                         using (SQLiteCommand command = new SQLiteCommand(insertQuery, connection))
                                         {
                                             command.Parameters.AddWithValue("@ExCatNumberId", 0);
-                                            command.Parameters.AddWithValue("@ExCatNumberName", getTextBox);
+                                            command.Parameters.AddWithValue("@ExCatNumberName", newName);
                                             command.Parameters.AddWithValue("@CreatedBy", createdby);
                                             command.Parameters.AddWithValue("@CreatedOn", createdon);
                                             command.Parameters.AddWithValue("@ModifiedBy", modifiedby);
@@ -734,7 +734,7 @@ namespace ExInspectionSurveyApp.Forms
                         // Requested before the name check.
                         int newSyncId = await helperClass.GetNextSyncIdAsyncForCatNumber();
 
-                        if (string.IsNullOrWhiteSpace(getTextBox))
+                        if (string.IsNullOrWhiteSpace(newName))
                         {
                             AnimatedMessageBox.ShowAnimatedMessageBox("Please Enter a Cat Number.");
                             saveGasGroupBtn.IsEnabled = true;
@@ -752,7 +752,7 @@ namespace ExInspectionSurveyApp.Forms
                             using (SQLiteCommand command = new SQLiteCommand(insertQuery, connection))
                             {
                                 command.Parameters.AddWithValue("@ExCatNumberId", 0);
-                                command.Parameters.AddWithValue("@ExCatNumberName", getTextBox);
+                                command.Parameters.AddWithValue("@ExCatNumberName", newName);
                                 command.Parameters.AddWithValue("@CreatedBy", createdby);
                                 command.Parameters.AddWithValue("@CreatedOn", createdon);
                                 command.Parameters.AddWithValue("@ModifiedBy", modifiedby);
@@ -776,7 +776,7 @@ namespace ExInspectionSurveyApp.Forms
                     if (InternetChecker.CheckForInternetConnection())
                     {
 
-                        if (string.IsNullOrWhiteSpace(getTextBox))
+                        if (string.IsNullOrWhiteSpace(newName))
                         {
                             AnimatedMessageBox.ShowAnimatedMessageBox("Please Enter a TRating Name.");
                             saveGasGroupBtn.IsEnabled = true;
@@ -792,7 +792,7 @@ namespace ExInspectionSurveyApp.Forms
                         extRating.Add(new APIResponses.ExTRatingResponse.ExTRatingList
                         {
                             ExTRatingId = 0,
-                            ExTRatingName = getTextBox,
+                            ExTRatingName = newName,
                             SyncId = newSyncId.ToString(),
                             CreatedBy = createdby,
                             CreatedOn = createdon,
@@ -837,7 +837,7 @@ namespace ExInspectionSurveyApp.Forms
 
                                         using (SQLiteCommand command = new SQLiteCommand(insertQuery, connection))
                                         {
-                                            command.Parameters.AddWithValue("@ExTRatingName", getTextBox);
+                                            command.Parameters.AddWithValue("@ExTRatingName", newName);
                                             command.Parameters.AddWithValue("@CreatedBy", createdby);
                                             command.Parameters.AddWithValue("@CreatedOn", createdon);
                                             command.Parameters.AddWithValue("@ModifiedBy", modifiedby);
@@ -869,7 +869,7 @@ namespace ExInspectionSurveyApp.Forms
                         // Requested before the name check.
                         int newSyncId = await helperClass.GetNextSyncIdAsyncForTRating();
 
-                        if (string.IsNullOrWhiteSpace(getTextBox))
+                        if (string.IsNullOrWhiteSpace(newName))
                         {
                             AnimatedMessageBox.ShowAnimatedMessageBox("Please Enter a TRating Name.");
                             saveGasGroupBtn.IsEnabled = true;
@@ -888,7 +888,7 @@ namespace ExInspectionSurveyApp.Forms
                             {
                                 // Explicit 0 until the server id is known.
                                 command.Parameters.AddWithValue("@ExTRatingId", 0);
-                                command.Parameters.AddWithValue("@ExTRatingName", getTextBox);
+                                command.Parameters.AddWithValue("@ExTRatingName", newName);
                                 command.Parameters.AddWithValue("@CreatedBy", createdby);
                                 command.Parameters.AddWithValue("@CreatedOn", createdon);
                                 command.Parameters.AddWithValue("@ModifiedBy", modifiedby);
@@ -911,7 +911,7 @@ namespace ExInspectionSurveyApp.Forms
                     if (InternetChecker.CheckForInternetConnection())
                     {
 
-                        if (string.IsNullOrWhiteSpace(getTextBox))
+                        if (string.IsNullOrWhiteSpace(newName))
                         {
                             AnimatedMessageBox.ShowAnimatedMessageBox("Please Enter a Cert Name.");
                             saveGasGroupBtn.IsEnabled = true;
@@ -927,7 +927,7 @@ namespace ExInspectionSurveyApp.Forms
                         exCertAuthLists.Add(new APIResponses.ExCertifyingAuthorityResponse.ExCertificationAuthorityList
                         {
                             ExCertAuthorityId = 0,
-                            ExCertAuthorityName = getTextBox,
+                            ExCertAuthorityName = newName,
                             SyncId = newSyncId.ToString(),
                             CreatedBy = createdby,
                             CreatedOn = createdon,
@@ -970,7 +970,7 @@ namespace ExInspectionSurveyApp.Forms
 
                                         using (SQLiteCommand command = new SQLiteCommand(insertQuery, connection))
                                         {
-                                            command.Parameters.AddWithValue("@ExCertAuthorityName", getTextBox);
+                                            command.Parameters.AddWithValue("@ExCertAuthorityName", newName);
                                             command.Parameters.AddWithValue("@CreatedBy", createdby);
                                             command.Parameters.AddWithValue("@CreatedOn", createdon);
                                             command.Parameters.AddWithValue("@ModifiedBy", modifiedby);
@@ -1002,7 +1002,7 @@ namespace ExInspectionSurveyApp.Forms
                         // Requested before the name check.
                         int newSyncId = await helperClass.GetNextSyncIdAsyncForCertAuthority();
 
-                        if (string.IsNullOrWhiteSpace(getTextBox))
+                        if (string.IsNullOrWhiteSpace(newName))
                         {
                             AnimatedMessageBox.ShowAnimatedMessageBox("Please Enter a Cert Name.");
                             saveGasGroupBtn.IsEnabled = true;
@@ -1020,7 +1020,7 @@ namespace ExInspectionSurveyApp.Forms
                             using (SQLiteCommand command = new SQLiteCommand(insertQuery, connection))
                             {
                                 command.Parameters.AddWithValue("@ExCertAuthorityId", 0);
-                                command.Parameters.AddWithValue("@ExCertAuthorityName", getTextBox);
+                                command.Parameters.AddWithValue("@ExCertAuthorityName", newName);
                                 command.Parameters.AddWithValue("@CreatedBy", createdby);
                                 command.Parameters.AddWithValue("@CreatedOn", createdon);
                                 command.Parameters.AddWithValue("@ModifiedBy", modifiedby);
@@ -1044,7 +1044,7 @@ namespace ExInspectionSurveyApp.Forms
                     if (InternetChecker.CheckForInternetConnection())
                     {
 
-                        if (string.IsNullOrWhiteSpace(getTextBox))
+                        if (string.IsNullOrWhiteSpace(newName))
                         {
                             AnimatedMessageBox.ShowAnimatedMessageBox("Please Enter a Inspect Type Name.");
                             saveGasGroupBtn.IsEnabled = true;
@@ -1060,7 +1060,7 @@ namespace ExInspectionSurveyApp.Forms
                         inspectTypeLists.Add(new APIResponses.ExInspectTypeResponse.ExInspectTypeList
                         {
                             ExInspectTypeId = 0,
-                            ExInspectTypeName = getTextBox,
+                            ExInspectTypeName = newName,
                             SyncId = newSyncId.ToString(),
                             CreatedBy = createdby,
                             CreatedOn = createdon,
@@ -1103,7 +1103,7 @@ namespace ExInspectionSurveyApp.Forms
 
                                         using (SQLiteCommand command = new SQLiteCommand(insertQuery, connection))
                                         {
-                                            command.Parameters.AddWithValue("@ExInspectTypeName", getTextBox);
+                                            command.Parameters.AddWithValue("@ExInspectTypeName", newName);
                                             command.Parameters.AddWithValue("@CreatedBy", createdby);
                                             command.Parameters.AddWithValue("@CreatedOn", createdon);
                                             command.Parameters.AddWithValue("@ModifiedBy", modifiedby);
@@ -1135,7 +1135,7 @@ namespace ExInspectionSurveyApp.Forms
                         // Requested before the name check.
                         int newSyncId = await helperClass.GetNextSyncIdAsyncForInspectType();
 
-                        if (string.IsNullOrWhiteSpace(getTextBox))
+                        if (string.IsNullOrWhiteSpace(newName))
                         {
                             AnimatedMessageBox.ShowAnimatedMessageBox("Please Enter a Inspect Type Name.");
                             saveGasGroupBtn.IsEnabled = true;
@@ -1153,7 +1153,7 @@ namespace ExInspectionSurveyApp.Forms
                             using (SQLiteCommand command = new SQLiteCommand(insertQuery, connection))
                             {
                                 command.Parameters.AddWithValue("@ExInspectTypeId", 0);
-                                command.Parameters.AddWithValue("@ExInspectTypeName", getTextBox);
+                                command.Parameters.AddWithValue("@ExInspectTypeName", newName);
                                 command.Parameters.AddWithValue("@CreatedBy", createdby);
                                 command.Parameters.AddWithValue("@CreatedOn", createdon);
                                 command.Parameters.AddWithValue("@ModifiedBy", modifiedby);
@@ -1177,7 +1177,7 @@ namespace ExInspectionSurveyApp.Forms
                     if (InternetChecker.CheckForInternetConnection())
                     {
 
-                        if (string.IsNullOrWhiteSpace(getTextBox))
+                        if (string.IsNullOrWhiteSpace(newName))
                         {
                             AnimatedMessageBox.ShowAnimatedMessageBox("Please Enter a IP Name.");
                             saveGasGroupBtn.IsEnabled = true;
@@ -1195,7 +1195,7 @@ namespace ExInspectionSurveyApp.Forms
                         ipNameLists.Add(new APIResponses.ExIPNameResponse.IPNameList
                         {
                             ExIPNameId = 0,
-                            ExName = getTextBox,
+                            ExName = newName,
                             SyncId = newSyncId.ToString(),
                             CreatedBy = createdby,
                             CreatedOn = createdon,
@@ -1238,7 +1238,7 @@ namespace ExInspectionSurveyApp.Forms
 
                                         using (SQLiteCommand command = new SQLiteCommand(insertQuery, connection))
                                         {
-                                            command.Parameters.AddWithValue("@ExName", getTextBox);
+                                            command.Parameters.AddWithValue("@ExName", newName);
                                             command.Parameters.AddWithValue("@CreatedBy", createdby);
                                             command.Parameters.AddWithValue("@CreatedOn", createdon);
                                             command.Parameters.AddWithValue("@ModifiedBy", modifiedby);
@@ -1270,7 +1270,7 @@ namespace ExInspectionSurveyApp.Forms
                         // Requested before the name check.
                         int newSyncId = await helperClass.GetNextSyncIdAsyncForIPName();
 
-                        if (string.IsNullOrWhiteSpace(getTextBox))
+                        if (string.IsNullOrWhiteSpace(newName))
                         {
                             AnimatedMessageBox.ShowAnimatedMessageBox("Please Enter a IP Name.");
                             saveGasGroupBtn.IsEnabled = true;
@@ -1289,7 +1289,7 @@ namespace ExInspectionSurveyApp.Forms
                             {
                                 // Explicit 0 until the server id is known.
                                 command.Parameters.AddWithValue("@ExIPNameId", 0);
-                                command.Parameters.AddWithValue("@ExName", getTextBox);
+                                command.Parameters.AddWithValue("@ExName", newName);
                                 command.Parameters.AddWithValue("@CreatedBy", createdby);
                                 command.Parameters.AddWithValue("@CreatedOn", createdon);
                                 command.Parameters.AddWithValue("@ModifiedBy", modifiedby);
@@ -1316,7 +1316,7 @@ namespace ExInspectionSurveyApp.Forms
                         // The duplicate check runs before the empty-name check, so
                         // ConditionExistsAsync also receives empty or whitespace text. Both checks
                         // must pass before a sync id is requested.
-                        if (await ConditionExistsAsync(getTextBox))
+                        if (await ConditionExistsAsync(newName))
                         {
                             AnimatedMessageBox.ShowAnimatedMessageBox("This Condition already exists!");
                             saveGasGroupBtn.IsEnabled = true;
@@ -1325,7 +1325,7 @@ namespace ExInspectionSurveyApp.Forms
 
                         }
 
-                        if (string.IsNullOrWhiteSpace(getTextBox))
+                        if (string.IsNullOrWhiteSpace(newName))
                         {
                             AnimatedMessageBox.ShowAnimatedMessageBox("Please Enter Condition Name!");
                             saveGasGroupBtn.IsEnabled = true;
@@ -1341,7 +1341,7 @@ namespace ExInspectionSurveyApp.Forms
                         conditionLists.Add(new APIResponses.ExPassFailResponse.ExPassFailList
                         {
                             ExPassFailId = 0,
-                            ExPassFailName = getTextBox,
+                            ExPassFailName = newName,
                             SyncId = newSyncId.ToString(),
                             CreatedBy = createdby,
                             CreatedOn = createdon,
@@ -1384,7 +1384,7 @@ namespace ExInspectionSurveyApp.Forms
 
                                         using (SQLiteCommand command = new SQLiteCommand(insertQuery, connection))
                                         {
-                                            command.Parameters.AddWithValue("@ExPassFailName", getTextBox);
+                                            command.Parameters.AddWithValue("@ExPassFailName", newName);
                                             command.Parameters.AddWithValue("@CreatedBy", createdby);
                                             command.Parameters.AddWithValue("@CreatedOn", createdon);
                                             command.Parameters.AddWithValue("@ModifiedBy", modifiedby);
@@ -1419,7 +1419,7 @@ namespace ExInspectionSurveyApp.Forms
 
                         // Offline, duplicates are checked too, so a second NOT SYNCED row with the
                         // same name is refused here.
-                        if (await ConditionExistsAsync(getTextBox))
+                        if (await ConditionExistsAsync(newName))
                         {
                             AnimatedMessageBox.ShowAnimatedMessageBox("This Condition already exists!");
                             saveGasGroupBtn.IsEnabled = true;
@@ -1428,7 +1428,7 @@ namespace ExInspectionSurveyApp.Forms
 
                         }
 
-                        if (string.IsNullOrWhiteSpace(getTextBox))
+                        if (string.IsNullOrWhiteSpace(newName))
                         {
                             AnimatedMessageBox.ShowAnimatedMessageBox("Please Enter Condition Name!");
                             saveGasGroupBtn.IsEnabled = true;
@@ -1447,7 +1447,7 @@ namespace ExInspectionSurveyApp.Forms
                             {
                                 // Explicit 0 until the server id is known.
                                 command.Parameters.AddWithValue("@ExPassFailId", 0);
-                                command.Parameters.AddWithValue("@ExPassFailName", getTextBox);
+                                command.Parameters.AddWithValue("@ExPassFailName", newName);
                                 command.Parameters.AddWithValue("@CreatedBy", createdby);
                                 command.Parameters.AddWithValue("@CreatedOn", createdon);
                                 command.Parameters.AddWithValue("@ModifiedBy", modifiedby);
