@@ -77,7 +77,7 @@ namespace ExInspectionSurveyApp.UserControls
             // zone names are filled in.
             DisplayList = FetchDataFromSQLiteForGrid();
             ItemInspectionsdataGrid.ItemsSource = DisplayList;
-            NewMethid();
+            ItemTypeName();
             LocationName();
             ConditionName();
             ZoneName();
@@ -489,7 +489,7 @@ namespace ExInspectionSurveyApp.UserControls
             }
         }
 
-        public async void NewMethid()
+        public async void ItemTypeName()
         {
             await PopulateItemTypeNameAsync();
         }
