@@ -282,14 +282,14 @@ namespace ExInspectionSurveyApp.UserControls
                 else
                 {
                     // Convert the DataTable to a list of item type objects
-                    List<ItemTypeResponse.ItemTypeList> unsyncedExPassFail = new List<ItemTypeResponse.ItemTypeList>();
+                    List<ItemTypeResponse.ItemTypeList> unsyncedItemTypes = new List<ItemTypeResponse.ItemTypeList>();
 
                     foreach (DataRow row in unsyncedDataTable.Rows)
                     {
                         // No column here has a DBNull check. A null ItemTypeID, CreatedOn or
                         // ModifiedOn throws, and the whole batch waits for the next call. Every
                         // item type carries the same fixed category values.
-                        ItemTypeResponse.ItemTypeList Gasgroups = new ItemTypeResponse.ItemTypeList
+                        ItemTypeResponse.ItemTypeList itemType = new ItemTypeResponse.ItemTypeList
                         {
                             syncId = row["SyncId"].ToString(),
                             ItemTypeID = Convert.ToInt32(row["ItemTypeID"]),
@@ -307,13 +307,13 @@ namespace ExInspectionSurveyApp.UserControls
 
                         };
 
-                        unsyncedExPassFail.Add(Gasgroups);
+                        unsyncedItemTypes.Add(itemType);
                     }
 
                     // Serialize the list of item type objects to JSON
                     var payload = new
                     {
-                        details = unsyncedExPassFail
+                        details = unsyncedItemTypes
                     };
                     string jsonPayload = Newtonsoft.Json.JsonConvert.SerializeObject(payload);
 
@@ -338,12 +338,12 @@ namespace ExInspectionSurveyApp.UserControls
                                 var syncResponse = responseObject[i];
                                 await HelperClassForUnsynced.UpdateExItemTypeIdInDatabaseAsync(syncResponse.SyncId, syncResponse.EntityId);
                             }
-                            foreach (var groupClasses in unsyncedExPassFail)
+                            foreach (var itemType in unsyncedItemTypes)
                             {
                                 string updateQuery = "UPDATE ExItemTypes SET SyncStatus = 'SYNCED' WHERE SyncId = @SyncId";
                                 var updateParams = new List<SQLiteParameter>
                         {
-                            new SQLiteParameter("@SyncId", groupClasses.syncId)
+                            new SQLiteParameter("@SyncId", itemType.syncId)
                         };
 
                                 DataAccess.ExecuteSQLParameterized(updateQuery, updateParams);
@@ -394,13 +394,13 @@ namespace ExInspectionSurveyApp.UserControls
                 else
                 {
                     // Convert the DataTable to a list of zone objects
-                    List<ZonesResponse.ExInspectionZoneList> unsyncedExPassFail = new List<ZonesResponse.ExInspectionZoneList>();
+                    List<ZonesResponse.ExInspectionZoneList> unsyncedZones = new List<ZonesResponse.ExInspectionZoneList>();
 
                     foreach (DataRow row in unsyncedDataTable.Rows)
                     {
                         // Every zone is sent with ZoneOrder 1, and missing columns are sent as
                         // null.
-                        ZonesResponse.ExInspectionZoneList Gasgroups = new ZonesResponse.ExInspectionZoneList
+                        ZonesResponse.ExInspectionZoneList zone = new ZonesResponse.ExInspectionZoneList
 
                         {
                             SyncId = row["SyncId"] != DBNull.Value ? row["SyncId"].ToString() : null,
@@ -417,13 +417,13 @@ namespace ExInspectionSurveyApp.UserControls
                             ZoneOrder = 1
                         };
 
-                        unsyncedExPassFail.Add(Gasgroups);
+                        unsyncedZones.Add(zone);
                     }
 
                     // Serialize the list of zone objects to JSON
                     var payload = new
                     {
-                        exZone = unsyncedExPassFail
+                        exZone = unsyncedZones
                     };
                     string jsonPayload = Newtonsoft.Json.JsonConvert.SerializeObject(payload);
 
@@ -446,12 +446,12 @@ namespace ExInspectionSurveyApp.UserControls
                                 var syncResponse = responseObject[i];
                                 await HelperClassForUnsynced.UpdateExZonesIdInDatabaseAsync(syncResponse.SyncId, syncResponse.EntityId);
                             }
-                            foreach (var groupClasses in unsyncedExPassFail)
+                            foreach (var zone in unsyncedZones)
                             {
                                 string updateQuery = "UPDATE ExInspectionZone SET SyncStatus = 'SYNCED' WHERE SyncId = @SyncId";
                                 var updateParams = new List<SQLiteParameter>
                         {
-                            new SQLiteParameter("@SyncId", groupClasses.SyncId)
+                            new SQLiteParameter("@SyncId", zone.SyncId)
                         };
 
                                 DataAccess.ExecuteSQLParameterized(updateQuery, updateParams);

@@ -199,11 +199,11 @@ namespace ExInspectionSurveyApp.UserControls
                         // Every row that was sent is marked SYNCED, matched by SyncId, whether or
                         // not its SyncId appears in the server response. This runs after the id
                         // updates above.
-                        foreach (var groupClasses in unsyncedManufactures)
+                        foreach (var manufacture in unsyncedManufactures)
                         {
 
                             string updateQuery = "UPDATE Manufacture SET SyncStatus = 'SYNCED' WHERE SyncId = @SyncId";
-                            var updateParams = new List<SQLiteParameter> { new SQLiteParameter("@SyncId", groupClasses.SyncId) };
+                            var updateParams = new List<SQLiteParameter> { new SQLiteParameter("@SyncId", manufacture.SyncId) };
 
                             DataAccess.ExecuteSQLParameterized(updateQuery, updateParams);
                         }
@@ -354,7 +354,7 @@ namespace ExInspectionSurveyApp.UserControls
                 {
                     // As with group classes, a null id or date throws and fails the whole batch,
                     // while null text becomes "".
-                    ExZones2Response.Zones2List groupClasses = new ExZones2Response.Zones2List
+                    ExZones2Response.Zones2List exZone2 = new ExZones2Response.Zones2List
                     {
                         SyncId = row["SyncId"].ToString(),
                         ExZone2Id = Convert.ToInt32(row["ExZone2Id"]),
@@ -366,7 +366,7 @@ namespace ExInspectionSurveyApp.UserControls
                         SyncStatus = row["SyncStatus"].ToString()
 
                     };
-                    unsyncedexZone2.Add(groupClasses);
+                    unsyncedexZone2.Add(exZone2);
 
                 }
 
@@ -445,10 +445,10 @@ namespace ExInspectionSurveyApp.UserControls
                     return;
                 }
 
-                List<ExTypeResponse.ExTypeList> unsyncedgroupClass = new List<ExTypeResponse.ExTypeList>();
+                List<ExTypeResponse.ExTypeList> unsyncedExTypes = new List<ExTypeResponse.ExTypeList>();
                 foreach (DataRow row in unsyncedDataTable.Rows)
                 {
-                    ExTypeResponse.ExTypeList groupClasses = new ExTypeResponse.ExTypeList
+                    ExTypeResponse.ExTypeList exType = new ExTypeResponse.ExTypeList
                     {
                         SyncId = row["SyncId"].ToString(),
                         ExTypeId = Convert.ToInt32(row["ExTypeId"]),
@@ -460,7 +460,7 @@ namespace ExInspectionSurveyApp.UserControls
                         SyncStatus = row["SyncStatus"].ToString()
 
                     };
-                    unsyncedgroupClass.Add(groupClasses);
+                    unsyncedExTypes.Add(exType);
 
                 }
 
@@ -468,7 +468,7 @@ namespace ExInspectionSurveyApp.UserControls
                 // property name unchanged.
                 var payload = new
                 {
-                    Extypelist = unsyncedgroupClass
+                    Extypelist = unsyncedExTypes
                 };
 
                 string jsonPayload = JsonConvert.SerializeObject(payload);
@@ -499,11 +499,11 @@ namespace ExInspectionSurveyApp.UserControls
 
 
 
-                        foreach (var groupClasses in unsyncedgroupClass)
+                        foreach (var exType in unsyncedExTypes)
                         {
 
                             string updateQuery = "UPDATE ExTypes SET SyncStatus = 'SYNCED' WHERE SyncId = @SyncId";
-                            var updateParams = new List<SQLiteParameter> { new SQLiteParameter("@SyncId", groupClasses.SyncId) };
+                            var updateParams = new List<SQLiteParameter> { new SQLiteParameter("@SyncId", exType.SyncId) };
 
                             DataAccess.ExecuteSQLParameterized(updateQuery, updateParams);
                         }
@@ -542,7 +542,7 @@ namespace ExInspectionSurveyApp.UserControls
                 List<ExCatNumberResponse.ExCatNumberList> unsyncedCatNumber = new List<ExCatNumberResponse.ExCatNumberList>();
                 foreach (DataRow row in unsyncedDataTable.Rows)
                 {
-                    ExCatNumberResponse.ExCatNumberList groupClasses = new ExCatNumberResponse.ExCatNumberList
+                    ExCatNumberResponse.ExCatNumberList catNumber = new ExCatNumberResponse.ExCatNumberList
                     {
                         SyncId = row["SyncId"].ToString(),
                         ExCatNumberId = Convert.ToInt32(row["ExCatNumberId"]),
@@ -554,7 +554,7 @@ namespace ExInspectionSurveyApp.UserControls
                         SyncStatus = row["SyncStatus"].ToString()
 
                     };
-                    unsyncedCatNumber.Add(groupClasses);
+                    unsyncedCatNumber.Add(catNumber);
 
                 }
 
@@ -591,11 +591,11 @@ namespace ExInspectionSurveyApp.UserControls
 
 
 
-                        foreach (var groupClasses in unsyncedCatNumber)
+                        foreach (var catNumber in unsyncedCatNumber)
                         {
 
                             string updateQuery = "UPDATE ExCatNumbers SET SyncStatus = 'SYNCED' WHERE SyncId = @SyncId";
-                            var updateParams = new List<SQLiteParameter> { new SQLiteParameter("@SyncId", groupClasses.SyncId) };
+                            var updateParams = new List<SQLiteParameter> { new SQLiteParameter("@SyncId", catNumber.SyncId) };
 
                             DataAccess.ExecuteSQLParameterized(updateQuery, updateParams);
                         }
@@ -634,7 +634,7 @@ namespace ExInspectionSurveyApp.UserControls
                 List<ExGasClassResponse.ExGasGroupList> unsyncedGasGroup = new List<ExGasClassResponse.ExGasGroupList>();
                 foreach (DataRow row in unsyncedDataTable.Rows)
                 {
-                    ExGasClassResponse.ExGasGroupList GasGroups = new ExGasClassResponse.ExGasGroupList
+                    ExGasClassResponse.ExGasGroupList gasGroup = new ExGasClassResponse.ExGasGroupList
                     {
                         SyncId = row["SyncId"].ToString(),
                         ExGasGroupId = Convert.ToInt32(row["ExGasGroupId"]),
@@ -646,7 +646,7 @@ namespace ExInspectionSurveyApp.UserControls
                         SyncStatus = row["SyncStatus"].ToString()
 
                     };
-                    unsyncedGasGroup.Add(GasGroups);
+                    unsyncedGasGroup.Add(gasGroup);
 
                 }
 
@@ -683,11 +683,11 @@ namespace ExInspectionSurveyApp.UserControls
 
 
 
-                        foreach (var groupClasses in unsyncedGasGroup)
+                        foreach (var gasGroup in unsyncedGasGroup)
                         {
 
                             string updateQuery = "UPDATE ExGasGroup SET SyncStatus = 'SYNCED' WHERE SyncId = @SyncId";
-                            var updateParams = new List<SQLiteParameter> { new SQLiteParameter("@SyncId", groupClasses.SyncId) };
+                            var updateParams = new List<SQLiteParameter> { new SQLiteParameter("@SyncId", gasGroup.SyncId) };
 
                             DataAccess.ExecuteSQLParameterized(updateQuery, updateParams);
                         }

@@ -54,7 +54,7 @@ namespace ExInspectionSurveyApp.UserControls
                     {
                         // Convert.ToInt32 and Convert.ToDateTime throw on DBNull or unparsable
                         // text. One bad row aborts the whole batch before anything is posted.
-                        ExTRatingResponse.ExTRatingList Gasgroups = new ExTRatingResponse.ExTRatingList
+                        ExTRatingResponse.ExTRatingList tRating = new ExTRatingResponse.ExTRatingList
                         {
                             SyncId = row["SyncId"].ToString(),
                             ExTRatingId = Convert.ToInt32(row["ExTRatingId"]),
@@ -66,7 +66,7 @@ namespace ExInspectionSurveyApp.UserControls
                             SyncStatus = row["SyncStatus"].ToString()
                         };
 
-                        unsyncedTRatings.Add(Gasgroups);
+                        unsyncedTRatings.Add(tRating);
                     }
 
                     // Wrap list in anonymous object
@@ -102,13 +102,13 @@ namespace ExInspectionSurveyApp.UserControls
                             // This marks every row that was posted, not only those named in the
                             // reply. The SyncIds come from the earlier select, so rows added after
                             // it are unaffected.
-                            foreach (var groupClasses in unsyncedTRatings)
+                            foreach (var tRating in unsyncedTRatings)
                             {
                                 string updateQuery = "UPDATE ExTRating SET SyncStatus = 'SYNCED' WHERE SyncId = @SyncId";
 
                                 var updateParams = new List<SQLiteParameter>
                                 {
-                                    new SQLiteParameter("@SyncId", groupClasses.SyncId),
+                                    new SQLiteParameter("@SyncId", tRating.SyncId),
                                 };
 
                                 // Each update runs as its own statement. An exception partway
@@ -154,7 +154,7 @@ namespace ExInspectionSurveyApp.UserControls
 
                     foreach (DataRow row in unsyncedDataTable.Rows)
                     {
-                        ExCertifyingAuthorityResponse.ExCertificationAuthorityList Gasgroups = new ExCertifyingAuthorityResponse.ExCertificationAuthorityList
+                        ExCertifyingAuthorityResponse.ExCertificationAuthorityList certAuthority = new ExCertifyingAuthorityResponse.ExCertificationAuthorityList
                         {
                             SyncId = row["SyncId"].ToString(),
                             ExCertAuthorityId = Convert.ToInt32(row["ExCertAuthorityId"]),
@@ -166,7 +166,7 @@ namespace ExInspectionSurveyApp.UserControls
                             SyncStatus = row["SyncStatus"].ToString()
                         };
 
-                        unsyncedCert.Add(Gasgroups);
+                        unsyncedCert.Add(certAuthority);
                     }
 
                     // Wrap list in anonymous object
@@ -193,13 +193,13 @@ namespace ExInspectionSurveyApp.UserControls
                                 await HelperClassForUnsynced.UpdateExCertIdInDatabaseAsync(syncResponse.SyncId, syncResponse.EntityId);
                             }
 
-                            foreach (var groupClasses in unsyncedCert)
+                            foreach (var certAuthority in unsyncedCert)
                             {
                                 string updateQuery = "UPDATE ExCertAuthority SET SyncStatus = 'SYNCED' WHERE SyncId = @SyncId";
 
                                 var updateParams = new List<SQLiteParameter>
                                 {
-                                    new SQLiteParameter("@SyncId", groupClasses.SyncId),
+                                    new SQLiteParameter("@SyncId", certAuthority.SyncId),
                                 };
 
                                 DataAccess.ExecuteSQLParameterized(updateQuery, updateParams);
@@ -240,7 +240,7 @@ namespace ExInspectionSurveyApp.UserControls
 
                     foreach (DataRow row in unsyncedDataTable.Rows)
                     {
-                        ExInspectTypeResponse.ExInspectTypeList Gasgroups = new ExInspectTypeResponse.ExInspectTypeList
+                        ExInspectTypeResponse.ExInspectTypeList inspectType = new ExInspectTypeResponse.ExInspectTypeList
                         {
                             SyncId = row["SyncId"].ToString(),
                             ExInspectTypeId = Convert.ToInt32(row["ExInspectTypeId"]),
@@ -252,7 +252,7 @@ namespace ExInspectionSurveyApp.UserControls
                             SyncStatus = row["SyncStatus"].ToString()
                         };
 
-                        unsyncedExInspectType.Add(Gasgroups);
+                        unsyncedExInspectType.Add(inspectType);
                     }
 
                     // Wrap list in anonymous object
@@ -279,13 +279,13 @@ namespace ExInspectionSurveyApp.UserControls
                                 await HelperClassForUnsynced.UpdateExInspectTypeIdInDatabaseAsync(syncResponse.SyncId, syncResponse.EntityId);
                             }
 
-                            foreach (var groupClasses in unsyncedExInspectType)
+                            foreach (var inspectType in unsyncedExInspectType)
                             {
                                 string updateQuery = "UPDATE ExInspectType SET SyncStatus = 'SYNCED' WHERE SyncId = @SyncId";
 
                                 var updateParams = new List<SQLiteParameter>
                                 {
-                                    new SQLiteParameter("@SyncId", groupClasses.SyncId),
+                                    new SQLiteParameter("@SyncId", inspectType.SyncId),
                                 };
 
                                 DataAccess.ExecuteSQLParameterized(updateQuery, updateParams);
@@ -326,7 +326,7 @@ namespace ExInspectionSurveyApp.UserControls
 
                     foreach (DataRow row in unsyncedDataTable.Rows)
                     {
-                        ExIPNameResponse.IPNameList Gasgroups = new ExIPNameResponse.IPNameList
+                        ExIPNameResponse.IPNameList ipName = new ExIPNameResponse.IPNameList
                         {
                             SyncId = row["SyncId"].ToString(),
                             ExIPNameId = Convert.ToInt32(row["ExIPNameId"]),
@@ -338,7 +338,7 @@ namespace ExInspectionSurveyApp.UserControls
                             SyncStatus = row["SyncStatus"].ToString()
                         };
 
-                        unsyncedExIPName.Add(Gasgroups);
+                        unsyncedExIPName.Add(ipName);
                     }
 
                     // Wrap list in anonymous object
@@ -365,13 +365,13 @@ namespace ExInspectionSurveyApp.UserControls
                                 await HelperClassForUnsynced.UpdateExIPNameIdInDatabaseAsync(syncResponse.SyncId, syncResponse.EntityId);
                             }
 
-                            foreach (var groupClasses in unsyncedExIPName)
+                            foreach (var ipName in unsyncedExIPName)
                             {
                                 string updateQuery = "UPDATE ExIPName SET SyncStatus = 'SYNCED' WHERE SyncId = @SyncId";
 
                                 var updateParams = new List<SQLiteParameter>
                                 {
-                                    new SQLiteParameter("@SyncId", groupClasses.SyncId),
+                                    new SQLiteParameter("@SyncId", ipName.SyncId),
                                 };
 
                                 DataAccess.ExecuteSQLParameterized(updateQuery, updateParams);
@@ -412,7 +412,7 @@ namespace ExInspectionSurveyApp.UserControls
 
                     foreach (DataRow row in unsyncedDataTable.Rows)
                     {
-                        ExPassFailResponse.ExPassFailList Gasgroups = new ExPassFailResponse.ExPassFailList
+                        ExPassFailResponse.ExPassFailList passFail = new ExPassFailResponse.ExPassFailList
                         {
                             SyncId = row["SyncId"].ToString(),
                             ExPassFailId = Convert.ToInt32(row["ExPassFailId"]),
@@ -424,7 +424,7 @@ namespace ExInspectionSurveyApp.UserControls
                             SyncStatus = row["SyncStatus"].ToString()
                         };
 
-                        unsyncedExPassFail.Add(Gasgroups);
+                        unsyncedExPassFail.Add(passFail);
                     }
 
                     // Wrap list in anonymous object
@@ -451,13 +451,13 @@ namespace ExInspectionSurveyApp.UserControls
                                 await HelperClassForUnsynced.UpdateExPassFailInDatabaseAsync(syncResponse.SyncId, syncResponse.EntityId);
                             }
 
-                            foreach (var groupClasses in unsyncedExPassFail)
+                            foreach (var passFail in unsyncedExPassFail)
                             {
                                 string updateQuery = "UPDATE ExPassFail SET SyncStatus = 'SYNCED' WHERE SyncId = @SyncId";
 
                                 var updateParams = new List<SQLiteParameter>
                                 {
-                                    new SQLiteParameter("@SyncId", groupClasses.SyncId),
+                                    new SQLiteParameter("@SyncId", passFail.SyncId),
                                 };
 
                                 DataAccess.ExecuteSQLParameterized(updateQuery, updateParams);
@@ -495,14 +495,14 @@ namespace ExInspectionSurveyApp.UserControls
 
                 if (unsyncedDataTable.Rows.Count > 0)
                 {
-                    List<InternalRigLocationResponse.LocationList> unsyncedExPassFail = new List<InternalRigLocationResponse.LocationList>();
+                    List<InternalRigLocationResponse.LocationList> unsyncedLocations = new List<InternalRigLocationResponse.LocationList>();
 
                     foreach (DataRow row in unsyncedDataTable.Rows)
                     {
                         // This class uses lower-case member names (syncId, id, rigId, name), while
                         // the table columns are capitalised. RigId is also converted, so a DBNull
                         // there aborts the batch too.
-                        InternalRigLocationResponse.LocationList Gasgroups = new InternalRigLocationResponse.LocationList
+                        InternalRigLocationResponse.LocationList location = new InternalRigLocationResponse.LocationList
                         {
                             syncId = row["SyncId"].ToString(),
                             id = Convert.ToInt32(row["Id"]),
@@ -515,11 +515,11 @@ namespace ExInspectionSurveyApp.UserControls
                             SyncStatus = row["SyncStatus"].ToString()
                         };
 
-                        unsyncedExPassFail.Add(Gasgroups);
+                        unsyncedLocations.Add(location);
                     }
 
                     // Wrap list in anonymous object
-                    var payload = new { locationList = unsyncedExPassFail };
+                    var payload = new { locationList = unsyncedLocations };
 
                     // Serialize to JSON
                     string jsonPayload = JsonConvert.SerializeObject(payload);
@@ -540,13 +540,13 @@ namespace ExInspectionSurveyApp.UserControls
                                 await HelperClassForUnsynced.UpdateExLocationIdInDatabaseAsync(syncResponse.SyncId, syncResponse.EntityId);
                             }
 
-                            foreach (var groupClasses in unsyncedExPassFail)
+                            foreach (var location in unsyncedLocations)
                             {
                                 string updateQuery = "UPDATE ExInternalRigLocations SET SyncStatus = 'SYNCED' WHERE SyncId = @SyncId";
 
                                 var updateParams = new List<SQLiteParameter>
                                 {
-                                    new SQLiteParameter("@SyncId", groupClasses.syncId),
+                                    new SQLiteParameter("@SyncId", location.syncId),
                                 };
 
                                 DataAccess.ExecuteSQLParameterized(updateQuery, updateParams);
