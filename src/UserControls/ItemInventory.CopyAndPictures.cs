@@ -31,7 +31,7 @@ namespace ExInspectionSurveyApp.UserControls
         /// </summary>
         private void CopyMenuItem_Click(object sender, RoutedEventArgs e)
         {
-            bool isnot = CheckForNotSyncedRecords();
+            bool hasNotSyncedRecords = CheckForNotSyncedRecords();
 
             if (InternetChecker.CheckForInternetConnection())
             {
@@ -47,22 +47,21 @@ namespace ExInspectionSurveyApp.UserControls
                     string jsonString = JsonConvert.SerializeObject(selectedRow, settings);
 
                     // Deserialize back to a copy of the selected item
-                    ExItemInspectionsResponse.ExItemInspectionsList newWell = JsonConvert.DeserializeObject<ExItemInspectionsResponse.ExItemInspectionsList>(jsonString, settings);
+                    ExItemInspectionsResponse.ExItemInspectionsList inspectionCopy = JsonConvert.DeserializeObject<ExItemInspectionsResponse.ExItemInspectionsList>(jsonString, settings);
                     // Accessing the item with the maximum SyncId
-                    long maxItemInspectionId = DisplayList.Max(item => long.Parse(item.SyncId));
-                    string newItemInspectionId = (maxItemInspectionId + 1).ToString(); // Since it's a string, convert back to string
+                    long maxSyncId = DisplayList.Max(item => long.Parse(item.SyncId));
 
 
-                    newWell.SyncId = newItemInspectionId;
+                    inspectionCopy.SyncId = (maxSyncId + 1).ToString(); // Since it's a string, convert back to string
                     // The id, tag number and serial number are cleared so the copy does not carry
                     // the source item's identity. All other inspection fields are kept from the
                     // selected row.
-                    newWell.ExItemInspectionId = 0;
-                    newWell.ExTagNumber = string.Empty;
-                    newWell.SerialNumber = string.Empty;
+                    inspectionCopy.ExItemInspectionId = 0;
+                    inspectionCopy.ExTagNumber = string.Empty;
+                    inspectionCopy.SerialNumber = string.Empty;
 
 
-                    ItemInspectionEdit itemInspectionEdit = new ItemInspectionEdit(newWell);
+                    ItemInspectionEdit itemInspectionEdit = new ItemInspectionEdit(inspectionCopy);
 
                     // Set isAdding to true
                     itemInspectionEdit.isAdding = true;
@@ -92,19 +91,18 @@ namespace ExInspectionSurveyApp.UserControls
                     string jsonString = JsonConvert.SerializeObject(selectedRow, settings);
 
                     // Deserialize back to a copy of the selected item
-                    ExItemInspectionsResponse.ExItemInspectionsList newWell = JsonConvert.DeserializeObject<ExItemInspectionsResponse.ExItemInspectionsList>(jsonString, settings);
+                    ExItemInspectionsResponse.ExItemInspectionsList inspectionCopy = JsonConvert.DeserializeObject<ExItemInspectionsResponse.ExItemInspectionsList>(jsonString, settings);
                     // Accessing the item with the maximum SyncId
-                    long maxItemInspectionId = DisplayList.Max(item => long.Parse(item.SyncId));
-                    string newItemInspectionId = (maxItemInspectionId + 1).ToString(); // Since it's a string, convert back to string
+                    long maxSyncId = DisplayList.Max(item => long.Parse(item.SyncId));
 
 
-                    newWell.SyncId = newItemInspectionId;
-                    newWell.ExItemInspectionId = 0;
-                    newWell.ExTagNumber = string.Empty;
-                    newWell.SerialNumber = string.Empty;
+                    inspectionCopy.SyncId = (maxSyncId + 1).ToString(); // Since it's a string, convert back to string
+                    inspectionCopy.ExItemInspectionId = 0;
+                    inspectionCopy.ExTagNumber = string.Empty;
+                    inspectionCopy.SerialNumber = string.Empty;
 
 
-                    ItemInspectionEdit itemInspectionEdit = new ItemInspectionEdit(newWell);
+                    ItemInspectionEdit itemInspectionEdit = new ItemInspectionEdit(inspectionCopy);
 
                     // Set isAdding to true
                     itemInspectionEdit.isAdding = true;
