@@ -367,13 +367,13 @@ namespace ExInspectionSurveyApp.UserControls
             string pattern = Regex.Escape(searchText);
 
             // Filter the inspection list based on the search text
-            var filteredWells = DisplayList.Where(well =>
-                (well.ItemtypeName != null && Regex.IsMatch(well.ItemtypeName, pattern, RegexOptions.IgnoreCase)) ||
-                Regex.IsMatch(well.SerialNumber, pattern, RegexOptions.IgnoreCase) ||
-                Regex.IsMatch(well.ExTagNumber, pattern, RegexOptions.IgnoreCase));
+            var filteredItems = DisplayList.Where(item =>
+                (item.ItemtypeName != null && Regex.IsMatch(item.ItemtypeName, pattern, RegexOptions.IgnoreCase)) ||
+                Regex.IsMatch(item.SerialNumber, pattern, RegexOptions.IgnoreCase) ||
+                Regex.IsMatch(item.ExTagNumber, pattern, RegexOptions.IgnoreCase));
 
             // Update the ItemsSource with the filtered collection
-            ItemInspectionsdataGrid.ItemsSource = filteredWells;
+            ItemInspectionsdataGrid.ItemsSource = filteredItems;
 
             _previousSearchText = searchText;
         }
