@@ -45,8 +45,7 @@ namespace ExInspectionSurveyApp.UserControls
             // supplies all of them.
             if (ItemInspectionsdataGrid.SelectedItem != null)
             {
-                var selectedPipeInspectionItems = ItemInspectionsdataGrid.SelectedItems.Cast<ExItemInspectionsList>().ToList();
-                var InspectionitemIdsToDelete = selectedPipeInspectionItems.Select(item => item.ExItemInspectionId).ToList();
+                var selectedInspectionItems = ItemInspectionsdataGrid.SelectedItems.Cast<ExItemInspectionsList>().ToList();
 
                 var result = MessageBox.Show("Are you sure you want to delete selected records?", "Confirmation",
                              MessageBoxButton.YesNo, MessageBoxImage.Question);
@@ -63,7 +62,7 @@ namespace ExInspectionSurveyApp.UserControls
                         {
                             loadingGrid.Visibility = Visibility.Visible;
                             TxtMessege.Text = "Deleting Record! Please Wait.....";
-                            foreach (var inspectionItem in selectedPipeInspectionItems)
+                            foreach (var inspectionItem in selectedInspectionItems)
                             {
                                 var correctiveActions = RetrieveCorrective(inspectionItem.ExItemInspectionId, inspectionItem.SyncId);
                                 if (correctiveActions.Any())
@@ -95,7 +94,7 @@ namespace ExInspectionSurveyApp.UserControls
                         {
                             loadingGrid.Visibility = Visibility.Visible;
                             TxtMessege.Text = "Deleting Record! Please Wait.....";
-                            foreach (var inspectionItem in selectedPipeInspectionItems)
+                            foreach (var inspectionItem in selectedInspectionItems)
                             {
                                 var correctiveActions = RetrieveCorrective(inspectionItem.ExItemInspectionId, inspectionItem.SyncId);
                                 if (correctiveActions.Any())
