@@ -303,10 +303,8 @@ namespace ExInspectionSurveyApp.UserControls
         public ObservableCollection<ExItemInspectionsList> FetchDataFromSQLiteForGrid()
         {
             
-            DataTable strtdt = DataAccess.GetDataTable("SELECT * FROM ExItemInspections");
-            var displayList = APIResponses.ExItemInspectionsResponse.MapDataTableToRoot(strtdt).InspectionItems;
-
-            return displayList;
+            DataTable dataTable = DataAccess.GetDataTable("SELECT * FROM ExItemInspections");
+            return APIResponses.ExItemInspectionsResponse.MapDataTableToRoot(dataTable).InspectionItems;
 
         }
         /// <summary>
@@ -330,9 +328,7 @@ namespace ExInspectionSurveyApp.UserControls
                 }
 
                 // Concatenate the list of inspectors into a string separated by commas
-                string inspectors = string.Join(", ", inspectorList);
-
-                return inspectors;
+                return string.Join(", ", inspectorList);
             
 }
             catch (Exception ex)
