@@ -234,10 +234,9 @@ namespace ExInspectionSurveyApp.UserControls
                                 // Each request carries one picture, so only the first response
                                 // entry is read. Its SyncId and EntityId set ExPictureId on the
                                 // row just inserted.
-                                var exInspection = responseObject[0];
-                                int entityId = exInspection.EntityId;
+                                var syncResponse = responseObject[0];
 
-                                await UpdatePictureIdInDatabaseAsync(exInspection.SyncId, entityId);
+                                await UpdatePictureIdInDatabaseAsync(syncResponse.SyncId, syncResponse.EntityId);
                             }
                         }
                         else
@@ -345,11 +344,11 @@ namespace ExInspectionSurveyApp.UserControls
 
                 if (unsyncedDataTable.Rows.Count > 0)
                 {
-                    List<ExItemInspectionsResponse.ExInspection_Item_Pictures> unsyncedInspections = new List<ExItemInspectionsResponse.ExInspection_Item_Pictures>();
+                    List<ExItemInspectionsResponse.ExInspection_Item_Pictures> unsyncedPictures = new List<ExItemInspectionsResponse.ExInspection_Item_Pictures>();
 
                     foreach (DataRow row in unsyncedDataTable.Rows)
                     {
-                        ExItemInspectionsResponse.ExInspection_Item_Pictures inspection = new ExItemInspectionsResponse.ExInspection_Item_Pictures
+                        ExItemInspectionsResponse.ExInspection_Item_Pictures picture = new ExItemInspectionsResponse.ExInspection_Item_Pictures
                         {
                             SyncId = row["SyncId"].ToString(),
                             ExPictureId = Convert.ToInt32(row["ExPictureId"]),
@@ -367,12 +366,12 @@ namespace ExInspectionSurveyApp.UserControls
                             SyncStatus = row["SyncStatus"].ToString()
                         };
 
-                        unsyncedInspections.Add(inspection);
+                        unsyncedPictures.Add(picture);
                     }
 
                     var payload = new
                     {
-                        ExInspection_Item_Pictures = unsyncedInspections
+                        ExInspection_Item_Pictures = unsyncedPictures
                     };
 
                     string jsonPayload = JsonConvert.SerializeObject(payload);
@@ -399,10 +398,10 @@ namespace ExInspectionSurveyApp.UserControls
                             // Every row that was sent is marked SYNCED, whether or not the
                             // response listed it. An empty or null response body leaves all rows
                             // NOT SYNCED, so they are sent again on the next call.
-                            foreach (var inspection in unsyncedInspections)
+                            foreach (var picture in unsyncedPictures)
                             {
                                 string updateQuery = "UPDATE ExItemPictures SET SyncStatus = 'SYNCED' WHERE SyncId = @SyncId";
-                                var updateParams = new List<SQLiteParameter> { new SQLiteParameter("@SyncId", inspection.SyncId) };
+                                var updateParams = new List<SQLiteParameter> { new SQLiteParameter("@SyncId", picture.SyncId) };
                                 DataAccess.ExecuteSQLParameterized(updateQuery, updateParams);
                             }
 
