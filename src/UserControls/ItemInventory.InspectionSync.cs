@@ -140,7 +140,7 @@ namespace ExInspectionSurveyApp.UserControls
                             PassFail = row["PassFail"] != DBNull.Value ? row["PassFail"].ToString() : string.Empty,
                             PicturePath = row["PicturePath"] != DBNull.Value ? row["PicturePath"].ToString() : string.Empty,
                             ThumbnailPath = row["ThumbnailPath"] != DBNull.Value ? row["ThumbnailPath"].ToString() : string.Empty,
-                            AddedFromMobile = Convert.ToBoolean(row["AddedFromMobile"] != DBNull.Value ? Convert.ToBoolean(row["AddedFromMobile"]) : false),
+                            AddedFromMobile = row["AddedFromMobile"] != DBNull.Value ? Convert.ToBoolean(row["AddedFromMobile"]) : false,
                             SyncStatus = row["SyncStatus"].ToString()
                         };
 
