@@ -376,7 +376,7 @@ namespace ExInspectionSurveyApp.UserControls
                             }
                             else
                             {
-                                HelperClassForImportingData helperClassForImporting1 = new HelperClassForImportingData();
+                                HelperClassForImportingData manufactureImportHelper = new HelperClassForImportingData();
                                 int newSyncId = await GetNextSyncIdForManufactureAsync();
                                 if (InternetChecker.CheckForInternetConnection())
                                 {
@@ -458,7 +458,7 @@ namespace ExInspectionSurveyApp.UserControls
                                                 var entityId = result.EntityId;
                                                 // Uses the first entry's SyncId and EntityId to put
                                                 // the server ID onto the local manufacturer row.
-                                                helperClassForImporting1.UpdateManufactureIdInDatabase(result.SyncId, entityId);
+                                                manufactureImportHelper.UpdateManufactureIdInDatabase(result.SyncId, entityId);
                                                 manufacturerId = entityId;
                                                 exItemInspectionForm.ItemTypeManufacturerList.Add(new ItemTypeManufacturer { ManufactureId = entityId, ManufactureName = manufacturer, ItemTypeId = itemTypeId, ItemTypeName = Description });
 
