@@ -425,7 +425,7 @@ namespace ExInspectionSurveyApp.UserControls
                         TextMessege.Text = "Deleting Record! Please Wait.......";
                         foreach (var inspectionItem in selectedCorrectiveActions)
                         {
-                            var images = CorrectiveCationDetails.RetrievePicturesForCorrective(Convert.ToInt32(inspectionItem.SyncId), true);
+                            var images = CorrectiveActionDetails.RetrievePicturesForCorrective(Convert.ToInt32(inspectionItem.SyncId), true);
                             foreach (var image in images)
                             {
                                 await DeleteCorrectiveImageAsync(new List<CorrectiveActionPictures> { image });
@@ -851,7 +851,7 @@ namespace ExInspectionSurveyApp.UserControls
 
             if (selectedRow != null)
             {
-                var itemInspectionEdit = new CorrectiveCationDetails(selectedRow);
+                var itemInspectionEdit = new CorrectiveActionDetails(selectedRow);
 
 
                 string SyncId = GetExExItemInspectionSyncId(selectedRow.SyncId);
@@ -959,8 +959,8 @@ namespace ExInspectionSurveyApp.UserControls
 
         private void addNewCorrectiveBtn_Click(object sender, RoutedEventArgs e)
         {
-            CorrectiveCationDetails correctiveCationDetails = new CorrectiveCationDetails(selectedRow2);
-            correctiveCationDetails.ShowDialog();
+            CorrectiveActionDetails correctiveActionDetails = new CorrectiveActionDetails(selectedRow2);
+            correctiveActionDetails.ShowDialog();
         }
 
         /// <summary>

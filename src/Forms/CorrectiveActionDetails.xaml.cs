@@ -24,9 +24,9 @@ using System.Windows.Media.Imaging;
 namespace ExInspectionSurveyApp.Forms
 {
     /// <summary>
-    /// Interaction logic for CorrectiveCationDetails.xaml
+    /// Interaction logic for CorrectiveActionDetails.xaml
     /// </summary>
-    public partial class CorrectiveCationDetails : Window
+    public partial class CorrectiveActionDetails : Window
     {
         public string base64img { get; set; }
         public DataTable CorrectiveActionStatus { get; set; }
@@ -37,7 +37,7 @@ namespace ExInspectionSurveyApp.Forms
         /// Stays null until a criticality border is clicked, and null blocks saving.
         /// </summary>
         public int? selectedCriticalityId = null;
-        public CorrectiveCationDetails(CorrectiveActionResponse.CorrectiveActionList correctiveAction)
+        public CorrectiveActionDetails(CorrectiveActionResponse.CorrectiveActionList correctiveAction)
         {
             InitializeComponent();
             CorrectiveAction = correctiveAction;
