@@ -392,7 +392,7 @@ namespace ExInspectionSurveyApp.UserControls
                         if (!hasNotSyncedRecords)
                         {
                             loadingGrid2.Visibility = Visibility.Visible;
-                            TextMessege.Text = "Deleting Record! Please Wait.......";
+                            TextMessage.Text = "Deleting Record! Please Wait.......";
                             // Items are handled one at a time: server pictures first, then the
                             // server action, then the local row. If a step throws, the loop ends
                             // in the catch below. Items already processed stay deleted both on the
@@ -422,7 +422,7 @@ namespace ExInspectionSurveyApp.UserControls
                         // Offline, only actions that never reached the server (CarID 0) can be
                         // removed, and only locally.
                         loadingGrid2.Visibility = Visibility.Visible;
-                        TextMessege.Text = "Deleting Record! Please Wait.......";
+                        TextMessage.Text = "Deleting Record! Please Wait.......";
                         foreach (var inspectionItem in selectedCorrectiveActions)
                         {
                             var images = CorrectiveActionDetails.RetrievePicturesForCorrective(Convert.ToInt32(inspectionItem.SyncId), true);
@@ -1380,7 +1380,7 @@ namespace ExInspectionSurveyApp.UserControls
             if (InternetChecker.CheckForInternetConnection())
             {
                 loadingGrid2.Visibility = Visibility.Visible;
-                TextMessege.Text = "Saving Data!! Please Wait......";
+                TextMessage.Text = "Saving Data!! Please Wait......";
                 await SendUnsyncedDataBtnAsync();
                 RefreshInventoryData();
                 syncLablColorChanged();
