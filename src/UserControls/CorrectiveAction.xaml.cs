@@ -789,9 +789,9 @@ namespace ExInspectionSurveyApp.UserControls
         /// Returns the ExItemInspectionSyncId of the action with this SyncId, or an empty string
         /// when none matches.
         /// </summary>
-        private string GetExExItemInspectionSyncId(string syncId)
+        private string GetExItemInspectionSyncId(string syncId)
         {
-            string exTagNumber = string.Empty;
+            string exItemInspectionSyncId = string.Empty;
 
             using (SQLiteConnection connection = new SQLiteConnection(DataAccess.Connection.ConnectionString))
             {
@@ -804,13 +804,13 @@ namespace ExInspectionSurveyApp.UserControls
                     {
                         if (reader.Read())
                         {
-                            exTagNumber = reader["ExItemInspectionSyncId"].ToString();
+                            exItemInspectionSyncId = reader["ExItemInspectionSyncId"].ToString();
                         }
                     }
                 }
             }
 
-            return exTagNumber;
+            return exItemInspectionSyncId;
         }
 
         /// <summary>
@@ -854,7 +854,7 @@ namespace ExInspectionSurveyApp.UserControls
                 var itemInspectionEdit = new CorrectiveActionDetails(selectedRow);
 
 
-                string SyncId = GetExExItemInspectionSyncId(selectedRow.SyncId);
+                string SyncId = GetExItemInspectionSyncId(selectedRow.SyncId);
                 // An action without a numeric inspection sync id (for example one whose SyncId is
                 // NULL) shows no tag number.
                 string exTagNumber = int.TryParse(SyncId, out int exItemInspectionSyncId) ? GetExTagNumberByExItemInspectionId(exItemInspectionSyncId) : string.Empty;
