@@ -816,7 +816,7 @@ namespace ExInspectionSurveyApp.UserControls
         /// <summary>
         /// Matches the action by SyncId. Returns 0 when no row matches.
         /// </summary>
-        private int GetCriticalityId(int carId)
+        private int GetCriticalityId(int syncId)
         {
             int criticalityId = 0;
 
@@ -826,7 +826,7 @@ namespace ExInspectionSurveyApp.UserControls
                 string selectQuery = "SELECT CriticalityId FROM Corrective_Actions WHERE SyncId = @CarID";
                 using (SQLiteCommand command = new SQLiteCommand(selectQuery, connection))
                 {
-                    command.Parameters.AddWithValue("@CarID", carId);
+                    command.Parameters.AddWithValue("@CarID", syncId);
                     using (SQLiteDataReader reader = command.ExecuteReader())
                     {
                         if (reader.Read())
