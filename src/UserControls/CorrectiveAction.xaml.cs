@@ -399,7 +399,7 @@ namespace ExInspectionSurveyApp.UserControls
                             // server and locally.
                             foreach (var inspectionItem in selectedCorrectiveActions)
                             {
-                                var images = RetrievePicturesForCorrectives(inspectionItem.CarID);
+                                var images = RetrievePicturesByCarId(inspectionItem.CarID);
                                 foreach (var image in images)
                                 {
                                     await DeleteCorrectiveImageAsync(new List<CorrectiveActionPictures> { image });
@@ -465,7 +465,7 @@ namespace ExInspectionSurveyApp.UserControls
         /// Matches on CarID only, so pictures of actions not yet synced (CarID 0) are found only
         /// when called with 0. A NULL PicturePath gives a null BitmapImage.
         /// </summary>
-        public static ObservableCollection<CorrectiveActionPictures> RetrievePicturesForCorrectives(int? correctiveActionId)
+        public static ObservableCollection<CorrectiveActionPictures> RetrievePicturesByCarId(int? correctiveActionId)
         {
             var pictures = new ObservableCollection<CorrectiveActionPictures>();
 
@@ -1109,7 +1109,7 @@ namespace ExInspectionSurveyApp.UserControls
         /// <summary>
         /// Pictures taken before their action reached the server are linked to it only by
         /// ExCorrectiveSyncId. This update stamps them with the server CarID. After that,
-        /// RetrievePicturesForCorrective and RetrievePicturesForCorrectives can find them by CarID.
+        /// RetrievePicturesForCorrective and RetrievePicturesByCarId can find them by CarID.
         /// </summary>
         private async void UpdateCarPicIdInDatabase(int syncid, int entityId)
         {
