@@ -1111,7 +1111,7 @@ namespace ExInspectionSurveyApp.UserControls
         /// ExCorrectiveSyncId. This update stamps them with the server CarID. After that,
         /// RetrievePicturesForCorrective and RetrievePicturesByCarId can find them by CarID.
         /// </summary>
-        private async void UpdateCarPicIdInDatabase(int syncid, int entityId)
+        private async void UpdatePicturesCarIdInDatabase(int syncid, int entityId)
         {
             try
             {
@@ -1234,7 +1234,7 @@ namespace ExInspectionSurveyApp.UserControls
                             // SYNCED updates and the picture send below start without waiting for
                             // these writes to finish.
                             UpdateCarIdInDatabase(syncResponse.SyncId, syncResponse.EntityId);
-                            UpdateCarPicIdInDatabase(syncResponse.SyncId, syncResponse.EntityId);
+                            UpdatePicturesCarIdInDatabase(syncResponse.SyncId, syncResponse.EntityId);
                         }
 
                         // As with pictures, every sent action is marked SYNCED once the reply is
