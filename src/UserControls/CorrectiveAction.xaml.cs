@@ -851,38 +851,38 @@ namespace ExInspectionSurveyApp.UserControls
 
             if (selectedRow != null)
             {
-                var itemInspectionEdit = new CorrectiveActionDetails(selectedRow);
+                var correctiveActionDetails = new CorrectiveActionDetails(selectedRow);
 
 
-                string SyncId = GetExItemInspectionSyncId(selectedRow.SyncId);
+                string inspectionSyncId = GetExItemInspectionSyncId(selectedRow.SyncId);
                 // An action without a numeric inspection sync id (for example one whose SyncId is
                 // NULL) shows no tag number.
-                string exTagNumber = int.TryParse(SyncId, out int exItemInspectionSyncId) ? GetExTagNumberByExItemInspectionId(exItemInspectionSyncId) : string.Empty;
+                string exTagNumber = int.TryParse(inspectionSyncId, out int exItemInspectionSyncId) ? GetExTagNumberByExItemInspectionId(exItemInspectionSyncId) : string.Empty;
                 int criticalityId = GetCriticalityId(Convert.ToInt32(selectedRow.SyncId));
 
 
-                itemInspectionEdit.TextItemTypesCorrective.Text = selectedRow.ItemTypeName;
-                itemInspectionEdit.Observationtxt.Text = selectedRow.Observation;
-                itemInspectionEdit.exTagNumberTxtBox.Text = exTagNumber;
-                itemInspectionEdit.txtRecommendedActions.Text = selectedRow.RecomendedActions;
-                itemInspectionEdit.cmboCorrectiveStatus.SelectedValue = selectedRow.Status;
-                itemInspectionEdit.BindCriticalityToUI(criticalityId);
-                itemInspectionEdit.selectedCriticalityId = criticalityId;
+                correctiveActionDetails.TextItemTypesCorrective.Text = selectedRow.ItemTypeName;
+                correctiveActionDetails.Observationtxt.Text = selectedRow.Observation;
+                correctiveActionDetails.exTagNumberTxtBox.Text = exTagNumber;
+                correctiveActionDetails.txtRecommendedActions.Text = selectedRow.RecomendedActions;
+                correctiveActionDetails.cmboCorrectiveStatus.SelectedValue = selectedRow.Status;
+                correctiveActionDetails.BindCriticalityToUI(criticalityId);
+                correctiveActionDetails.selectedCriticalityId = criticalityId;
 
                 // Actions with a server CarID load their pictures by CarID. Actions with CarID 0
                 // load them by the action's SyncId, with the flag set to true.
                 if (selectedRow.CarID != 0)
                 {
-                    itemInspectionEdit.LoadImagesForCorrective(selectedRow.CarID, false);
+                    correctiveActionDetails.LoadImagesForCorrective(selectedRow.CarID, false);
                 }
                 else
                 {
-                    itemInspectionEdit.LoadImagesForCorrective(Convert.ToInt32(selectedRow.SyncId), true);
+                    correctiveActionDetails.LoadImagesForCorrective(Convert.ToInt32(selectedRow.SyncId), true);
                 }
 
                 // Closing the dialog, whether saved or cancelled, rebuilds the screen.
-                itemInspectionEdit.Closed += ItemInspectionEdit_Closed;
-                itemInspectionEdit.ShowDialog();
+                correctiveActionDetails.Closed += ItemInspectionEdit_Closed;
+                correctiveActionDetails.ShowDialog();
             }
             else
             {
