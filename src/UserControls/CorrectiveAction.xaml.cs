@@ -370,7 +370,7 @@ namespace ExInspectionSurveyApp.UserControls
         private async void DeleteMenuItem_Click(object sender, RoutedEventArgs e)
         {
             var selectedCorrectiveActions = CorrectiveActionsdataGrid.SelectedItems.Cast<CorrectiveActionList>().ToList();
-            List<int> InspectionitemIdsToDelete = selectedCorrectiveActions.Select(item => item.CarID).ToList();
+            List<int> carIdsToDelete = selectedCorrectiveActions.Select(item => item.CarID).ToList();
 
             MessageBoxResult result = MessageBox.Show(
                 "Are you sure you want to delete selected records?",
@@ -397,9 +397,9 @@ namespace ExInspectionSurveyApp.UserControls
                             // server action, then the local row. If a step throws, the loop ends
                             // in the catch below. Items already processed stay deleted both on the
                             // server and locally.
-                            foreach (var inspectionItem in selectedCorrectiveActions)
+                            foreach (var correctiveAction in selectedCorrectiveActions)
                             {
-                                var images = RetrievePicturesByCarId(inspectionItem.CarID);
+                                var images = RetrievePicturesByCarId(correctiveAction.CarID);
                                 foreach (var image in images)
                                 {
                                     await DeleteCorrectiveImageAsync(new List<CorrectiveActionPictures> { image });
@@ -407,8 +407,8 @@ namespace ExInspectionSurveyApp.UserControls
 
                                 // The server removes actions by CarID. For example, CarID 42 is
                                 // posted as {"Ids":[{"CorrectiveActionId":42}]}.
-                                await DeleteCorrectiveActionAsync(new List<int?> { inspectionItem.CarID });
-                                await DeleteRecordFromDatabase(new List<CorrectiveActionList> { inspectionItem });
+                                await DeleteCorrectiveActionAsync(new List<int?> { correctiveAction.CarID });
+                                await DeleteRecordFromDatabase(new List<CorrectiveActionList> { correctiveAction });
                             }
                             loadingGrid2.Visibility = Visibility.Collapsed;
                         }
@@ -423,18 +423,18 @@ namespace ExInspectionSurveyApp.UserControls
                         // removed, and only locally.
                         loadingGrid2.Visibility = Visibility.Visible;
                         TextMessage.Text = "Deleting Record! Please Wait.......";
-                        foreach (var inspectionItem in selectedCorrectiveActions)
+                        foreach (var correctiveAction in selectedCorrectiveActions)
                         {
-                            var images = CorrectiveActionDetails.RetrievePicturesForCorrective(Convert.ToInt32(inspectionItem.SyncId), true);
+                            var images = CorrectiveActionDetails.RetrievePicturesForCorrective(Convert.ToInt32(correctiveAction.SyncId), true);
                             foreach (var image in images)
                             {
                                 await DeleteCorrectiveImageAsync(new List<CorrectiveActionPictures> { image });
                             }
 
                             // Check if CarID is 0, delete locally; otherwise, show a message
-                            if (inspectionItem.CarID == 0)
+                            if (correctiveAction.CarID == 0)
                             {
-                                await DeleteRecordFromDatabase(new List<CorrectiveActionList> { inspectionItem });
+                                await DeleteRecordFromDatabase(new List<CorrectiveActionList> { correctiveAction });
                             }
                             else
                             {
