@@ -744,9 +744,9 @@ namespace ExInspectionSurveyApp.UserControls
                 // Both fields come from lookups that return string.Empty rather than null, which
                 // keeps Regex.IsMatch from receiving null.
                 var filteredData = correctiveActionsWithDetails
-                    .Where(well =>
-                        Regex.IsMatch(well.ItemTypeName, pattern, RegexOptions.IgnoreCase) ||
-                        Regex.IsMatch(well.SerialNumber, pattern, RegexOptions.IgnoreCase)
+                    .Where(action =>
+                        Regex.IsMatch(action.ItemTypeName, pattern, RegexOptions.IgnoreCase) ||
+                        Regex.IsMatch(action.SerialNumber, pattern, RegexOptions.IgnoreCase)
                     );
 
                 // A lazy LINQ query. The grid and the export each enumerate it again over the
