@@ -1271,8 +1271,8 @@ namespace ExInspectionSurveyApp.UserControls
         /// </summary>
         public async Task SendUnsyncedDataBtnAsync()
         {
-            ItemInventory itn = new ItemInventory();
-            await itn.SendUnsyncedDataAsync();
+            ItemInventory itemInventory = new ItemInventory();
+            await itemInventory.SendUnsyncedDataAsync();
         }
 
         /// <summary>
