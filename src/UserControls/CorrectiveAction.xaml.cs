@@ -983,10 +983,10 @@ namespace ExInspectionSurveyApp.UserControls
                     return;
                 }
 
-                List<CorrectiveActionPictures> unsyncedInspections = new List<CorrectiveActionPictures>();
+                List<CorrectiveActionPictures> unsyncedPictures = new List<CorrectiveActionPictures>();
                 foreach (DataRow row in unsyncedDataTable.Rows)
                 {
-                    CorrectiveActionPictures inspection = new CorrectiveActionPictures
+                    CorrectiveActionPictures picture = new CorrectiveActionPictures
                     {
                         SyncId = row["SyncId"].ToString(),
                         car_pic_ID = Convert.ToInt32(row["car_pic_ID"]),
@@ -1003,12 +1003,12 @@ namespace ExInspectionSurveyApp.UserControls
                         ImageBase64 = row["ImageBase64"].ToString(),
                         SyncStatus = row["SyncStatus"].ToString()
                     };
-                    unsyncedInspections.Add(inspection);
+                    unsyncedPictures.Add(picture);
                 }
 
                 var payload = new
                 {
-                    Images = unsyncedInspections
+                    Images = unsyncedPictures
                 };
 
                 string jsonPayload = JsonConvert.SerializeObject(payload);
@@ -1032,12 +1032,12 @@ namespace ExInspectionSurveyApp.UserControls
                         // Every row that was sent is marked SYNCED once the reply holds at least
                         // one entry, whether or not its SyncId appears in that reply. A null or
                         // empty reply leaves all rows NOT SYNCED.
-                        foreach (var inspection in unsyncedInspections)
+                        foreach (var picture in unsyncedPictures)
                         {
                             string updateQuery = "UPDATE Corrective_Actions_Pictures SET SyncStatus = 'SYNCED' WHERE SyncId = @SyncId";
                             var updateParams = new List<SQLiteParameter>
                             {
-                                new SQLiteParameter("@SyncId", inspection.SyncId)
+                                new SQLiteParameter("@SyncId", picture.SyncId)
                             };
                             DataAccess.ExecuteSQLParameterized(updateQuery, updateParams);
                         }
