@@ -1179,7 +1179,7 @@ namespace ExInspectionSurveyApp.UserControls
                 List<CorrectiveActionList> unsyncedCorrective = new List<CorrectiveActionList>();
                 foreach (DataRow row in unsyncedDataTable.Rows)
                 {
-                    CorrectiveActionList correctiveActions = new CorrectiveActionList
+                    CorrectiveActionList correctiveAction = new CorrectiveActionList
                     {
                         Id = row["Id"] != DBNull.Value ? Convert.ToInt32(row["Id"]) : 0,
                         CarID = row["carID"] != DBNull.Value ? Convert.ToInt32(row["carID"]) : 0,
@@ -1208,7 +1208,7 @@ namespace ExInspectionSurveyApp.UserControls
                         ModifiedByName = row["ModifiedByName"] != DBNull.Value ? row["ModifiedByName"].ToString() : string.Empty,
                         SyncStatus = row["SyncStatus"] != DBNull.Value ? row["SyncStatus"].ToString() : string.Empty,
                     };
-                    unsyncedCorrective.Add(correctiveActions);
+                    unsyncedCorrective.Add(correctiveAction);
                 }
 
                 var payload = new
@@ -1239,12 +1239,12 @@ namespace ExInspectionSurveyApp.UserControls
 
                         // As with pictures, every sent action is marked SYNCED once the reply is
                         // non-empty, not only those listed in it.
-                        foreach (var inspection in unsyncedCorrective)
+                        foreach (var action in unsyncedCorrective)
                         {
                             string updateQuery = "UPDATE Corrective_Actions SET SyncStatus = 'SYNCED' WHERE SyncId = @SyncId";
                             var updateParams = new List<SQLiteParameter>
                             {
-                                new SQLiteParameter("@SyncId", inspection.SyncId)
+                                new SQLiteParameter("@SyncId", action.SyncId)
                             };
                             DataAccess.ExecuteSQLParameterized(updateQuery, updateParams);
                         }
