@@ -1184,7 +1184,7 @@ namespace ExInspectionSurveyApp.UserControls
                         Id = row["Id"] != DBNull.Value ? Convert.ToInt32(row["Id"]) : 0,
                         CarID = row["carID"] != DBNull.Value ? Convert.ToInt32(row["carID"]) : 0,
                         LocalItemId = row["LocalItemId"] != DBNull.Value ? Convert.ToInt32(row["LocalItemId"]) : (int?)null,
-                        ItemId = (int?)null,
+                        ItemId = null,
                         ExItemInspectionId = row["ExItemInspectionId"] != DBNull.Value ? Convert.ToInt32(row["ExItemInspectionId"]) : 0,
                         Observation = row["Observation"] != DBNull.Value ? row["Observation"].ToString() : string.Empty,
                         RecomendedActions = row["RecomendedActions"] != DBNull.Value ? row["RecomendedActions"].ToString() : string.Empty,
