@@ -497,8 +497,8 @@ namespace ExInspectionSurveyApp.Forms
             // then rejected.
             string exItemInspectionSyncId = this.GetExItemInspectionSyncId(CorrectiveAction.SyncId);
             string syncId = await GetSyncIdForWellIdAsync(CorrectiveAction.CarID, CorrectiveAction.Id);
-            string getObservationText = Observationtxt.Text;
-            string getRecommendActions = txtRecommendedActions.Text;
+            string observationText = Observationtxt.Text;
+            string recommendedActions = txtRecommendedActions.Text;
             if (cmboCorrectiveStatus.SelectedValue == null)
             {
                 AnimatedMessageBox.ShowAnimatedMessageBox("Observation, Recommendations and Status is mendatory!");
@@ -512,7 +512,7 @@ namespace ExInspectionSurveyApp.Forms
 
             // Both fields must be empty for the save to be rejected. One filled field is enough,
             // and whitespace counts as filled.
-            if (string.IsNullOrEmpty(getObservationText) && string.IsNullOrEmpty(getRecommendActions))
+            if (string.IsNullOrEmpty(observationText) && string.IsNullOrEmpty(recommendedActions))
             {
                 AnimatedMessageBox.ShowAnimatedMessageBox("Observation, Recommendations and Status is mendatory!");
                 return;
@@ -546,8 +546,8 @@ namespace ExInspectionSurveyApp.Forms
                         JobNo = Validations.ComboJobID,
                         ItemId = null,
                         ExItemInspectionId = CorrectiveAction.ExItemInspectionId,
-                        Observation = getObservationText,
-                        RecomendedActions = getRecommendActions,
+                        Observation = observationText,
+                        RecomendedActions = recommendedActions,
                         Status = selectedStatusId,
                         CriticalityId = (int)selectedCriticalityId,
                         Comments = "",
@@ -637,8 +637,8 @@ namespace ExInspectionSurveyApp.Forms
                                         command.Parameters.AddWithValue("@ItemID", CorrectiveAction.ItemId);
                                         command.Parameters.AddWithValue("@ExItemInspectionId", CorrectiveAction.ExItemInspectionId);
                                         command.Parameters.AddWithValue("@ExItemInspectionSyncId", exItemInspectionSyncId);
-                                        command.Parameters.AddWithValue("@Observation", getObservationText);
-                                        command.Parameters.AddWithValue("@RecomendedActions", getRecommendActions);
+                                        command.Parameters.AddWithValue("@Observation", observationText);
+                                        command.Parameters.AddWithValue("@RecomendedActions", recommendedActions);
                                         command.Parameters.AddWithValue("@Status", selectedStatusId);
                                         command.Parameters.AddWithValue("@CriticalityId", selectedCriticalityId);
                                         command.Parameters.AddWithValue("@Comments", "");
@@ -733,8 +733,8 @@ namespace ExInspectionSurveyApp.Forms
                                 command.Parameters.AddWithValue("@ItemID", CorrectiveAction.ItemId);
                                 command.Parameters.AddWithValue("@ExItemInspectionSyncId", exItemInspectionSyncId);
                                 command.Parameters.AddWithValue("@ExItemInspectionId", CorrectiveAction.ExItemInspectionId);
-                                command.Parameters.AddWithValue("@Observation", getObservationText);
-                                command.Parameters.AddWithValue("@RecomendedActions", getRecommendActions);
+                                command.Parameters.AddWithValue("@Observation", observationText);
+                                command.Parameters.AddWithValue("@RecomendedActions", recommendedActions);
                                 command.Parameters.AddWithValue("@Status", selectedStatusId);
                                 command.Parameters.AddWithValue("@CriticalityId", selectedCriticalityId);
                                 command.Parameters.AddWithValue("@Comments", "");
