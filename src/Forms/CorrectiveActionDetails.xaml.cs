@@ -599,11 +599,11 @@ namespace ExInspectionSurveyApp.Forms
                                     command.Parameters.AddWithValue("@Id", CorrectiveAction.Id);
 
                                     object result = command.ExecuteScalar();
-                                    int? existingCarId = result != null ? Convert.ToInt32(result) : (int?)null;
+                                    int? existingId = result != null ? Convert.ToInt32(result) : (int?)null;
 
                                     // The local row is only updated when it exists. Nothing is
                                     // inserted when it is missing, but images are still uploaded.
-                                    if (existingCarId != null)
+                                    if (existingId != null)
                                     {
                                         // Update the record using its Id
                                         command.CommandText = @"
@@ -701,9 +701,9 @@ namespace ExInspectionSurveyApp.Forms
                             command.Parameters.AddWithValue("@Id", CorrectiveAction.Id);
 
                             object result = command.ExecuteScalar();
-                            int? existingCarId = result != null ? Convert.ToInt32(result) : (int?)null;
+                            int? existingId = result != null ? Convert.ToInt32(result) : (int?)null;
 
-                            if (existingCarId != null)
+                            if (existingId != null)
                             {
                                 // Update the record using its Id
                                 command.CommandText = @"
