@@ -949,12 +949,12 @@ namespace ExInspectionSurveyApp.Forms
                     // before then reads the same maximum. These SyncIds are provisional and get
                     // replaced in UploadImagesAsyncForCorrective.
                     int newSyncId = await GetNextSyncIdAsyncCorrectivePicture();
-                    string imgByteArray = await ConvertImageToBase64(fileName);
+                    string imageBase64 = await ConvertImageToBase64(fileName);
                     // ConvertImageToBinary throws on a missing file. That exception is not caught
                     // in this async void method.
                     byte[] imageBinary = ConvertImageToBinary(fileName);
                     // base64img keeps only the last image converted.
-                    base64img = imgByteArray;
+                    base64img = imageBase64;
 
                     // car_pic_ID 0 marks the image as not yet on the server, which decides how it
                     // is deleted later.
@@ -965,7 +965,7 @@ namespace ExInspectionSurveyApp.Forms
                         PicturePath = fileName,
                         PictureName = System.IO.Path.GetFileName(fileName),
                         CarID = CorrectiveAction.CarID,
-                        ImageBase64 = imgByteArray, // Store converted Base64 image
+                        ImageBase64 = imageBase64, // Store converted Base64 image
                         CreatedOn = DateTime.Now,
                         ModifiedOn = DateTime.Now,
                         ThumbnailPath = "",
