@@ -1076,8 +1076,7 @@ namespace ExInspectionSurveyApp.Forms
                             {
                                 // Only the first entry of the response is used, since each request
                                 // carries exactly one picture.
-                                var well = responseObject[0];
-                                int entityId = well.EntityId;
+                                int entityId = responseObject[0].EntityId;
 
                                 // Insert into the local database
                                 using (SQLiteConnection connection = new SQLiteConnection(DataAccess.Connection.ConnectionString))
