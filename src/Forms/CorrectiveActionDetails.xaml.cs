@@ -542,7 +542,7 @@ namespace ExInspectionSurveyApp.Forms
                         // The server gets CarID 0 and identifies the record by SyncId, which comes
                         // from the local row looked up by CarID, or by Id when CarID is 0.
                         CarID = 0,
-                        SyncId = syncId.ToString(),
+                        SyncId = syncId,
                         JobNo = Validations.ComboJobID,
                         ItemId = null,
                         ExItemInspectionId = CorrectiveAction.ExItemInspectionId,
