@@ -1196,20 +1196,20 @@ namespace ExInspectionSurveyApp.Forms
             try
             {
                 // Load the new UserControl into the ContentControl
-                var inventoryItemInspections = new CorrectiveAction();
-                inventoryItemInspections.LoadData();
+                var correctiveActionView = new CorrectiveAction();
+                correctiveActionView.LoadData();
 
-                string countUploadedItems = "Select * from Corrective_Actions";
+                string selectQuery = "Select * from Corrective_Actions";
                 // The shown view is only swapped when this check returns 1 and a MainMenu window
                 // is open.
-                if (DataAccess.DataChecker(countUploadedItems) == 1)
+                if (DataAccess.DataChecker(selectQuery) == 1)
                 {
-                    DataTable dt = DataAccess.GetDataTable(countUploadedItems);
+                    DataTable dt = DataAccess.GetDataTable(selectQuery);
 
                     var mainWindow = Application.Current.Windows.OfType<MainMenu>().FirstOrDefault();
                     if (mainWindow != null)
                     {
-                        mainWindow.contentControl.Content = inventoryItemInspections;
+                        mainWindow.contentControl.Content = correctiveActionView;
                     }
                 }
             }
