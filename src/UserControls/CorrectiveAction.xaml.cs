@@ -112,9 +112,7 @@ namespace ExInspectionSurveyApp.UserControls
                     inspectorNames.Add(inspectorName);
                 }
 
-                string concatenatedInspectorNames = string.Join(", ", inspectorNames);
-
-                return concatenatedInspectorNames;
+                return string.Join(", ", inspectorNames);
             }
             catch (Exception ex)
             {
@@ -125,9 +123,7 @@ namespace ExInspectionSurveyApp.UserControls
 
         public void LoadData()
         {
-            var correctiveActionsWithDetails = GetCorrectiveActionsWithDetails();
-
-            CorrectiveActionsdataGrid.ItemsSource = correctiveActionsWithDetails;
+            CorrectiveActionsdataGrid.ItemsSource = GetCorrectiveActionsWithDetails();
         }
 
         /// <summary>
