@@ -79,7 +79,7 @@ namespace ExInspectionSurveyApp.Forms
             //Getting Gas Group Id from Control
             var exGasGroup = cbGasGroup.SelectedItem != null ? cbGasGroup.SelectedItem as ExGasClassResponse.ExGasGroupList : null;
             int? exGasGroupId = exGasGroup?.ExGasGroupId; // Safe access
-            string GasGroupsyncID = exGasGroup?.SyncId?.ToString() ?? selectedRow.ExGasGroupSyncId;
+            string gasGroupSyncId = exGasGroup?.SyncId?.ToString() ?? selectedRow.ExGasGroupSyncId;
 
 
             //Getting Zone Values from Control
@@ -95,9 +95,9 @@ namespace ExInspectionSurveyApp.Forms
             string locationSyncId = LocationId?.syncId?.ToString() ?? selectedRow.ExLocationSyncId;
 
             //Getting Exzone Group class from Control
-            var exgroupcClass = cbExGroupClass.SelectedItem != null ? cbExGroupClass.SelectedItem as ExGroupClassResponse.GroupClassList : null;
-            int? groupClassId = exgroupcClass?.ExGroupClassId; // Safe access
-            string groupClassSyncId = exgroupcClass?.SyncId?.ToString() ?? selectedRow.ExGroupClassSyncId;
+            var exGroupClass = cbExGroupClass.SelectedItem != null ? cbExGroupClass.SelectedItem as ExGroupClassResponse.GroupClassList : null;
+            int? groupClassId = exGroupClass?.ExGroupClassId; // Safe access
+            string groupClassSyncId = exGroupClass?.SyncId?.ToString() ?? selectedRow.ExGroupClassSyncId;
 
 
             //Getting Catagory Number Values from Control
@@ -116,15 +116,15 @@ namespace ExInspectionSurveyApp.Forms
             string certificationNumber = txtCertificationNumber.Text;
 
             //Getting Certifying Authority Values from Control
-            var certiyingAuthority = cbCertifyingAuthority.SelectedItem != null ? cbCertifyingAuthority.SelectedItem as ExCertifyingAuthorityResponse.ExCertificationAuthorityList : null;
-            int? certId = certiyingAuthority?.ExCertAuthorityId; // Safe access
-            string certSyncId = certiyingAuthority?.SyncId?.ToString() ?? selectedRow.ExCertSyncId;
+            var certifyingAuthority = cbCertifyingAuthority.SelectedItem != null ? cbCertifyingAuthority.SelectedItem as ExCertifyingAuthorityResponse.ExCertificationAuthorityList : null;
+            int? certId = certifyingAuthority?.ExCertAuthorityId; // Safe access
+            string certSyncId = certifyingAuthority?.SyncId?.ToString() ?? selectedRow.ExCertSyncId;
 
 
             //Getting Inspection Type Values from Control
-            var inspectype = cbInspectType.SelectedItem != null ? cbInspectType.SelectedItem as ExInspectTypeResponse.ExInspectTypeList : null;
-            int? inspectTypeID = inspectype?.ExInspectTypeId; // Safe access
-            string inspectTypeSyncID = inspectype?.SyncId?.ToString() ?? selectedRow.ExInspectTypeSyncId;
+            var inspectType = cbInspectType.SelectedItem != null ? cbInspectType.SelectedItem as ExInspectTypeResponse.ExInspectTypeList : null;
+            int? inspectTypeID = inspectType?.ExInspectTypeId; // Safe access
+            string inspectTypeSyncID = inspectType?.SyncId?.ToString() ?? selectedRow.ExInspectTypeSyncId;
 
             //Getting IPName Values from Control
             var ipName = cbIPName.SelectedItem != null ? cbIPName.SelectedItem as ExIPNameResponse.IPNameList : null;
@@ -138,7 +138,7 @@ namespace ExInspectionSurveyApp.Forms
             DateTime? remedialDate = dpRemedialInspectionDate.SelectedDate;
 
             //Getting inspector Values from Control
-            var inspectiors = cbInspectors.SelectedValue;
+            var inspector = cbInspectors.SelectedValue;
 
             //Getting Condition Values from Control
             var exCondition = cbCondition.SelectedItem != null ? cbCondition.SelectedItem as ExPassFailResponse.ExPassFailList : null;
@@ -261,7 +261,7 @@ namespace ExInspectionSurveyApp.Forms
                             command.Parameters.AddWithValue("@ExTypeId", exTypeId.HasValue ? Convert.ToInt32(exTypeId) : (object)selectedRow.ExTypeId);
                             command.Parameters.AddWithValue("@ExTypeSyncId", (object)exTypeSyncId ?? DBNull.Value);
                             command.Parameters.AddWithValue("@ExGasGroupId", exGasGroupId.HasValue ? Convert.ToInt32(exGasGroupId) : (object)selectedRow.ExGasGroupId);
-                            command.Parameters.AddWithValue("@ExGasGroupSyncId", (object)GasGroupsyncID ?? DBNull.Value);
+                            command.Parameters.AddWithValue("@ExGasGroupSyncId", (object)gasGroupSyncId ?? DBNull.Value);
                             command.Parameters.AddWithValue("@ExCatNumberId", CatNumberId.HasValue ? Convert.ToInt32(CatNumberId) : (object)selectedRow.ExCatNumberId);
                             command.Parameters.AddWithValue("@ExCatNumberSyncId", (object)CatNumberSyncId ?? DBNull.Value);
                             command.Parameters.AddWithValue("@ExTRatingId", tRatingId.HasValue ? Convert.ToInt32(tRatingId) : (object)selectedRow.ExTRatingId);
@@ -279,7 +279,7 @@ namespace ExInspectionSurveyApp.Forms
                             command.Parameters.AddWithValue("@RemedialInspectionDate", remedialDate ?? (object)DBNull.Value);
                             // A non-null SelectedValue must convert to an integer. Otherwise
                             // Convert.ToInt32 throws, and the catch below reports it.
-                            command.Parameters.AddWithValue("@InspectorId", inspectiors != null ? Convert.ToInt32(inspectiors) : (object)selectedRow.InspectorId);
+                            command.Parameters.AddWithValue("@InspectorId", inspector != null ? Convert.ToInt32(inspector) : (object)selectedRow.InspectorId);
                             command.Parameters.AddWithValue("@ExPassFailId", exPassFailId.HasValue ? Convert.ToInt32(exPassFailId) : (object)selectedRow.ExPassFailId);
                             command.Parameters.AddWithValue("@ExPassFailSyncId", (object)exPassFailSyncId ?? DBNull.Value);
                             // A new row always starts as NOT SYNCED, which marks it for the later
@@ -389,7 +389,7 @@ WHERE
                             command.Parameters.AddWithValue("@ExTypeId", exTypeId.HasValue ? Convert.ToInt32(exTypeId) : (object)selectedRow.ExTypeId);
                             command.Parameters.AddWithValue("@ExTypeSyncId", exTypeSyncId);
                             command.Parameters.AddWithValue("@ExGasGroupId", exGasGroupId.HasValue ? Convert.ToInt32(exGasGroupId) : (object)selectedRow.ExGasGroupId);
-                            command.Parameters.AddWithValue("@ExGasGroupSyncId", GasGroupsyncID);
+                            command.Parameters.AddWithValue("@ExGasGroupSyncId", gasGroupSyncId);
                             command.Parameters.AddWithValue("@ExCatNumberId", CatNumberId.HasValue ? Convert.ToInt32(CatNumberId) : (object)selectedRow.ExCatNumberId);
                             command.Parameters.AddWithValue("@ExCatNumberSyncId", CatNumberSyncId);
                             command.Parameters.AddWithValue("@ExTRatingId", tRatingId.HasValue ? Convert.ToInt32(tRatingId) : (object)selectedRow.ExTRatingId);
@@ -405,7 +405,7 @@ WHERE
                             // through an update.
                             command.Parameters.AddWithValue("@InitialInspectionDate", initialInspectionDate.HasValue ? initialInspectionDate : (object)selectedRow.InitialInspectionDate);
                             command.Parameters.AddWithValue("@RemedialInspectionDate", remedialDate.HasValue ? remedialDate : (object)selectedRow.RemedialInspectionDate);
-                            command.Parameters.AddWithValue("@InspectorId", inspectiors != null ? Convert.ToInt32(inspectiors) : (object)selectedRow.InspectorId);
+                            command.Parameters.AddWithValue("@InspectorId", inspector != null ? Convert.ToInt32(inspector) : (object)selectedRow.InspectorId);
                             command.Parameters.AddWithValue("@ExPassFailId", exPassFailId.HasValue ? Convert.ToInt32(exPassFailId) : (object)selectedRow.ExPassFailId);
                             command.Parameters.AddWithValue("@ExPassFailSyncId", exPassFailSyncId);
                             command.Parameters.AddWithValue("@SyncStatus", "NOT SYNCED");
@@ -525,7 +525,7 @@ WHERE
                         command.Parameters.AddWithValue("@ExTypeId", exTypeId.HasValue ? Convert.ToInt32(exTypeId) : (object)selectedRow.ExTypeId);
                         command.Parameters.AddWithValue("@ExTypeSyncId", exTypeSyncId);
                         command.Parameters.AddWithValue("@ExGasGroupId", exGasGroupId.HasValue ? Convert.ToInt32(exGasGroupId) : (object)selectedRow.ExGasGroupId);
-                        command.Parameters.AddWithValue("@ExGasGroupSyncId", GasGroupsyncID);
+                        command.Parameters.AddWithValue("@ExGasGroupSyncId", gasGroupSyncId);
                         command.Parameters.AddWithValue("@ExCatNumberId", CatNumberId.HasValue ? Convert.ToInt32(CatNumberId) : (object)selectedRow.ExCatNumberId);
                         command.Parameters.AddWithValue("@ExCatNumberSyncId", CatNumberSyncId);
                         command.Parameters.AddWithValue("@ExTRatingId", tRatingId.HasValue ? Convert.ToInt32(tRatingId) : (object)selectedRow.ExTRatingId);
@@ -541,7 +541,7 @@ WHERE
                         command.Parameters.AddWithValue("@ExIPNameSyncId", IPNameSyncId);
                         command.Parameters.AddWithValue("@InitialInspectionDate", initialInspectionDate.HasValue ? initialInspectionDate : (object)selectedRow.InitialInspectionDate);
                         command.Parameters.AddWithValue("@RemedialInspectionDate", remedialDate.HasValue ? remedialDate : (object)selectedRow.RemedialInspectionDate);
-                        command.Parameters.AddWithValue("@InspectorId", inspectiors != null ? Convert.ToInt32(inspectiors) : (object)selectedRow.InspectorId);
+                        command.Parameters.AddWithValue("@InspectorId", inspector != null ? Convert.ToInt32(inspector) : (object)selectedRow.InspectorId);
                         command.Parameters.AddWithValue("@ExPassFailId", exPassFailId.HasValue ? Convert.ToInt32(exPassFailId) : (object)selectedRow.ExPassFailId);
                         command.Parameters.AddWithValue("@ExPassFailSyncId", exPassFailSyncId);
 

@@ -70,7 +70,7 @@ namespace ExInspectionSurveyApp.Forms
             // ExGasGroupId
             var exGasGroup = cbGasGroup.SelectedItem as ExGasClassResponse.ExGasGroupList;
             int? exGasGroupId = exGasGroup?.ExGasGroupId;
-            string GasGroupsyncID = exGasGroup?.SyncId?.ToString() ?? selectedRow.ExGasGroupSyncId;
+            string gasGroupSyncId = exGasGroup?.SyncId?.ToString() ?? selectedRow.ExGasGroupSyncId;
 
             // ExZone
             var selectedZoneID = exZones?.SelectedItem as ZonesResponse.ExInspectionZoneList;
@@ -85,9 +85,9 @@ namespace ExInspectionSurveyApp.Forms
             string locationSyncId = LocationId?.syncId?.ToString() ?? selectedRow.ExLocationSyncId; //This will be the location sync id as a string
 
             // Gropup Class ID
-            var exgroupcClass = cbExGroupClass.SelectedItem as ExGroupClassResponse.GroupClassList;
-            int? groupClassId = exgroupcClass?.ExGroupClassId;
-            string groupClassSyncId = exgroupcClass?.SyncId?.ToString() ?? selectedRow.ExGroupClassSyncId;
+            var exGroupClass = cbExGroupClass.SelectedItem as ExGroupClassResponse.GroupClassList;
+            int? groupClassId = exGroupClass?.ExGroupClassId;
+            string groupClassSyncId = exGroupClass?.SyncId?.ToString() ?? selectedRow.ExGroupClassSyncId;
 
             // Category Number ID
             var catNumber = cbCatNumber.SelectedItem as ExCatNumberResponse.ExCatNumberList;
@@ -103,16 +103,16 @@ namespace ExInspectionSurveyApp.Forms
             var certificationNumber = txtCertificationNumber.Text;
 
             // Certifying Authority ID
-            var certiyingAuthority = cbCertifyingAuthority.SelectedItem as ExCertifyingAuthorityResponse.ExCertificationAuthorityList;
+            var certifyingAuthority = cbCertifyingAuthority.SelectedItem as ExCertifyingAuthorityResponse.ExCertificationAuthorityList;
             // A null certifying authority keeps the stored ExCertAuthorityId. The certification
             // number is read from its text box and follows the empty-text rule.
-            int? certId = certiyingAuthority?.ExCertAuthorityId;
-            string certSyncId = certiyingAuthority?.SyncId?.ToString() ?? selectedRow.ExCertSyncId;
+            int? certId = certifyingAuthority?.ExCertAuthorityId;
+            string certSyncId = certifyingAuthority?.SyncId?.ToString() ?? selectedRow.ExCertSyncId;
 
             // Inspection TYpe ID
-            var inspectype = cbInspectType.SelectedItem as ExInspectTypeResponse.ExInspectTypeList;
-            int? inspectTypeID = inspectype?.ExInspectTypeId;
-            string inspectTypeSyncID = inspectype?.SyncId?.ToString() ?? selectedRow.ExInspectTypeSyncId;
+            var inspectType = cbInspectType.SelectedItem as ExInspectTypeResponse.ExInspectTypeList;
+            int? inspectTypeID = inspectType?.ExInspectTypeId;
+            string inspectTypeSyncID = inspectType?.SyncId?.ToString() ?? selectedRow.ExInspectTypeSyncId;
 
             // IPName ID
             var ipName = cbIPName.SelectedItem as ExIPNameResponse.IPNameList;
@@ -126,7 +126,7 @@ namespace ExInspectionSurveyApp.Forms
             DateTime? remedialDate = dpRemedialInspectionDate.SelectedDate;
 
             // InspectorID
-            var inspectiors = cbInspectors.SelectedValue;
+            var inspector = cbInspectors.SelectedValue;
 
             // Pass Fail Condition
             var exCondition = cbCondition.SelectedItem as ExPassFailResponse.ExPassFailList;
@@ -264,7 +264,7 @@ WHERE
                                 command.Parameters.AddWithValue("@ExTypeId", exTypeId != null ? Convert.ToInt32(exTypeId) : selectedRow.ExTypeId);
                                 command.Parameters.AddWithValue("@ExTypeSyncId", exTypeSyncId);
                                 command.Parameters.AddWithValue("@ExGasGroupId", exGasGroupId != null ? Convert.ToInt32(exGasGroupId) : selectedRow.ExGasGroupId);
-                                command.Parameters.AddWithValue("@ExGasGroupSyncId", GasGroupsyncID);
+                                command.Parameters.AddWithValue("@ExGasGroupSyncId", gasGroupSyncId);
                                 command.Parameters.AddWithValue("@ExCatNumberId", CatNumberId != null ? Convert.ToInt32(CatNumberId) : selectedRow.ExCatNumberId);
                                 command.Parameters.AddWithValue("@ExCatNumberSyncId", CatNumberSyncId);
                                 command.Parameters.AddWithValue("@ExTRatingId", tRatingId != null ? Convert.ToInt32(tRatingId) : selectedRow.ExTRatingId);
@@ -280,7 +280,7 @@ WHERE
                                 command.Parameters.AddWithValue("@RemedialInspectionDate", remedialDate != null ? remedialDate : selectedRow.RemedialInspectionDate);
                                 // Convert.ToInt32 throws if SelectedValue is not numeric. A null
                                 // selection keeps the stored InspectorId.
-                                command.Parameters.AddWithValue("@InspectorId", inspectiors != null ? Convert.ToInt32(inspectiors) : selectedRow.InspectorId);
+                                command.Parameters.AddWithValue("@InspectorId", inspector != null ? Convert.ToInt32(inspector) : selectedRow.InspectorId);
                                 command.Parameters.AddWithValue("@ExPassFailId", exPassFailId != null ? Convert.ToInt32(exPassFailId) : selectedRow.ExPassFailId);
                                 command.Parameters.AddWithValue("@ExPassFailSyncId", exPassFailSyncId);
                                 // Every save resets the status to NOT SYNCED, including rows that
@@ -410,7 +410,7 @@ WHERE
                         command.Parameters.AddWithValue("@ExTypeId", exTypeId != null ? Convert.ToInt32(exTypeId) : selectedRow.ExTypeId);
                         command.Parameters.AddWithValue("@ExTypeSyncId", exTypeSyncId);
                         command.Parameters.AddWithValue("@ExGasGroupId", exGasGroupId != null ? Convert.ToInt32(exGasGroupId) : selectedRow.ExGasGroupId);
-                        command.Parameters.AddWithValue("@ExGasGroupSyncId", GasGroupsyncID);
+                        command.Parameters.AddWithValue("@ExGasGroupSyncId", gasGroupSyncId);
                         command.Parameters.AddWithValue("@ExCatNumberId", CatNumberId != null ? Convert.ToInt32(CatNumberId) : selectedRow.ExCatNumberId);
                         command.Parameters.AddWithValue("@ExCatNumberSyncId", CatNumberSyncId);
                         command.Parameters.AddWithValue("@ExTRatingId", tRatingId != null ? Convert.ToInt32(tRatingId) : selectedRow.ExTRatingId);
@@ -424,7 +424,7 @@ WHERE
                         command.Parameters.AddWithValue("@ExIPNameSyncId", IPNameSyncId);
                         command.Parameters.AddWithValue("@InitialInspectionDate", initialInspectionDate != null ? initialInspectionDate : selectedRow.InitialInspectionDate);
                         command.Parameters.AddWithValue("@RemedialInspectionDate", remedialDate != null ? remedialDate : selectedRow.RemedialInspectionDate);
-                        command.Parameters.AddWithValue("@InspectorId", inspectiors != null ? Convert.ToInt32(inspectiors) : selectedRow.InspectorId);
+                        command.Parameters.AddWithValue("@InspectorId", inspector != null ? Convert.ToInt32(inspector) : selectedRow.InspectorId);
                         command.Parameters.AddWithValue("@ExPassFailId", exPassFailId != null ? Convert.ToInt32(exPassFailId) : selectedRow.ExPassFailId);
                         command.Parameters.AddWithValue("@ExPassFailSyncId", exPassFailSyncId);
                         command.Parameters.AddWithValue("@SyncStatus", "NOT SYNCED");

@@ -79,7 +79,7 @@ namespace ExInspectionSurveyApp.Forms
 
             ExGasGroupList exGasGroup = cbGasGroup.SelectedItem as ExGasGroupList;
             int? exGasGroupId = exGasGroup?.ExGasGroupId;
-            string GasGroupsyncID = exGasGroup?.SyncId?.ToString() ?? selectedRow.ExGasGroupSyncId;
+            string gasGroupSyncId = exGasGroup?.SyncId?.ToString() ?? selectedRow.ExGasGroupSyncId;
 
             ExInspectionZoneList selectedZoneID = exZones?.SelectedItem as ExInspectionZoneList;
             int? exZoneId = selectedZoneID?.ZoneID;
@@ -88,9 +88,9 @@ namespace ExInspectionSurveyApp.Forms
             LocationList LocationId = CombLocations.SelectedItem as LocationList;
             int? locationID = LocationId?.id;
             string locationSyncId = LocationId?.syncId?.ToString() ?? selectedRow.ExLocationSyncId;
-            GroupClassList exgroupcClass = cbExGroupClass.SelectedItem as GroupClassList;
-            int? groupClassId = exgroupcClass?.ExGroupClassId;
-            string groupClassSyncId = exgroupcClass?.SyncId?.ToString() ?? selectedRow.ExGroupClassSyncId;
+            GroupClassList exGroupClass = cbExGroupClass.SelectedItem as GroupClassList;
+            int? groupClassId = exGroupClass?.ExGroupClassId;
+            string groupClassSyncId = exGroupClass?.SyncId?.ToString() ?? selectedRow.ExGroupClassSyncId;
 
             ExCatNumberList catNumber = cbCatNumber.SelectedItem as ExCatNumberList;
             int? CatNumberId = catNumber?.ExCatNumberId;
@@ -103,14 +103,14 @@ namespace ExInspectionSurveyApp.Forms
 
             string certificationNumber = txtCertificationNumber.Text;
 
-            ExCertificationAuthorityList certiyingAuthority = cbCertifyingAuthority.SelectedItem as ExCertificationAuthorityList;
-            int? certId = certiyingAuthority?.ExCertAuthorityId;
-            string certSyncId = certiyingAuthority?.SyncId?.ToString() ?? selectedRow.ExCertSyncId;
+            ExCertificationAuthorityList certifyingAuthority = cbCertifyingAuthority.SelectedItem as ExCertificationAuthorityList;
+            int? certId = certifyingAuthority?.ExCertAuthorityId;
+            string certSyncId = certifyingAuthority?.SyncId?.ToString() ?? selectedRow.ExCertSyncId;
 
 
-            ExInspectTypeList inspectype = cbInspectType.SelectedItem as ExInspectTypeList;
-            int? inspectTypeID = inspectype?.ExInspectTypeId;
-            string inspectTypeSyncID = inspectype?.SyncId?.ToString() ?? selectedRow.ExInspectTypeSyncId;
+            ExInspectTypeList inspectType = cbInspectType.SelectedItem as ExInspectTypeList;
+            int? inspectTypeID = inspectType?.ExInspectTypeId;
+            string inspectTypeSyncID = inspectType?.SyncId?.ToString() ?? selectedRow.ExInspectTypeSyncId;
 
             IPNameList ipName = cbIPName.SelectedItem as IPNameList;
             int? IPNameId = ipName?.ExIPNameId;
@@ -120,7 +120,7 @@ namespace ExInspectionSurveyApp.Forms
             DateTime? remedialDate = dpRemedialInspectionDate.SelectedDate;
             // SelectedValue is an object; it is converted with Convert.ToInt32 when the payload is
             // built, and a null selection falls back to selectedRow.InspectorId.
-            var inspectiors = cbInspectors.SelectedValue;
+            var inspector = cbInspectors.SelectedValue;
             ExPassFailList exCondition = cbCondition.SelectedItem as ExPassFailList;
             int? exPassFailId = exCondition?.ExPassFailId;
             string exPassFailSyncId = exCondition?.SyncId?.ToString() ?? selectedRow.ExPassFailSyncId;
@@ -187,7 +187,7 @@ namespace ExInspectionSurveyApp.Forms
                                     ExIPNameId = IPNameId.HasValue ? Convert.ToInt32(IPNameId.Value) : selectedRow.ExIPNameId,
                                     InitialInspectionDate = initialInspectionDate.HasValue ? initialInspectionDate : selectedRow.InitialInspectionDate,
                                     RemedialInspectionDate = remedialDate.HasValue ? remedialDate : selectedRow.RemedialInspectionDate,
-                                    InspectorId = inspectiors != null ? Convert.ToInt32(inspectiors) : selectedRow.InspectorId,
+                                    InspectorId = inspector != null ? Convert.ToInt32(inspector) : selectedRow.InspectorId,
                                     ExPassFailId = exPassFailId.HasValue ? Convert.ToInt32(exPassFailId.Value) : selectedRow.ExPassFailId
                                 }
                             }
@@ -309,7 +309,7 @@ WHERE
                                     command.Parameters.AddWithValue("@ExTypeId", exTypeId.HasValue ? Convert.ToInt32(exTypeId.Value) : selectedRow.ExTypeId);
                                     command.Parameters.AddWithValue("@ExTypeSyncId", exTypeSyncId ?? (object)DBNull.Value);
                                     command.Parameters.AddWithValue("@ExGasGroupId", exGasGroupId.HasValue ? Convert.ToInt32(exGasGroupId.Value) : selectedRow.ExGasGroupId);
-                                    command.Parameters.AddWithValue("@ExGasGroupSyncId", GasGroupsyncID ?? (object)DBNull.Value);
+                                    command.Parameters.AddWithValue("@ExGasGroupSyncId", gasGroupSyncId ?? (object)DBNull.Value);
                                     command.Parameters.AddWithValue("@ExCatNumberId", CatNumberId.HasValue ? Convert.ToInt32(CatNumberId.Value) : selectedRow.ExCatNumberId);
                                     command.Parameters.AddWithValue("@ExCatNumberSyncId", CatNumberSyncId ?? (object)DBNull.Value);
                                     command.Parameters.AddWithValue("@ExTRatingId", tRatingId.HasValue ? Convert.ToInt32(tRatingId.Value) : selectedRow.ExTRatingId);
@@ -323,7 +323,7 @@ WHERE
                                     command.Parameters.AddWithValue("@ExIPNameSyncId", IPNameSyncId ?? (object)DBNull.Value);
                                     command.Parameters.AddWithValue("@InitialInspectionDate", initialInspectionDate.HasValue ? initialInspectionDate : selectedRow.InitialInspectionDate);
                                     command.Parameters.AddWithValue("@RemedialInspectionDate", remedialDate.HasValue ? remedialDate : selectedRow.RemedialInspectionDate);
-                                    command.Parameters.AddWithValue("@InspectorId", inspectiors != null ? Convert.ToInt32(inspectiors) : selectedRow.InspectorId);
+                                    command.Parameters.AddWithValue("@InspectorId", inspector != null ? Convert.ToInt32(inspector) : selectedRow.InspectorId);
                                     command.Parameters.AddWithValue("@ExPassFailId", exPassFailId.HasValue ? Convert.ToInt32(exPassFailId.Value) : selectedRow.ExPassFailId);
                                     command.Parameters.AddWithValue("@ExPassFailSyncId", exPassFailSyncId ?? (object)DBNull.Value);
                                     // A row without a server id stays NOT SYNCED, so that Sync
@@ -412,7 +412,7 @@ WHERE
                                     ExIPNameId = IPNameId.HasValue ? Convert.ToInt32(IPNameId.Value) : selectedRow.ExIPNameId,
                                     InitialInspectionDate = initialInspectionDate.HasValue ? initialInspectionDate : selectedRow.InitialInspectionDate,
                                     RemedialInspectionDate = remedialDate.HasValue ? remedialDate : selectedRow.RemedialInspectionDate,
-                                    InspectorId = inspectiors != null ? Convert.ToInt32(inspectiors) : selectedRow.InspectorId,
+                                    InspectorId = inspector != null ? Convert.ToInt32(inspector) : selectedRow.InspectorId,
                                     ExPassFailId = exPassFailId.HasValue ? Convert.ToInt32(exPassFailId.Value) : selectedRow.ExPassFailId
                                 }
                             }
@@ -502,7 +502,7 @@ WHERE
                                     command.Parameters.AddWithValue("@ExTypeId", exTypeId.HasValue ? Convert.ToInt32(exTypeId.Value) : selectedRow.ExTypeId);
                                     command.Parameters.AddWithValue("@ExTypeSyncId", exTypeSyncId ?? (object)DBNull.Value);
                                     command.Parameters.AddWithValue("@ExGasGroupId", exGasGroupId.HasValue ? Convert.ToInt32(exGasGroupId.Value) : selectedRow.ExGasGroupId);
-                                    command.Parameters.AddWithValue("@ExGasGroupSyncId", GasGroupsyncID ?? (object)DBNull.Value);
+                                    command.Parameters.AddWithValue("@ExGasGroupSyncId", gasGroupSyncId ?? (object)DBNull.Value);
                                     command.Parameters.AddWithValue("@ExCatNumberId", CatNumberId.HasValue ? Convert.ToInt32(CatNumberId.Value) : selectedRow.ExCatNumberId);
                                     command.Parameters.AddWithValue("@ExCatNumberSyncId", CatNumberSyncId ?? (object)DBNull.Value);
                                     command.Parameters.AddWithValue("@ExTRatingId", tRatingId.HasValue ? Convert.ToInt32(tRatingId.Value) : selectedRow.ExTRatingId);
@@ -518,7 +518,7 @@ WHERE
                                     // share no type. An unset picker stores NULL in the new row.
                                     command.Parameters.AddWithValue("@InitialInspectionDate", (object)initialInspectionDate ?? DBNull.Value);
                                     command.Parameters.AddWithValue("@RemedialInspectionDate", (object)remedialDate ?? DBNull.Value);
-                                    command.Parameters.AddWithValue("@InspectorId", inspectiors != null ? Convert.ToInt32(inspectiors) : selectedRow.InspectorId);
+                                    command.Parameters.AddWithValue("@InspectorId", inspector != null ? Convert.ToInt32(inspector) : selectedRow.InspectorId);
                                     command.Parameters.AddWithValue("@ExPassFailId", exPassFailId.HasValue ? Convert.ToInt32(exPassFailId.Value) : selectedRow.ExPassFailId);
                                     command.Parameters.AddWithValue("@ExPassFailSyncId", exPassFailSyncId ?? (object)DBNull.Value);
                                     command.Parameters.AddWithValue("@SyncStatus", "SYNCED");

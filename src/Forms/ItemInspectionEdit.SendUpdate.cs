@@ -85,7 +85,7 @@ namespace ExInspectionSurveyApp.Forms
 
             var exGasGroup = cbGasGroup.SelectedItem as ExGasClassResponse.ExGasGroupList;
             int? exGasGroupId = exGasGroup?.ExGasGroupId;
-            string GasGroupsyncID = exGasGroup?.SyncId?.ToString() ?? selectedRow.ExGasGroupSyncId;
+            string gasGroupSyncId = exGasGroup?.SyncId?.ToString() ?? selectedRow.ExGasGroupSyncId;
 
 
             // exZones is read with ?., so a null control behaves like no zone chosen and the
@@ -99,9 +99,9 @@ namespace ExInspectionSurveyApp.Forms
             int? locationID = LocationId?.id;
             string locationSyncId = LocationId?.syncId?.ToString() ?? selectedRow.ExLocationSyncId;
 
-            var exgroupcClass = cbExGroupClass.SelectedItem as ExGroupClassResponse.GroupClassList;
-            int? groupClassId = exgroupcClass?.ExGroupClassId;
-            string groupClassSyncId = exgroupcClass?.SyncId?.ToString() ?? selectedRow.ExGroupClassSyncId;
+            var exGroupClass = cbExGroupClass.SelectedItem as ExGroupClassResponse.GroupClassList;
+            int? groupClassId = exGroupClass?.ExGroupClassId;
+            string groupClassSyncId = exGroupClass?.SyncId?.ToString() ?? selectedRow.ExGroupClassSyncId;
 
 
             var catNumber = cbCatNumber.SelectedItem as ExCatNumberResponse.ExCatNumberList;
@@ -116,13 +116,13 @@ namespace ExInspectionSurveyApp.Forms
             // An empty certification number falls back to the stored one in both the payload and
             // the local update, as the other text fields do in the edit branch.
             string certificationNumber = txtCertificationNumber.Text;
-            var certiyingAuthority = cbCertifyingAuthority.SelectedItem as ExCertifyingAuthorityResponse.ExCertificationAuthorityList;
-            int? certId = certiyingAuthority?.ExCertAuthorityId;
-            string certSyncId = certiyingAuthority?.SyncId?.ToString() ?? selectedRow.ExCertSyncId;
+            var certifyingAuthority = cbCertifyingAuthority.SelectedItem as ExCertifyingAuthorityResponse.ExCertificationAuthorityList;
+            int? certId = certifyingAuthority?.ExCertAuthorityId;
+            string certSyncId = certifyingAuthority?.SyncId?.ToString() ?? selectedRow.ExCertSyncId;
 
-            var inspectype = cbInspectType.SelectedItem as ExInspectTypeResponse.ExInspectTypeList;
-            int? inspectTypeID = inspectype?.ExInspectTypeId;
-            string inspectTypeSyncID = inspectype?.SyncId?.ToString() ?? selectedRow.ExInspectTypeSyncId;
+            var inspectType = cbInspectType.SelectedItem as ExInspectTypeResponse.ExInspectTypeList;
+            int? inspectTypeID = inspectType?.ExInspectTypeId;
+            string inspectTypeSyncID = inspectType?.SyncId?.ToString() ?? selectedRow.ExInspectTypeSyncId;
 
             var ipName = cbIPName.SelectedItem as ExIPNameResponse.IPNameList;
             int? IPNameId = ipName?.ExIPNameId;
@@ -139,7 +139,7 @@ namespace ExInspectionSurveyApp.Forms
             // list's value must convert to an int. Otherwise the conversion throws into the catch
             // below and nothing is saved. The check below rejects null, so the InspectorId
             // fallback to the stored record is never taken.
-            var inspectiors = cbInspectors.SelectedValue;
+            var inspector = cbInspectors.SelectedValue;
 
             var exCondition = cbCondition.SelectedItem as ExPassFailResponse.ExPassFailList;
             int? exPassFailId = exCondition?.ExPassFailId;
@@ -157,7 +157,7 @@ namespace ExInspectionSurveyApp.Forms
 
 
             // Validation: Check if required fields are selected
-            if (inspectiors == null || exCondition == null)
+            if (inspector == null || exCondition == null)
             {
 
                 // Returns before any network or database work, so an invalid form changes nothing
@@ -223,7 +223,7 @@ namespace ExInspectionSurveyApp.Forms
         ExIPNameId = IPNameId.HasValue ? Convert.ToInt32(IPNameId) : selectedRow.ExIPNameId,
         InitialInspectionDate = initialInspectionDate.HasValue ? initialInspectionDate : selectedRow.InitialInspectionDate,
         RemedialInspectionDate = remedialDate.HasValue ? remedialDate : selectedRow.RemedialInspectionDate,
-        InspectorId = inspectiors != null ? Convert.ToInt32(inspectiors) : selectedRow.InspectorId,
+        InspectorId = inspector != null ? Convert.ToInt32(inspector) : selectedRow.InspectorId,
         ExPassFailId = exPassFailId.HasValue ? Convert.ToInt32(exPassFailId) : selectedRow.ExPassFailId
     }
 }
@@ -360,7 +360,7 @@ WHERE
                                     command.Parameters.AddWithValue("@ExTypeId", exTypeId.HasValue ? Convert.ToInt32(exTypeId) : selectedRow.ExTypeId);
                                     command.Parameters.AddWithValue("@ExTypeSyncId", exTypeSyncId);
                                     command.Parameters.AddWithValue("@ExGasGroupId", exGasGroupId.HasValue ? Convert.ToInt32(exGasGroupId) : selectedRow.ExGasGroupId);
-                                    command.Parameters.AddWithValue("@ExGasGroupSyncId", GasGroupsyncID);
+                                    command.Parameters.AddWithValue("@ExGasGroupSyncId", gasGroupSyncId);
                                     command.Parameters.AddWithValue("@ExCatNumberId", CatNumberId.HasValue ? Convert.ToInt32(CatNumberId) : selectedRow.ExCatNumberId);
                                     command.Parameters.AddWithValue("@ExCatNumberSyncId", CatNumberSyncId);
                                     command.Parameters.AddWithValue("@ExTRatingId", tRatingId.HasValue ? Convert.ToInt32(tRatingId) : selectedRow.ExTRatingId);
@@ -374,7 +374,7 @@ WHERE
                                     command.Parameters.AddWithValue("@ExIPNameSyncId", IPNameSyncId);
                                     command.Parameters.AddWithValue("@InitialInspectionDate", initialInspectionDate.HasValue ? initialInspectionDate : selectedRow.InitialInspectionDate);
                                     command.Parameters.AddWithValue("@RemedialInspectionDate", remedialDate.HasValue ? remedialDate : selectedRow.RemedialInspectionDate);
-                                    command.Parameters.AddWithValue("@InspectorId", inspectiors != null ? Convert.ToInt32(inspectiors) : selectedRow.InspectorId);
+                                    command.Parameters.AddWithValue("@InspectorId", inspector != null ? Convert.ToInt32(inspector) : selectedRow.InspectorId);
                                     command.Parameters.AddWithValue("@ExPassFailId", exPassFailId.HasValue ? Convert.ToInt32(exPassFailId) : selectedRow.ExPassFailId);
                                     command.Parameters.AddWithValue("@ExPassFailSyncId", exPassFailSyncId);
                                     // This is the only place in the edit branch that sets
@@ -467,7 +467,7 @@ WHERE
         ExIPNameId = IPNameId.HasValue ? Convert.ToInt32(IPNameId) : selectedRow.ExIPNameId,
         InitialInspectionDate = initialInspectionDate.HasValue ? initialInspectionDate : selectedRow.InitialInspectionDate,
         RemedialInspectionDate = remedialDate.HasValue ? remedialDate : selectedRow.RemedialInspectionDate,
-        InspectorId = inspectiors != null ? Convert.ToInt32(inspectiors): selectedRow.InspectorId,
+        InspectorId = inspector != null ? Convert.ToInt32(inspector): selectedRow.InspectorId,
         ExPassFailId = exPassFailId.HasValue ? Convert.ToInt32(exPassFailId) : selectedRow.ExPassFailId
     }
 }
@@ -579,7 +579,7 @@ WHERE
                                         command.Parameters.AddWithValue("@ExTypeId", exTypeId.HasValue ? Convert.ToInt32(exTypeId) : selectedRow.ExTypeId);
                                         command.Parameters.AddWithValue("@ExTypeSyncId", exTypeSyncId);
                                         command.Parameters.AddWithValue("@ExGasGroupId", exGasGroupId.HasValue ? Convert.ToInt32(exGasGroupId) : selectedRow.ExGasGroupId);
-                                        command.Parameters.AddWithValue("@ExGasGroupSyncId", GasGroupsyncID);
+                                        command.Parameters.AddWithValue("@ExGasGroupSyncId", gasGroupSyncId);
                                         command.Parameters.AddWithValue("@ExCatNumberId", CatNumberId.HasValue ? Convert.ToInt32(CatNumberId) : selectedRow.ExCatNumberId);
                                         command.Parameters.AddWithValue("@ExCatNumberSyncId", CatNumberSyncId);
                                         command.Parameters.AddWithValue("@ExTRatingId", tRatingId.HasValue ? Convert.ToInt32(tRatingId) : selectedRow.ExTRatingId);
@@ -593,7 +593,7 @@ WHERE
                                         command.Parameters.AddWithValue("@ExIPNameSyncId", IPNameSyncId);
                                         command.Parameters.AddWithValue("@InitialInspectionDate", initialInspectionDate.HasValue ? initialInspectionDate : selectedRow.InitialInspectionDate);
                                         command.Parameters.AddWithValue("@RemedialInspectionDate", remedialDate.HasValue ? remedialDate : selectedRow.RemedialInspectionDate);
-                                        command.Parameters.AddWithValue("@InspectorId", inspectiors != null ? Convert.ToInt32(inspectiors) : selectedRow.InspectorId);
+                                        command.Parameters.AddWithValue("@InspectorId", inspector != null ? Convert.ToInt32(inspector) : selectedRow.InspectorId);
                                         command.Parameters.AddWithValue("@ExPassFailId", exPassFailId.HasValue ? Convert.ToInt32(exPassFailId) : selectedRow.ExPassFailId);
                                         command.Parameters.AddWithValue("@ExPassFailSyncId", exPassFailSyncId);
                                         command.Parameters.AddWithValue("@SyncStatus", "SYNCED");
