@@ -201,7 +201,7 @@ namespace ExInspectionSurveyApp.Forms
             txtOtherLocation.Visibility = System.Windows.Visibility.Hidden;
 
             DataTable ExInternalLocations = RetrieveValuesForCombo("Select * from ExInternalRigLocations");
-            Locations = ConvertDataTableToInternalRigLoactions(ExInternalLocations);
+            Locations = ConvertDataTableToInternalRigLocations(ExInternalLocations);
             ExLocations = RetrieveValuesForCombo("Select * from ExLocations");
 
             // Retrieve rig and client names

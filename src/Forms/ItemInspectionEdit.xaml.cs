@@ -166,7 +166,7 @@ namespace ExInspectionSurveyApp.Forms
             ExIPName = ConvertDataTableToExIPName(ExIPNameTable);
 
             var ExInternalRigLocationTable = RetrieveValuesForCombo("Select * from ExInternalRigLocations");
-            Locations = ConvertDataTableToInternalRigLoactions(ExInternalRigLocationTable);
+            Locations = ConvertDataTableToInternalRigLocations(ExInternalRigLocationTable);
 
             // This replaces the empty DataTable from the property initializer, so
             // CorrectiveActionStatus is null when the table is empty or cannot be read.
@@ -224,7 +224,7 @@ namespace ExInspectionSurveyApp.Forms
         /// Same pattern as the gas group list: a DBNull Id maps to null, and a DBNull Name or
         /// SyncId maps to an empty string.
         /// </summary>
-        private ObservableCollection<LocationList> ConvertDataTableToInternalRigLoactions(DataTable table)
+        private ObservableCollection<LocationList> ConvertDataTableToInternalRigLocations(DataTable table)
         {
             var result = new ObservableCollection<LocationList>();
 

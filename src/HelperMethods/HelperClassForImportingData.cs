@@ -68,7 +68,7 @@ namespace ExInspectionSurveyApp.HelperMethods
             ExInspectType = ConvertDataTableToExInspectType(RetrieveValuesForCombo("Select * from ExInspectType"));
             ExIPName = ConvertDataTableToExIPName(RetrieveValuesForCombo("Select * from ExIPName"));
             ExPassFail = ConvertDataTableToExPassFail(RetrieveValuesForCombo("Select * from ExPassFail"));
-            Locations = ConvertDataTableToInternalRigLoactions(RetrieveValuesForCombo("Select * from ExInternalRigLocations"));
+            Locations = ConvertDataTableToInternalRigLocations(RetrieveValuesForCombo("Select * from ExInternalRigLocations"));
         }
 
         /// <summary>
@@ -182,7 +182,7 @@ namespace ExInspectionSurveyApp.HelperMethods
         /// Reads the Id, Name and SyncId columns. A NULL Id stays null, as in the gas group and
         /// zone-2 lists.
         /// </summary>
-        private ObservableCollection<LocationList> ConvertDataTableToInternalRigLoactions(DataTable table)
+        private ObservableCollection<LocationList> ConvertDataTableToInternalRigLocations(DataTable table)
         {
             ObservableCollection<LocationList> locations = new ObservableCollection<LocationList>();
 
