@@ -649,7 +649,7 @@ namespace ExInspectionSurveyApp.Forms
 
         // Method to handle Cancel button click
 
-        private void wellcancelBtn_Click(object sender, RoutedEventArgs e)
+        private void CancelItemTypePopup_Click(object sender, RoutedEventArgs e)
         {
 
             AddItemTypePopup.IsOpen = false; // Close the popup without saving
