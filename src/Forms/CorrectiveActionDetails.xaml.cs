@@ -418,7 +418,7 @@ namespace ExInspectionSurveyApp.Forms
             }
         }
 
-        private async Task<string> GetSyncIdForWellIdAsync(int carID, int id)
+        private async Task<string> GetCorrectiveActionSyncIdAsync(int carID, int id)
         {
             string syncId = string.Empty;
             using (SQLiteConnection connection = new SQLiteConnection(DataAccess.Connection.ConnectionString))
@@ -496,7 +496,7 @@ namespace ExInspectionSurveyApp.Forms
             // Both lookups run before validation, so they hit the database even when the save is
             // then rejected.
             string exItemInspectionSyncId = this.GetExItemInspectionSyncId(CorrectiveAction.SyncId);
-            string syncId = await GetSyncIdForWellIdAsync(CorrectiveAction.CarID, CorrectiveAction.Id);
+            string syncId = await GetCorrectiveActionSyncIdAsync(CorrectiveAction.CarID, CorrectiveAction.Id);
             string observationText = Observationtxt.Text;
             string recommendedActions = txtRecommendedActions.Text;
             if (cmboCorrectiveStatus.SelectedValue == null)

@@ -21,7 +21,7 @@ namespace ExInspectionSurveyApp.Forms
         /// Returns an empty string when no row matches or its SyncId is NULL, so callers must treat
         /// "" as no sync key.
         /// </summary>
-        private async Task<string> GetSyncIdForWellIdAsync(int ExItemInspectionId)
+        private async Task<string> GetSyncIdForExItemInspectionIdAsync(int ExItemInspectionId)
         {
             string syncId = string.Empty;
 
