@@ -986,7 +986,7 @@ namespace ExInspectionSurveyApp.Forms
         /// Returns the SyncId of the first action whose ExItemInspectionSyncId matches, or an empty
         /// string when none does.
         /// </summary>
-        private async Task<string> GetSyncIdForCorrectiveActionAsync(string ExCorrectiveId)
+        private async Task<string> GetSyncIdForCorrectiveActionAsync(string exItemInspectionSyncId)
         {
             string syncId = string.Empty;
             using (SQLiteConnection connection = new SQLiteConnection(DataAccess.Connection.ConnectionString))
@@ -999,7 +999,7 @@ namespace ExInspectionSurveyApp.Forms
 
                 using (SQLiteCommand command = new SQLiteCommand(query, connection))
                 {
-                    command.Parameters.AddWithValue("@ExCorrectiveSyncId", ExCorrectiveId);
+                    command.Parameters.AddWithValue("@ExCorrectiveSyncId", exItemInspectionSyncId);
 
                     object result = await command.ExecuteScalarAsync();
                     if (result != DBNull.Value && result != null)

@@ -673,7 +673,7 @@ namespace ExInspectionSurveyApp.Forms
         /// sync id, not a corrective-action id. Returns an empty string when nothing matches, and
         /// only the first row when several do.
         /// </summary>
-        private async Task<string> GetSyncIdForCorrectiveActionAsync(string ExCorrectiveId)
+        private async Task<string> GetSyncIdForCorrectiveActionAsync(string exItemInspectionSyncId)
         {
             string syncId = string.Empty;
             using (SQLiteConnection connection = new SQLiteConnection(DataAccess.Connection.ConnectionString))
@@ -685,7 +685,7 @@ namespace ExInspectionSurveyApp.Forms
         WHERE ExItemInspectionSyncId = @ExCorrectiveSyncId";
                 using (SQLiteCommand command = new SQLiteCommand(query, connection))
                 {
-                    command.Parameters.AddWithValue("@ExCorrectiveSyncId", ExCorrectiveId);
+                    command.Parameters.AddWithValue("@ExCorrectiveSyncId", exItemInspectionSyncId);
                     object result = await command.ExecuteScalarAsync();
                     if (result != DBNull.Value && result != null)
                     {
