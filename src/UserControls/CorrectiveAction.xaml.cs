@@ -877,7 +877,7 @@ namespace ExInspectionSurveyApp.UserControls
                 }
 
                 // Closing the dialog, whether saved or cancelled, rebuilds the screen.
-                correctiveActionDetails.Closed += ItemInspectionEdit_Closed;
+                correctiveActionDetails.Closed += CorrectiveActionDetails_Closed;
                 correctiveActionDetails.ShowDialog();
             }
             else
@@ -886,7 +886,7 @@ namespace ExInspectionSurveyApp.UserControls
             }
         }
 
-        private void ItemInspectionEdit_Closed(object sender, EventArgs e)
+        private void CorrectiveActionDetails_Closed(object sender, EventArgs e)
         {
             RefreshInventoryData();
         }
