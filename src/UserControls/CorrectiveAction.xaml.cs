@@ -715,9 +715,9 @@ namespace ExInspectionSurveyApp.UserControls
         /// <summary>
         /// Every keystroke reloads all actions from the database before filtering.
         /// </summary>
-        private void txtSerachBox_TextChanged(object sender, TextChangedEventArgs e)
+        private void txtSearchBox_TextChanged(object sender, TextChangedEventArgs e)
         {
-            string searchText = txtSerachBox.Text.Trim();
+            string searchText = txtSearchBox.Text.Trim();
 
             var correctiveActionsWithDetails = GetCorrectiveActionsWithDetails();
             CorrectiveActionsdataGrid.ItemsSource = correctiveActionsWithDetails;

@@ -339,9 +339,9 @@ namespace ExInspectionSurveyApp.UserControls
 
         }
 
-        private void txtSerachBox_TextChanged(object sender, TextChangedEventArgs e)
+        private void txtSearchBox_TextChanged(object sender, TextChangedEventArgs e)
         {
-            string searchText = txtSerachBox.Text.Trim();
+            string searchText = txtSearchBox.Text.Trim();
 
             // Whitespace-only or empty text restores the full list. The stored previous text is
             // reset so that the next length comparison starts from zero.
