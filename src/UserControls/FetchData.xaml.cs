@@ -1999,7 +1999,7 @@ namespace ExInspectionSurveyApp.UserControls
                 {
                     button.IsEnabled = false;
                     loadingGrid2.Visibility = Visibility.Visible;
-                    TxtMessege.Text = "Fetching Data, please wait...";
+                    TxtMessage.Text = "Fetching Data, please wait...";
                     await MainTrigger();
                     loadingGrid2.Visibility = Visibility.Hidden;
                 }
@@ -2069,7 +2069,7 @@ namespace ExInspectionSurveyApp.UserControls
                 {
                     MyMessageBox.Confirmation = 0;
                     loadingGrid2.Visibility = Visibility.Visible;
-                    TxtMessege.Text = "Fetching Data, please wait...";
+                    TxtMessage.Text = "Fetching Data, please wait...";
 
 
                     // With FetchDataParam emptied, LoadCombos below finds no saved row and clears

@@ -61,7 +61,7 @@ namespace ExInspectionSurveyApp.UserControls
                         if (InternetChecker.CheckForInternetConnection())
                         {
                             loadingGrid.Visibility = Visibility.Visible;
-                            TxtMessege.Text = "Deleting Record! Please Wait.....";
+                            TxtMessage.Text = "Deleting Record! Please Wait.....";
                             foreach (var inspectionItem in selectedInspectionItems)
                             {
                                 var correctiveActions = RetrieveCorrective(inspectionItem.ExItemInspectionId, inspectionItem.SyncId);
@@ -93,7 +93,7 @@ namespace ExInspectionSurveyApp.UserControls
                         else
                         {
                             loadingGrid.Visibility = Visibility.Visible;
-                            TxtMessege.Text = "Deleting Record! Please Wait.....";
+                            TxtMessage.Text = "Deleting Record! Please Wait.....";
                             foreach (var inspectionItem in selectedInspectionItems)
                             {
                                 var correctiveActions = RetrieveCorrective(inspectionItem.ExItemInspectionId, inspectionItem.SyncId);

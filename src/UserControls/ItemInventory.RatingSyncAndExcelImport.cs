@@ -578,7 +578,7 @@ namespace ExInspectionSurveyApp.UserControls
             {
                 // The overlay is shown before the first await so it stays up for the whole sync.
                 loadingGrid.Visibility = Visibility.Visible;
-                TxtMessege.Text = "Saving Data!! Please Wait......";
+                TxtMessage.Text = "Saving Data!! Please Wait......";
                await SendUnsyncedDataAsync();
                 // The inventory is refreshed after the sync so the grid shows the server ids and
                 // sync states just written.
