@@ -85,8 +85,8 @@ namespace ExInspectionSurveyApp.Forms
             var selectedItem = CombItemTypes.SelectedItem as ItemTypeResponse.ItemTypeList;
             int selectedItemTypeID = selectedItem?.ItemTypeID ?? -1;
 
-            string getObservationText = Observationtxt.Text;
-            string getRecommendActions = txtRecommendedActions.Text;
+            string observationText = Observationtxt.Text;
+            string recommendedActions = txtRecommendedActions.Text;
             // A status must be selected; without one the save stops here, before the cast.
             if (cmboCorrectiveStatus.SelectedValue == null)
             {
@@ -105,7 +105,7 @@ namespace ExInspectionSurveyApp.Forms
 
             // The save is rejected only when observation and recommendations are both empty. One
             // filled field is enough to continue.
-            if (string.IsNullOrEmpty(getObservationText) && string.IsNullOrEmpty(getRecommendActions))
+            if (string.IsNullOrEmpty(observationText) && string.IsNullOrEmpty(recommendedActions))
             {
                 AnimatedMessageBox.ShowAnimatedMessageBox("Observation, Recommendations and Status is mendatory!");
                 return;
@@ -147,8 +147,8 @@ namespace ExInspectionSurveyApp.Forms
                                     JobNo = Validations.ComboJobID,
                                     ItemId = null,
                                     ExItemInspectionId = CorrectiveExItemInspectionId,
-                                    Observation = getObservationText,
-                                    RecomendedActions = getRecommendActions,
+                                    Observation = observationText,
+                                    RecomendedActions = recommendedActions,
                                     Status = selectedStatusId,
                                     CriticalityId = selectedCriticalityId ?? 0,
                                     Comments = "",
@@ -219,9 +219,9 @@ namespace ExInspectionSurveyApp.Forms
                                     object result = command.ExecuteScalar();
                                     // ExecuteScalar returns null when no row matches, and that
                                     // case leads to the INSERT branch.
-                                    int? existingCarId = result != null ? Convert.ToInt32(result) : (int?)null;
+                                    int? existingId = result != null ? Convert.ToInt32(result) : (int?)null;
 
-                                    if (existingCarId.HasValue)
+                                    if (existingId.HasValue)
                                     {
                                         // The UPDATE key is the inspection id when it is non-zero,
                                         // otherwise the inspection's sync id, through which the
@@ -305,13 +305,13 @@ namespace ExInspectionSurveyApp.Forms
                                     command.Parameters.AddWithValue("@CarID", CarIdforImage);
                                     command.Parameters.AddWithValue("@JobNo", Validations.ComboJobID);
                                     command.Parameters.AddWithValue("@ItemID", null);
-                                    command.Parameters.AddWithValue("@Observation", getObservationText);
+                                    command.Parameters.AddWithValue("@Observation", observationText);
                                     // Besides filling the inserted column, this value is the WHERE
                                     // key of the sync-id UPDATE. It has to match the
                                     // ExItemInspectionSyncId stored when the row was first
                                     // inserted.
                                     command.Parameters.AddWithValue("@ExItemInspectionSyncId", (selectedRow.SyncId != null) ? selectedRow.SyncId : NewItemSyncId);
-                                    command.Parameters.AddWithValue("@RecomendedActions", getRecommendActions);
+                                    command.Parameters.AddWithValue("@RecomendedActions", recommendedActions);
                                     command.Parameters.AddWithValue("@Status", selectedStatusId);
                                     command.Parameters.AddWithValue("@CriticalityId", selectedCriticalityId ?? 0);
                                     command.Parameters.AddWithValue("@Comments", "");
@@ -406,11 +406,11 @@ namespace ExInspectionSurveyApp.Forms
                             command.CommandText = query;
                             command.Parameters.AddWithValue("@ExItemInspectionId", sendParameter);
                             object result = command.ExecuteScalar();
-                            int? existingCarId = result != null ? Convert.ToInt32(result) : (int?)null;
+                            int? existingId = result != null ? Convert.ToInt32(result) : (int?)null;
 
                             // Here a match also needs an Id above 0 before the row is updated
                             // instead of inserted.
-                            if (existingCarId.HasValue && existingCarId > 0)
+                            if (existingId.HasValue && existingId > 0)
                             {
                                 if (CorrectiveExItemInspectionId != 0)
                                 {
@@ -482,9 +482,9 @@ namespace ExInspectionSurveyApp.Forms
                             command.Parameters.AddWithValue("@CarID", CarIdforImage);
                             command.Parameters.AddWithValue("@JobNo", Validations.ComboJobID);
                             command.Parameters.AddWithValue("@ItemID", null);
-                            command.Parameters.AddWithValue("@Observation", getObservationText);
+                            command.Parameters.AddWithValue("@Observation", observationText);
                             command.Parameters.AddWithValue("@ExItemInspectionSyncId", (selectedRow.SyncId != null) ? selectedRow.SyncId : NewItemSyncId);
-                            command.Parameters.AddWithValue("@RecomendedActions", getRecommendActions);
+                            command.Parameters.AddWithValue("@RecomendedActions", recommendedActions);
                             command.Parameters.AddWithValue("@Status", selectedStatusId);
                             command.Parameters.AddWithValue("@CriticalityId", selectedCriticalityId ?? 0);
                             command.Parameters.AddWithValue("@Comments", "");

@@ -144,9 +144,9 @@ namespace ExInspectionSurveyApp.Forms
                         int newSyncId = await GetNextSyncIdForPictureAsync();
                         int ItemInspectionSyncId = await GetNextSyncIdAsync();
 
-                        string imgByteArray = await ConvertImageToBase64(fileName);
+                        string imageBase64 = await ConvertImageToBase64(fileName);
                         // base64img keeps the encoding of the most recently added file only.
-                        base64img = imgByteArray;
+                        base64img = imageBase64;
 
                         // ExPictureId starts at 0. After a successful upload, the server's
                         // EntityId is passed to UpdatePictureIdInDatabaseAsync.
@@ -157,7 +157,7 @@ namespace ExInspectionSurveyApp.Forms
                             PicturePath = fileName,
                             PictureName = System.IO.Path.GetFileName(fileName),
                             ExItemInspectionId = (selectedRow.ExItemInspectionId == 0 ? ItemIdforImage : selectedRow.ExItemInspectionId),
-                            ImageBase64 = imgByteArray,
+                            ImageBase64 = imageBase64,
                             CreatedOn = DateTime.Now,
                             ModifiedOn = DateTime.Now,
                             ThumbnailPath = "",
@@ -203,8 +203,8 @@ namespace ExInspectionSurveyApp.Forms
                     else if (isEditing)
                     {
                         int newSyncId = await GetNextSyncIdForPictureAsync();
-                        string imgByteArray = await ConvertImageToBase64(fileName);
-                        base64img = imgByteArray;
+                        string imageBase64 = await ConvertImageToBase64(fileName);
+                        base64img = imageBase64;
 
                         var imageDetails = new ExItemInspectionsResponse.ExInspection_Item_Pictures
                         {
@@ -213,7 +213,7 @@ namespace ExInspectionSurveyApp.Forms
                             PicturePath = fileName,
                             PictureName = System.IO.Path.GetFileName(fileName),
                             ExItemInspectionId = (selectedRow.ExItemInspectionId == 0 ? ItemIdforImage : selectedRow.ExItemInspectionId),
-                            ImageBase64 = imgByteArray,
+                            ImageBase64 = imageBase64,
                             CreatedOn = DateTime.Now,
                             ModifiedOn = DateTime.Now,
                             ThumbnailPath = "",
@@ -540,11 +540,11 @@ namespace ExInspectionSurveyApp.Forms
                     // returned here depends only on rows stored before the dialog closed.
                     int newSyncId = await GetNextSyncIdAsyncCorrectivePicture();
                     int correctiveActionSyncId = await GetNextSyncIdAsyncCorrectiveAction();
-                    string imgByteArray = await ConvertImageToBase64(fileName);
+                    string imageBase64 = await ConvertImageToBase64(fileName);
                     // ConvertImageToBinary throws for an empty path or a missing file. It returns
                     // null for any other read error, so CarImageBinary can be null.
                     byte[] imageBinary = ConvertImageToBinary(fileName);
-                    base64img = imgByteArray;
+                    base64img = imageBase64;
                     if (isAdding)
                     {
                         var imageDetails = new CorrectiveActionsPicturesResponse.CorrectiveActionPictures
@@ -554,7 +554,7 @@ namespace ExInspectionSurveyApp.Forms
                             PicturePath = fileName,
                             PictureName = System.IO.Path.GetFileName(fileName),
                             CarID = CarIdforImage,
-                            ImageBase64 = imgByteArray,
+                            ImageBase64 = imageBase64,
                             CreatedOn = DateTime.Now,
                             ModifiedOn = DateTime.Now,
                             ThumbnailPath = "",
@@ -577,7 +577,7 @@ namespace ExInspectionSurveyApp.Forms
                             PicturePath = fileName,
                             PictureName = System.IO.Path.GetFileName(fileName),
                             CarID = CarIdforImage,
-                            ImageBase64 = imgByteArray,
+                            ImageBase64 = imageBase64,
                             CreatedOn = DateTime.Now,
                             ModifiedOn = DateTime.Now,
                             ThumbnailPath = "",
