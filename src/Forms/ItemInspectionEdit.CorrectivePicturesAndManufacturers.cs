@@ -468,7 +468,7 @@ namespace ExInspectionSurveyApp.Forms
             if (InternetChecker.CheckForInternetConnection())
             {
 
-                var wellData = new
+                var manufactureData = new
                 {
                     ManufactureData = new List<ExInspectionSurveyApp.APIResponses.ManufactureResponse.Manufacture>
                     {
@@ -502,8 +502,8 @@ namespace ExInspectionSurveyApp.Forms
                 using (HttpClient httpClient = new HttpClient())
                 {
 
-                    // Serialize the well data to JSON
-                    string jsonData = JsonConvert.SerializeObject(wellData);
+                    // Serialize the manufacture data to JSON
+                    string jsonData = JsonConvert.SerializeObject(manufactureData);
 
                     string apiUrl = Properties.Settings.Default.IP + "/api/manufacturer/saveManufacturer";
                     var content = new StringContent(jsonData, System.Text.Encoding.UTF8, "application/json");
@@ -539,15 +539,15 @@ namespace ExInspectionSurveyApp.Forms
                                 }
                             }
 
-                            SyncResponse well = responseObject[0];
+                            SyncResponse syncResponse = responseObject[0];
 
 
-                            int entityId = well.EntityId;
+                            int entityId = syncResponse.EntityId;
 
 
                             // Matches the local row by the SyncId echoed back by the server and
                             // stores the server-assigned id on it.
-                            helperClassForImporting.UpdateManufactureIdInDatabase(well.SyncId, entityId);
+                            helperClassForImporting.UpdateManufactureIdInDatabase(syncResponse.SyncId, entityId);
                         }
                         // Shown for any success status, including an empty response list.
                         AnimatedMessageBox.ShowAnimatedMessageBox("New Manufacturer Added Successfully!");

@@ -72,13 +72,13 @@ namespace ExInspectionSurveyApp.Forms
                                     Categories = "Ex Items Register"
                                 }
                         };
-                        var wellData = new
+                        var itemTypeData = new
                         {
                             itemTypeJson = Data
                         };
                         using (HttpClient httpClient = new HttpClient())
                         {
-                            string jsonData = JsonConvert.SerializeObject(wellData); // Convert wellData to JSON
+                            string jsonData = JsonConvert.SerializeObject(itemTypeData); // Convert itemTypeData to JSON
                             string apiUrl = Properties.Settings.Default.IP + "/api/itemTypes/saveItemTypeForMobile"; // API ka endpoint
 
                             var content = new StringContent(jsonData, Encoding.UTF8, "application/json");
@@ -130,13 +130,13 @@ namespace ExInspectionSurveyApp.Forms
                                         }
 
                                     }
-                                    var well = responseObject[0];
-                                    int entityId = well.EntityId;
+                                    var syncResponse = responseObject[0];
+                                    int entityId = syncResponse.EntityId;
                                     // Only the first response entry is used, because the request
                                     // carries exactly one item type. UpdateItemTypeIdInDatabase is
                                     // async void and cannot be awaited, so its failures are reported
                                     // inside it rather than here.
-                                    UpdateItemTypeIdInDatabase(well.SyncId, entityId); // Update Item Type ID if different or equal both cases
+                                    UpdateItemTypeIdInDatabase(syncResponse.SyncId, entityId); // Update Item Type ID if different or equal both cases
                                     await BindExItemTypesToComboBox();
                                 }
                                 AddItemTypePopup.IsOpen = false; // Popup close karna
@@ -238,13 +238,13 @@ namespace ExInspectionSurveyApp.Forms
                                     CreatedById = userId,
                                 }
                         };
-                        var wellData = new
+                        var zoneData = new
                         {
                             zoneJson = zoneList
                         };
                         using (HttpClient httpClient = new HttpClient())
                         {
-                            string jsonData = JsonConvert.SerializeObject(wellData); // Convert wellData to JSON
+                            string jsonData = JsonConvert.SerializeObject(zoneData); // Convert zoneData to JSON
                             string apiUrl = Properties.Settings.Default.IP + "/api/ExInspectionZones/SaveExInspectionZone"; // API ka endpoint
 
                             var content = new StringContent(jsonData, Encoding.UTF8, "application/json");
@@ -288,9 +288,9 @@ namespace ExInspectionSurveyApp.Forms
 
                                         }
                                     }
-                                    var well = responseObject[0];
-                                    int entityId = well.EntityId;
-                                    helperClass.UpdateZoneIdInDatabase(well.SyncId, entityId); // Update Zone ID if different or equal both cases
+                                    var syncResponse = responseObject[0];
+                                    int entityId = syncResponse.EntityId;
+                                    helperClass.UpdateZoneIdInDatabase(syncResponse.SyncId, entityId); // Update Zone ID if different or equal both cases
                                     await BindZonesToComboBox();
 
                                 }

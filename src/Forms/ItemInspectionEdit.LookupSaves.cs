@@ -148,12 +148,12 @@ namespace ExInspectionSurveyApp.Forms
 
                                     // For a one-item post, the first entry is the reply for this
                                     // value.
-                                    SyncResponse well = responseObject[0];
+                                    SyncResponse syncResponse = responseObject[0];
 
-                                    int entityId = well.EntityId;
+                                    int entityId = syncResponse.EntityId;
                                     // Must come after the insert, so the row carrying this SyncId
                                     // already exists when the server's EntityId is applied to it.
-                                    helperClass.UpdateGasGroupIdInDatabase(well.SyncId, entityId);
+                                    helperClass.UpdateGasGroupIdInDatabase(syncResponse.SyncId, entityId);
                                     // Rebound after the id update so the combo box lists the new value
                                     // with its server id.
                                     await BindGasGroupsToComboBox();
@@ -300,12 +300,12 @@ namespace ExInspectionSurveyApp.Forms
                                             await command.ExecuteNonQueryAsync();
                                         }
                                     }
-                                    SyncResponse well = responseObject[0];
+                                    SyncResponse syncResponse = responseObject[0];
 
-                                    int entityId = well.EntityId;
+                                    int entityId = syncResponse.EntityId;
                                     // Runs after the insert, so the row with this SyncId exists when
                                     // its id is set from EntityId.
-                                    helperClass.UpdateGroupClassIdInDatabase(well.SyncId, entityId);
+                                    helperClass.UpdateGroupClassIdInDatabase(syncResponse.SyncId, entityId);
                                     // Rebound after the id update so the list shows the stored row.
                                     await BindGroupClassToComboBox();
                                 }
@@ -440,11 +440,11 @@ namespace ExInspectionSurveyApp.Forms
                                             await command.ExecuteNonQueryAsync();
                                         }
                                     }
-                                    SyncResponse well = responseObject[0];
+                                    SyncResponse syncResponse = responseObject[0];
 
-                                    int entityId = well.EntityId;
+                                    int entityId = syncResponse.EntityId;
                                     // Follows the insert so the row with this SyncId exists.
-                                    helperClass.UpdateZone2IdInDatabase(well.SyncId, entityId);
+                                    helperClass.UpdateZone2IdInDatabase(syncResponse.SyncId, entityId);
                                     await BindZones2ToComboBox();
                                 }
                                 AddInspectionDetailPopup.IsOpen = false;
@@ -572,11 +572,11 @@ namespace ExInspectionSurveyApp.Forms
                                             await command.ExecuteNonQueryAsync();
                                         }
                                     }
-                                    SyncResponse well = responseObject[0];
+                                    SyncResponse syncResponse = responseObject[0];
 
-                                    int entityId = well.EntityId;
+                                    int entityId = syncResponse.EntityId;
                                     // Must follow the insert so the row with this SyncId is present.
-                                    helperClass.UpdateExTypeIdInDatabase(well.SyncId, entityId);
+                                    helperClass.UpdateExTypeIdInDatabase(syncResponse.SyncId, entityId);
                                     await BindExTypesToComboBox();
                                 }
 
@@ -712,11 +712,11 @@ namespace ExInspectionSurveyApp.Forms
                                             await command.ExecuteNonQueryAsync();
                                         }
                                     }
-                                    SyncResponse well = responseObject[0];
+                                    SyncResponse syncResponse = responseObject[0];
 
-                                    int entityId = well.EntityId;
+                                    int entityId = syncResponse.EntityId;
                                     // Follows the insert so the row with this SyncId exists.
-                                    helperClass.UpdateExCatNumberIdInDatabase(well.SyncId, entityId);
+                                    helperClass.UpdateExCatNumberIdInDatabase(syncResponse.SyncId, entityId);
                                     await BindExCatNumbersToComboBox();
                                 }
 
@@ -848,11 +848,11 @@ namespace ExInspectionSurveyApp.Forms
                                             await command.ExecuteNonQueryAsync();
                                         }
                                     }
-                                    SyncResponse well = responseObject[0];
+                                    SyncResponse syncResponse = responseObject[0];
 
-                                    int entityId = well.EntityId;
+                                    int entityId = syncResponse.EntityId;
                                     // Must follow the insert so the row with this SyncId exists.
-                                    helperClass.UpdateExTRatingIdInDatabase(well.SyncId, entityId);
+                                    helperClass.UpdateExTRatingIdInDatabase(syncResponse.SyncId, entityId);
                                     await BindExTRatingToComboBox();
                                 }
 
@@ -981,11 +981,11 @@ namespace ExInspectionSurveyApp.Forms
                                             await command.ExecuteNonQueryAsync();
                                         }
                                     }
-                                    SyncResponse well = responseObject[0];
+                                    SyncResponse syncResponse = responseObject[0];
 
-                                    int entityId = well.EntityId;
+                                    int entityId = syncResponse.EntityId;
                                     // Must follow the insert so the row with this SyncId exists.
-                                    helperClass.UpdateExCertIdInDatabase(well.SyncId, entityId);
+                                    helperClass.UpdateExCertIdInDatabase(syncResponse.SyncId, entityId);
                                     await BindExCertToComboBox();
                                 }
 
@@ -1114,11 +1114,11 @@ namespace ExInspectionSurveyApp.Forms
                                             await command.ExecuteNonQueryAsync();
                                         }
                                     }
-                                    SyncResponse well = responseObject[0];
+                                    SyncResponse syncResponse = responseObject[0];
 
-                                    int entityId = well.EntityId;
+                                    int entityId = syncResponse.EntityId;
                                     // Must follow the insert so the row with this SyncId exists.
-                                    helperClass.UpdateExInspectTypeIdInDatabase(well.SyncId, entityId);
+                                    helperClass.UpdateExInspectTypeIdInDatabase(syncResponse.SyncId, entityId);
                                     await BindExInspectTypeToComboBox();
                                 }
 
@@ -1249,11 +1249,11 @@ namespace ExInspectionSurveyApp.Forms
                                             await command.ExecuteNonQueryAsync();
                                         }
                                     }
-                                    SyncResponse well = responseObject[0];
+                                    SyncResponse syncResponse = responseObject[0];
 
-                                    int entityId = well.EntityId;
+                                    int entityId = syncResponse.EntityId;
                                     // Must follow the insert so the row with this SyncId exists.
-                                    helperClass.UpdateExIPNameIdInDatabase(well.SyncId, entityId);
+                                    helperClass.UpdateExIPNameIdInDatabase(syncResponse.SyncId, entityId);
                                     await BindExIPNameToComboBox();
                                 }
 
@@ -1395,11 +1395,11 @@ namespace ExInspectionSurveyApp.Forms
                                             await command.ExecuteNonQueryAsync();
                                         }
                                     }
-                                    SyncResponse well = responseObject[0];
+                                    SyncResponse syncResponse = responseObject[0];
 
-                                    int entityId = well.EntityId;
+                                    int entityId = syncResponse.EntityId;
                                     // Must follow the insert so the row with this SyncId exists.
-                                    helperClass.UpdateExConditionIdInDatabase(well.SyncId, entityId);
+                                    helperClass.UpdateExConditionIdInDatabase(syncResponse.SyncId, entityId);
                                     await BindExConditionToComboBox();
                                 }
 

@@ -333,10 +333,10 @@ namespace ExInspectionSurveyApp.Forms
                             // EntityId go to UpdatePictureIdInDatabaseAsync.
                             if (responseObject != null && responseObject.Count > 0)
                             {
-                                var well = responseObject[0];
-                                int entityId = well.EntityId;
+                                var syncResponse = responseObject[0];
+                                int entityId = syncResponse.EntityId;
 
-                                await UpdatePictureIdInDatabaseAsync(well.SyncId, entityId);
+                                await UpdatePictureIdInDatabaseAsync(syncResponse.SyncId, entityId);
 
                                 using (var connection = new SQLiteConnection(DataAccess.Connection.ConnectionString))
                                 {

@@ -267,7 +267,7 @@ namespace ExInspectionSurveyApp.UserControls
                                 // local record.
                                 int newSyncId = await helperMethodForInserting.GetNextSyncIdForItemTypeAsync();
                                 // Call the API to save the record
-                                var wellData = new
+                                var itemTypeData = new
                                 {
                                     itemTypeList = new List<ItemTypeList>
                                     {
@@ -291,7 +291,7 @@ namespace ExInspectionSurveyApp.UserControls
 
                                 using (HttpClient httpClient = new HttpClient())
                                 {
-                                    string jsonData = JsonConvert.SerializeObject(wellData);
+                                    string jsonData = JsonConvert.SerializeObject(itemTypeData);
                                     // Construct the full API URL
                                     string apiUrl = Settings.Default.IP + "/api/itemTypes/saveItemTypeForMobile";
                                     var content = new StringContent(jsonData, Encoding.UTF8, "application/json");
@@ -381,7 +381,7 @@ namespace ExInspectionSurveyApp.UserControls
                                 if (InternetChecker.CheckForInternetConnection())
                                 {
                                     // Call the API to save the record
-                                    var wellData = new
+                                    var manufactureData = new
                                     {
                                         manufactureList = new List<Manufacture>
                                         {
@@ -417,7 +417,7 @@ namespace ExInspectionSurveyApp.UserControls
 
                                     using (HttpClient httpClient = new HttpClient())
                                     {
-                                        string jsonData = JsonConvert.SerializeObject(wellData);
+                                        string jsonData = JsonConvert.SerializeObject(manufactureData);
                                         // Construct the full API URL
                                         string apiUrl = Settings.Default.IP + "/api/manufacturer/saveManufacturer";
                                         var content = new StringContent(jsonData, Encoding.UTF8, "application/json");
