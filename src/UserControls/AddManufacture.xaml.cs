@@ -233,7 +233,7 @@ namespace ExInspectionSurveyApp.UserControls
         /// The overlay stays visible while the save is awaited. On success the parent window is
         /// closed before the overlay is hidden again; otherwise the popup stays open.
         /// </summary>
-        private async void saveItemTypeBtn_Click(object sender, RoutedEventArgs e)
+        private async void saveManufactureBtn_Click(object sender, RoutedEventArgs e)
         {
             // Show loading animation
             loadingGrid.Visibility = Visibility.Visible;
