@@ -66,13 +66,13 @@ namespace ExInspectionSurveyApp.Forms
             txtCommonTextbox.Text = "";
             // Focus goes to the text box so the user can type straight away after the popup opens.
             txtCommonTextbox.Focus();
-            saveGasGroupBtn.IsEnabled = true;
+            saveInspectionDetailBtn.IsEnabled = true;
         }
 
         private void AddExGroupClass_Click(object sender, RoutedEventArgs e)
         {
             AddInspectionDetailPopup.IsOpen = true;
-            saveGasGroupBtn.IsEnabled = true;
+            saveInspectionDetailBtn.IsEnabled = true;
             isGroupClass = true;
             isGasGroup = false;
             isZone2 = false;
@@ -93,7 +93,7 @@ namespace ExInspectionSurveyApp.Forms
         private void AddZone2_Click(object sender, RoutedEventArgs e)
         {
             AddInspectionDetailPopup.IsOpen = true;
-            saveGasGroupBtn.IsEnabled = true;
+            saveInspectionDetailBtn.IsEnabled = true;
             isZone2 = true;
             isGroupClass = false;
             isGasGroup = false;
@@ -114,7 +114,7 @@ namespace ExInspectionSurveyApp.Forms
         private void AddExTypeBtn_Click(object sender, RoutedEventArgs e)
         {
             AddInspectionDetailPopup.IsOpen = true;
-            saveGasGroupBtn.IsEnabled = true;
+            saveInspectionDetailBtn.IsEnabled = true;
             isZone2 = false;
             isGroupClass = false;
             isTRating = false;
@@ -368,7 +368,7 @@ namespace ExInspectionSurveyApp.Forms
         private void AddCatNumbers_Click(object sender, RoutedEventArgs e)
         {
             AddInspectionDetailPopup.IsOpen = true;
-            saveGasGroupBtn.IsEnabled = true;
+            saveInspectionDetailBtn.IsEnabled = true;
             isCatNumber = true;
             isZone2 = false;
             isGroupClass = false;
@@ -390,7 +390,7 @@ namespace ExInspectionSurveyApp.Forms
         {
             isTRating = true;
             AddInspectionDetailPopup.IsOpen = true;
-            saveGasGroupBtn.IsEnabled = true;
+            saveInspectionDetailBtn.IsEnabled = true;
             isZone2 = false;
             isGroupClass = false;
             isGasGroup = false;
@@ -409,7 +409,7 @@ namespace ExInspectionSurveyApp.Forms
         private void AddCertAuthority_Click(object sender, RoutedEventArgs e)
         {
             AddInspectionDetailPopup.IsOpen = true;
-            saveGasGroupBtn.IsEnabled = true;
+            saveInspectionDetailBtn.IsEnabled = true;
             isCertifyingAuthority = true;
             isGasGroup = false;
             isGroupClass = false;
@@ -429,7 +429,7 @@ namespace ExInspectionSurveyApp.Forms
         private void BtnAddInspectType_Click(object sender, RoutedEventArgs e)
         {
             AddInspectionDetailPopup.IsOpen = true;
-            saveGasGroupBtn.IsEnabled = true;
+            saveInspectionDetailBtn.IsEnabled = true;
             isInspectType = true;
             isCertifyingAuthority = false;
             isGasGroup = false;
@@ -450,7 +450,7 @@ namespace ExInspectionSurveyApp.Forms
         private void BtnAddIPName_Click(object sender, RoutedEventArgs e)
         {
             AddInspectionDetailPopup.IsOpen = true;
-            saveGasGroupBtn.IsEnabled = true;
+            saveInspectionDetailBtn.IsEnabled = true;
             isIPName = true;
             isInspectType = false;
             isCertifyingAuthority = false;
@@ -470,7 +470,7 @@ namespace ExInspectionSurveyApp.Forms
         private void BtnAddCondition_Click(object sender, RoutedEventArgs e)
         {
             AddInspectionDetailPopup.IsOpen = true;
-            saveGasGroupBtn.IsEnabled = true;
+            saveInspectionDetailBtn.IsEnabled = true;
             isCondition = true;
             isIPName = false;
             isInspectType = false;

@@ -32,7 +32,7 @@ namespace ExInspectionSurveyApp.Forms
             // Disabled for the whole save because every await below lets the dispatcher handle
             // another click. Each early return re-enables it, and so does the last line of the
             // method.
-            saveGasGroupBtn.IsEnabled = false;
+            saveInspectionDetailBtn.IsEnabled = false;
             try
             {
                 // One timestamp serves as both created and modified time. The same values go into the
@@ -58,7 +58,7 @@ namespace ExInspectionSurveyApp.Forms
                         if (string.IsNullOrWhiteSpace(newName))
                         {
                             AnimatedMessageBox.ShowAnimatedMessageBox("Please Enter a Gas Group Name.");
-                            saveGasGroupBtn.IsEnabled = true;
+                            saveInspectionDetailBtn.IsEnabled = true;
                             return;
                         }
 
@@ -178,7 +178,7 @@ namespace ExInspectionSurveyApp.Forms
                         if (string.IsNullOrWhiteSpace(newName))
                         {
                             AnimatedMessageBox.ShowAnimatedMessageBox("Please Enter a Gas Group Name.");
-                            saveGasGroupBtn.IsEnabled = true;
+                            saveInspectionDetailBtn.IsEnabled = true;
 
                             return;
                         }
@@ -224,7 +224,7 @@ namespace ExInspectionSurveyApp.Forms
                         if (string.IsNullOrWhiteSpace(newName))
                         {
                             AnimatedMessageBox.ShowAnimatedMessageBox("Please Enter Group Class");
-                            saveGasGroupBtn.IsEnabled = true;
+                            saveInspectionDetailBtn.IsEnabled = true;
 
                             return;
                         }
@@ -327,7 +327,7 @@ namespace ExInspectionSurveyApp.Forms
                         if (string.IsNullOrWhiteSpace(newName))
                         {
                             AnimatedMessageBox.ShowAnimatedMessageBox("Please Enter Group Class");
-                            saveGasGroupBtn.IsEnabled = true;
+                            saveInspectionDetailBtn.IsEnabled = true;
 
                             return;
                         }
@@ -371,7 +371,7 @@ namespace ExInspectionSurveyApp.Forms
                         if (string.IsNullOrWhiteSpace(newName))
                         {
                             AnimatedMessageBox.ShowAnimatedMessageBox("Please Enter a Zone2 Name");
-                            saveGasGroupBtn.IsEnabled = true;
+                            saveInspectionDetailBtn.IsEnabled = true;
 
                             return;
                         }
@@ -463,7 +463,7 @@ namespace ExInspectionSurveyApp.Forms
                         if (string.IsNullOrWhiteSpace(newName))
                         {
                             AnimatedMessageBox.ShowAnimatedMessageBox("Please Enter a Zone2 Name");
-                            saveGasGroupBtn.IsEnabled = true;
+                            saveInspectionDetailBtn.IsEnabled = true;
 
                             return;
                         }
@@ -505,7 +505,7 @@ namespace ExInspectionSurveyApp.Forms
                         if (string.IsNullOrWhiteSpace(newName))
                         {
                             AnimatedMessageBox.ShowAnimatedMessageBox("Please Enter a ExType Name.");
-                            saveGasGroupBtn.IsEnabled = true;
+                            saveInspectionDetailBtn.IsEnabled = true;
 
                             return;
                         }
@@ -596,7 +596,7 @@ namespace ExInspectionSurveyApp.Forms
                         if (string.IsNullOrWhiteSpace(newName))
                         {
                             AnimatedMessageBox.ShowAnimatedMessageBox("Please Enter a ExType Name.");
-                            saveGasGroupBtn.IsEnabled = true;
+                            saveInspectionDetailBtn.IsEnabled = true;
 
                             return;
                         }
@@ -641,7 +641,7 @@ namespace ExInspectionSurveyApp.Forms
                         if (string.IsNullOrWhiteSpace(newName))
                         {
                             AnimatedMessageBox.ShowAnimatedMessageBox("Please Enter a CatNumber Name.");
-                            saveGasGroupBtn.IsEnabled = true;
+                            saveInspectionDetailBtn.IsEnabled = true;
 
                             return;
                         }
@@ -737,7 +737,7 @@ namespace ExInspectionSurveyApp.Forms
                         if (string.IsNullOrWhiteSpace(newName))
                         {
                             AnimatedMessageBox.ShowAnimatedMessageBox("Please Enter a Cat Number.");
-                            saveGasGroupBtn.IsEnabled = true;
+                            saveInspectionDetailBtn.IsEnabled = true;
 
                             return;
                         }
@@ -779,7 +779,7 @@ namespace ExInspectionSurveyApp.Forms
                         if (string.IsNullOrWhiteSpace(newName))
                         {
                             AnimatedMessageBox.ShowAnimatedMessageBox("Please Enter a TRating Name.");
-                            saveGasGroupBtn.IsEnabled = true;
+                            saveInspectionDetailBtn.IsEnabled = true;
 
                             return;
                         }
@@ -872,7 +872,7 @@ namespace ExInspectionSurveyApp.Forms
                         if (string.IsNullOrWhiteSpace(newName))
                         {
                             AnimatedMessageBox.ShowAnimatedMessageBox("Please Enter a TRating Name.");
-                            saveGasGroupBtn.IsEnabled = true;
+                            saveInspectionDetailBtn.IsEnabled = true;
 
                             return;
                         }
@@ -914,7 +914,7 @@ namespace ExInspectionSurveyApp.Forms
                         if (string.IsNullOrWhiteSpace(newName))
                         {
                             AnimatedMessageBox.ShowAnimatedMessageBox("Please Enter a Cert Name.");
-                            saveGasGroupBtn.IsEnabled = true;
+                            saveInspectionDetailBtn.IsEnabled = true;
 
                             return;
                         }
@@ -1005,7 +1005,7 @@ namespace ExInspectionSurveyApp.Forms
                         if (string.IsNullOrWhiteSpace(newName))
                         {
                             AnimatedMessageBox.ShowAnimatedMessageBox("Please Enter a Cert Name.");
-                            saveGasGroupBtn.IsEnabled = true;
+                            saveInspectionDetailBtn.IsEnabled = true;
 
                             return;
                         }
@@ -1047,7 +1047,7 @@ namespace ExInspectionSurveyApp.Forms
                         if (string.IsNullOrWhiteSpace(newName))
                         {
                             AnimatedMessageBox.ShowAnimatedMessageBox("Please Enter a Inspect Type Name.");
-                            saveGasGroupBtn.IsEnabled = true;
+                            saveInspectionDetailBtn.IsEnabled = true;
 
                             return;
                         }
@@ -1138,7 +1138,7 @@ namespace ExInspectionSurveyApp.Forms
                         if (string.IsNullOrWhiteSpace(newName))
                         {
                             AnimatedMessageBox.ShowAnimatedMessageBox("Please Enter a Inspect Type Name.");
-                            saveGasGroupBtn.IsEnabled = true;
+                            saveInspectionDetailBtn.IsEnabled = true;
 
                             return;
                         }
@@ -1180,7 +1180,7 @@ namespace ExInspectionSurveyApp.Forms
                         if (string.IsNullOrWhiteSpace(newName))
                         {
                             AnimatedMessageBox.ShowAnimatedMessageBox("Please Enter a IP Name.");
-                            saveGasGroupBtn.IsEnabled = true;
+                            saveInspectionDetailBtn.IsEnabled = true;
 
                             return;
                         }
@@ -1273,7 +1273,7 @@ namespace ExInspectionSurveyApp.Forms
                         if (string.IsNullOrWhiteSpace(newName))
                         {
                             AnimatedMessageBox.ShowAnimatedMessageBox("Please Enter a IP Name.");
-                            saveGasGroupBtn.IsEnabled = true;
+                            saveInspectionDetailBtn.IsEnabled = true;
 
                             return;
                         }
@@ -1319,7 +1319,7 @@ namespace ExInspectionSurveyApp.Forms
                         if (await ConditionExistsAsync(newName))
                         {
                             AnimatedMessageBox.ShowAnimatedMessageBox("This Condition already exists!");
-                            saveGasGroupBtn.IsEnabled = true;
+                            saveInspectionDetailBtn.IsEnabled = true;
 
                             return;
 
@@ -1328,7 +1328,7 @@ namespace ExInspectionSurveyApp.Forms
                         if (string.IsNullOrWhiteSpace(newName))
                         {
                             AnimatedMessageBox.ShowAnimatedMessageBox("Please Enter Condition Name!");
-                            saveGasGroupBtn.IsEnabled = true;
+                            saveInspectionDetailBtn.IsEnabled = true;
 
                             return;
                         }
@@ -1422,7 +1422,7 @@ namespace ExInspectionSurveyApp.Forms
                         if (await ConditionExistsAsync(newName))
                         {
                             AnimatedMessageBox.ShowAnimatedMessageBox("This Condition already exists!");
-                            saveGasGroupBtn.IsEnabled = true;
+                            saveInspectionDetailBtn.IsEnabled = true;
 
                             return;
 
@@ -1431,7 +1431,7 @@ namespace ExInspectionSurveyApp.Forms
                         if (string.IsNullOrWhiteSpace(newName))
                         {
                             AnimatedMessageBox.ShowAnimatedMessageBox("Please Enter Condition Name!");
-                            saveGasGroupBtn.IsEnabled = true;
+                            saveInspectionDetailBtn.IsEnabled = true;
 
                             return;
                         }
@@ -1478,7 +1478,7 @@ namespace ExInspectionSurveyApp.Forms
             // Reached after every branch that runs to its end, including a non-success status or a
             // failure shown above, so the button is usable again. The early returns above
             // re-enable it themselves.
-            saveGasGroupBtn.IsEnabled = true;
+            saveInspectionDetailBtn.IsEnabled = true;
 
         }
 
